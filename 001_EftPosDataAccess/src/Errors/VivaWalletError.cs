@@ -1,0 +1,5 @@
+namespace EftPosDataAccess.Errors;
+
+internal class VivaWalletError
+{
+}

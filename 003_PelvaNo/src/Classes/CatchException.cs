@@ -1,0 +1,42 @@
+using Android.App;
+
+namespace PelvaNo.Classes;
+
+public class CatchException
+{
+    /// <summary>
+    /// Appends the time, the caller label and the exception message to Log.txt in the app's
+    /// external files folder.
+    /// </summary>
+    public static void LogFile(string getActivity, Exception ex)
+    {
+        try
+        {
+            using var sw = new StreamWriter(Path.Combine(Application.Context.GetExternalFilesDir(null)!.AbsolutePath, "Log.txt"), true);
+            sw.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"));
+            sw.Write(getActivity + ": ");
+            sw.WriteLine(Convert.ToString(ex.Message));
+            sw.WriteLine("=======================");
+        }
+        catch { }
+    }
+  
+    public static void UsedMemory(string getActivity)
+    {
+        try
+        {
+            using var sw = new StreamWriter(Path.Combine(Application.Context.GetExternalFilesDir(null)!.AbsolutePath, "UsedMemory.txt"), true);
+
+            // Used heap is total minus free, in whole MB (divided by 1048576 and truncated), so
+            // 5.9 MB is logged as 5.
+            long usedMemory = (Java.Lang.Runtime.GetRuntime().TotalMemory() - Java.Lang.Runtime.GetRuntime().FreeMemory()) / 1048576L;
+
+            // The label is part of the format string, so letters in it that are date format
+            // specifiers get replaced by date parts.
+            sw.Write(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss - " + getActivity));
+            sw.WriteLine("UsedMemory: " + usedMemory + "Mb");
+            sw.WriteLine("=======================");
+        }
+        catch { }
+    }
+}
