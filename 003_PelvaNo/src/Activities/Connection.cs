@@ -2,7 +2,7 @@ using Android.Content;
 using Android.OS;
 
 
-namespace PelvaNo.Activities
+namespace PelvaNo.Activities_Optimized
 {
     /// <summary>
     /// Base activity that loads the saved settings into public fields in OnCreate. Subclasses can

@@ -78,7 +78,7 @@ namespace PelvaNo.Helpers
         /// Supports only string, int and bool; any other T throws. Reading a key that was saved
         /// under a different type throws a ClassCastException from Android.
         /// </summary>
-        public static T Get<T>(string key, T defaultValue)
+        public static T Get<T>(string key, T defaultValue = default)
         {
             object result = defaultValue;
 

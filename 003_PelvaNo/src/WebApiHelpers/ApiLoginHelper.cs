@@ -50,7 +50,7 @@ namespace PelvaNo.WebApiHelpers
             await CreateDeleteTables();
 
             ApiResponseModel<PdaLoginModel> pdaLoginResponde;
-            pdaLoginResponde = await ApiHelper.Get<PdaLoginModel, object>(login, "PdaLogin", value: "/" + username + "/" + password);
+            pdaLoginResponde = await ApiHelper.Get<PdaLoginModel, object>(login, "PdaLogin", null, id: username + "/" + password);
 
             if (pdaLoginResponde.StatusCode == 401)
             {

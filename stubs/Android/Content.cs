@@ -1,0 +1,258 @@
+// Stand-in for Android.Content (Context, Intent, SharedPreferences), Android.Content.Res (the
+// compiled resources read at run time: R.txt, values[-en]/strings.xml, layout and menu XML),
+// Android.Content.PM, Android.OS and Android.Util.
+using System.Text;
+using System.Text.Json;
+using System.Xml.Linq;
+using StandIn;
+
+namespace Android.Content
+{
+    public enum FileCreationMode { Private = 0 }
+
+    public class Context : Java.Lang.Object
+    {
+        public const string PowerService = "power";
+
+        public Res.Resources Resources => Platform.Res;
+        public string PackageName => "gr.torvevan";
+        public string GetString(int resId) => Resources.GetString(resId);
+
+        public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Open(name);
+
+        public Java.IO.File GetExternalFilesDir(string type) =>
+            new(Directory.CreateDirectory(Path.Combine(Platform.DataDir, "files", type ?? "")).FullName);
+
+        public object GetSystemService(string name) => name switch
+        {
+            PowerService => new OS.PowerManager(),
+            _ => null,
+        };
+
+        public virtual void StartActivity(Type type) => StartActivity(new Intent(this, type));
+        public virtual void StartActivity(Intent intent) => Platform.StartActivity(intent, null, -1);
+    }
+
+    public class Intent : Java.Lang.Object
+    {
+        readonly Dictionary<string, object> _extras = new();
+        public Intent() { }
+        public Intent(Context packageContext, Type type) { ComponentType = type; }
+        /// <summary>The activity class this intent starts; null for a system action.</summary>
+        public Type ComponentType { get; private set; }
+        public string Action { get; private set; }
+        public Intent SetAction(string action) { Action = action; return this; }
+        public Intent PutExtra(string name, string value) { _extras[name] = value; return this; }
+        public string GetStringExtra(string name) => _extras.GetValueOrDefault(name) as string;
+    }
+
+    public interface ISharedPreferences : Runtime.IJavaObject
+    {
+        string GetString(string key, string defValue);
+        int GetInt(string key, int defValue);
+        bool GetBoolean(string key, bool defValue);
+        ISharedPreferencesEditor Edit();
+    }
+
+    public interface ISharedPreferencesEditor : Runtime.IJavaObject
+    {
+        ISharedPreferencesEditor PutString(string key, string value);
+        ISharedPreferencesEditor PutInt(string key, int value);
+        ISharedPreferencesEditor PutBoolean(string key, bool value);
+        void Apply();
+        bool Commit();
+    }
+
+    /// <summary>One store per name, kept in {data}/shared_prefs/{name}.json. The same peer is handed
+    /// out until someone disposes it (its Handle then reads zero; the data stays).</summary>
+    public sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
+    {
+        static readonly Dictionary<string, SharedPreferences> _open = new();
+        readonly Dictionary<string, object> _values;
+        readonly string _file;
+
+        SharedPreferences(string file, Dictionary<string, object> values) { _file = file; _values = values; }
+
+        internal static ISharedPreferences Open(string name)
+        {
+            lock (_open)
+            {
+                if (_open.TryGetValue(name, out var p) && p.Handle != IntPtr.Zero) return p;
+                var file = Path.Combine(Platform.DataDir, "shared_prefs", name + ".json");
+                return _open[name] = new SharedPreferences(file, p?._values ?? Load(file));
+            }
+        }
+
+        /// <summary>Drops every store (the process ends); peers still held read as disposed.</summary>
+        internal static void CloseAll()
+        {
+            lock (_open) { foreach (var p in _open.Values) p.Dispose(); _open.Clear(); }
+        }
+
+        static Dictionary<string, object> Load(string file)
+        {
+            var values = new Dictionary<string, object>();
+            if (!File.Exists(file)) return values;
+            foreach (var (key, e) in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file)))
+                values[key] = e.ValueKind switch
+                {
+                    JsonValueKind.String => e.GetString(),
+                    JsonValueKind.Number => e.GetInt32(),
+                    JsonValueKind.True or JsonValueKind.False => e.GetBoolean(),
+                    _ => null,
+                };
+            return values;
+        }
+
+        T Get<T>(string key, T defValue)
+        {
+            lock (_values)
+                return !_values.TryGetValue(key, out var v) ? defValue
+                    : v is T t || v == null ? (T)v : throw new InvalidCastException($"{key} is not {typeof(T).Name}");
+        }
+
+        public string GetString(string key, string defValue) => Get(key, defValue);
+        public int GetInt(string key, int defValue) => Get(key, defValue);
+        public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
+        public ISharedPreferencesEditor Edit() => new Editor(this);
+
+        sealed class Editor(SharedPreferences prefs) : Java.Lang.Object, ISharedPreferencesEditor
+        {
+            readonly Dictionary<string, object> _changes = new();
+            public ISharedPreferencesEditor PutString(string key, string value) { _changes[key] = value; return this; }
+            public ISharedPreferencesEditor PutInt(string key, int value) { _changes[key] = value; return this; }
+            public ISharedPreferencesEditor PutBoolean(string key, bool value) { _changes[key] = value; return this; }
+            public void Apply() => Commit();
+            public bool Commit()
+            {
+                lock (prefs._values)
+                {
+                    foreach (var (k, v) in _changes) prefs._values[k] = v;
+                    Directory.CreateDirectory(Path.GetDirectoryName(prefs._file)!);
+                    File.WriteAllText(prefs._file, JsonSerializer.Serialize(prefs._values));
+                }
+                return true;
+            }
+        }
+    }
+}
+
+namespace Android.Content.PM
+{
+    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+    [Flags] public enum ConfigChanges { KeyboardHidden = 0x20, Orientation = 0x80, ScreenSize = 0x400 }
+    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2 }
+}
+
+namespace Android.Content.Res
+{
+    public class Configuration : Java.Lang.Object
+    {
+        public Java.Util.Locale Locale { get; private set; }
+        public void SetLocale(Java.Util.Locale locale) => Locale = locale;
+    }
+
+    /// <summary>The app's compiled resources: ids from R.txt, texts and XML from the copied
+    /// Resources/ folder beside the app.</summary>
+    public class Resources : Java.Lang.Object
+    {
+        readonly string _dir;
+        readonly Dictionary<int, (string type, string name)> _byId = new();
+        readonly Dictionary<(string, string), int> _byName = new();
+        readonly Dictionary<string, Dictionary<string, string>> _strings = new();
+
+        internal Resources(string dir)
+        {
+            _dir = dir;
+            foreach (var line in File.ReadLines(Path.Combine(dir, "R.txt")))
+            {
+                var p = line.Split(' ');
+                if (p.Length != 4 || p[0] != "int" || !p[3].StartsWith("0x")) continue;
+                int id = Convert.ToInt32(p[3], 16);
+                _byId[id] = (p[1], p[2]);
+                _byName[(p[1], p[2].ToLowerInvariant())] = id;
+            }
+        }
+
+        public Configuration Configuration { get; private set; } = new();
+        public Util.DisplayMetrics DisplayMetrics { get; } = new() { WidthPixels = 1080, HeightPixels = 2340 };
+
+        public void UpdateConfiguration(Configuration config, Util.DisplayMetrics metrics) => Configuration = config;
+
+        public string GetResourceEntryName(int id) => _byId.TryGetValue(id, out var e) ? e.name : throw new NotFoundException(id);
+        public string GetResourceTypeName(int id) => _byId.TryGetValue(id, out var e) ? e.type : throw new NotFoundException(id);
+        public int GetIdentifier(string name, string defType, string defPackage) =>
+            _byName.GetValueOrDefault((defType, name.ToLowerInvariant()));
+
+        string Language => (Configuration.Locale ?? Java.Util.Locale.Default).Language;
+
+        public string GetString(int id)
+        {
+            var name = GetResourceEntryName(id);
+            return Strings(Language == "el" ? "values" : "values-" + Language).GetValueOrDefault(name)
+                ?? Strings("values").GetValueOrDefault(name) ?? throw new NotFoundException(id);
+        }
+
+        /// <summary>A string given in XML: literal or @string/name.</summary>
+        internal string Text(string value) =>
+            value != null && value.StartsWith("@string/") ? GetString(GetIdentifier(value[8..], "string", null)) : value;
+
+        Dictionary<string, string> Strings(string folder)
+        {
+            lock (_strings)
+            {
+                if (_strings.TryGetValue(folder, out var s)) return s;
+                s = new();
+                var file = Path.Combine(_dir, folder, "strings.xml");
+                if (File.Exists(file))
+                    foreach (var e in XDocument.Load(file).Root!.Elements("string"))
+                        s[(string)e.Attribute("name")] = Unescape(e.Value);
+                return _strings[folder] = s;
+            }
+        }
+
+        static string Unescape(string v)
+        {
+            v = v.Trim();
+            if (v.Length > 1 && v[0] == '"' && v[^1] == '"') v = v[1..^1];
+            var sb = new StringBuilder();
+            for (int i = 0; i < v.Length; i++)
+            {
+                if (v[i] != '\\' || i + 1 == v.Length) { sb.Append(v[i]); continue; }
+                char c = v[++i];
+                sb.Append(c switch { 'n' => '\n', 't' => '\t', _ => c });
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>The XML of a layout or menu resource.</summary>
+        internal XElement Xml(int id)
+        {
+            var (type, name) = _byId.TryGetValue(id, out var e) ? e : throw new NotFoundException(id);
+            var file = Directory.GetFiles(Path.Combine(_dir, type))
+                .First(f => Path.GetFileNameWithoutExtension(f).Equals(name, StringComparison.OrdinalIgnoreCase));
+            return XDocument.Load(file).Root;
+        }
+
+        public class NotFoundException(int id) : Exception($"Resource ID #0x{id:x} not found");
+    }
+}
+
+namespace Android.OS
+{
+    public sealed class Bundle : Java.Lang.Object { }
+
+    public class PowerManager : Java.Lang.Object
+    {
+        public bool IsIgnoringBatteryOptimizations(string packageName) => false;
+    }
+}
+
+namespace Android.Util
+{
+    public class DisplayMetrics : Java.Lang.Object
+    {
+        public int WidthPixels { get; set; }
+        public int HeightPixels { get; set; }
+    }
+}
