@@ -49,7 +49,9 @@ namespace EftPosDataAccess
         public async Task<EftPosResponseModel> Sale(EftPosFinalModel item, HttpClient httpClient)
         {
             var handler = GetHandler(item);
-            await handler.ecrHandler.SaleRequest(item, httpClient);
+            // Register protocol 0 (no register, terminal only) has no ECR handler.
+            if (handler.ecrHandler != null)
+                await handler.ecrHandler.SaleRequest(item, httpClient);
             if (item.EftPosProtocol != 0 && !String.IsNullOrWhiteSpace(item.EftPosUid))
                 await handler.eftPosHandler.SaleRequest(item, httpClient);
 
@@ -82,7 +84,8 @@ namespace EftPosDataAccess
         public async Task CancelSignature(EftPosFinalModel item, HttpClient httpClient)
         {
             var handler = GetHandler(item);
-            await handler.ecrHandler.CancelSignature(item, httpClient);
+            if (handler.ecrHandler != null)
+                await handler.ecrHandler.CancelSignature(item, httpClient);
         }
         /// <summary>
         /// Builds new handlers on every call; nothing is cached between requests.

@@ -55,9 +55,8 @@ namespace EftPosDataAccess.Ecr
                 }
 
                 var total = table["totalAmount"]?.GetValue<decimal>();
-                // A missing total is null, and a null compares false with both conditions, so it
-                // passes the check.
-                if (total == default(decimal) || total < item.TableAmount)
+                // A missing total counts as zero and fails the check.
+                if ((total ?? 0) == 0 || total < item.TableAmount)
                 {
                     throw new Exception("Το ποσό της ταμειακής δεν συμφωνεί με το ποσό του τραπεζιού" + "\r\n" +
                        "Τραπέζι ταμειακής: " + item.TableName + "\r\n" +

@@ -105,16 +105,16 @@ public class CommonTcp : IEftPosHandler
         }
 
         // One frame means the terminal answered without starting a sale; only a trailing "/000"
-        // counts as success and anything else is reported by its last field.
-        if (response.Count == 1)
+        // counts as success and anything else (or no frame at all) is reported by its last field.
+        if (response.Count < 2)
         {
-            if (!response[0].EndsWith("/000"))
+            if (!response.FirstOrDefault("").EndsWith("/000"))
             {
-                var errorCode = response[0].Split('/').LastOrDefault();
+                var errorCode = response.FirstOrDefault("").Split('/').LastOrDefault();
                 throw new Exception(CommonTcpError.Get(errorCode) + $" (ErrorCode: {errorCode})");
             }
         }
-        else if (response.Count == 2)
+        else
         {
             // With two frames, the sixth field of the result frame holds a code such as "C00"; the
             // "C" is stripped before the code is looked up.
@@ -260,9 +260,9 @@ public class CommonTcp : IEftPosHandler
         var connectTask = client.ConnectAsync(ipAddress, port);
         var timeoutTask = Task.Delay(timeout);
 
-        // Connect gives up after 2 seconds no matter what the configured timeout is; the connect
-        // task that is left behind is not cancelled.
-        if (await Task.WhenAny(connectTask, timeoutTask) != connectTask)
+        // Connect gives up after 2 seconds no matter what the configured timeout is, and a refused
+        // connection gives the same message; the connect task that is left behind is not cancelled.
+        if (await Task.WhenAny(connectTask, timeoutTask) != connectTask || !client.Connected)
         {
             throw new Exception("Το τερματικό δεν ανταποκρίθηκε!");
         }

@@ -20,7 +20,7 @@ namespace EftPosDataAccess.EftPos
         {
             // The port is appended only when non-zero, so 0 means the address already carries
             // whatever port it needs.
-            var url = item.EftPosIP + (item.EftPosPort == 0 ? "" : ":" + item.EftPosPort);
+            var url = (item.EftPosProtocol == 7 ? "https://" : "") + item.EftPosIP + (item.EftPosPort == 0 ? "" : ":" + item.EftPosPort);
 
             var token = await BearerToken(httpClient, url, item);
 
@@ -55,7 +55,7 @@ namespace EftPosDataAccess.EftPos
 
         public async Task PairRequest(EftPosFinalModel item, HttpClient httpClient)
         {
-            var url = item.EftPosIP + (item.EftPosPort == 0 ? "" : ":" + item.EftPosPort);
+            var url = (item.EftPosProtocol == 7 ? "https://" : "") + item.EftPosIP + (item.EftPosPort == 0 ? "" : ":" + item.EftPosPort);
 
             var token = await BearerToken(httpClient, url, item);
 
@@ -66,8 +66,8 @@ namespace EftPosDataAccess.EftPos
 
         public async Task SaleRequest(EftPosFinalModel item, HttpClient httpClient)
         {
-            // Only protocol 7 prefixes a scheme and uses the POS sale endpoint; other protocols
-            // expect the address to carry its own scheme.
+            // Protocol 7 prefixes a scheme (as the other calls do) and uses the POS sale endpoint;
+            // other protocols expect the address to carry its own scheme.
             var https = item.EftPosProtocol == 7 ? "https://" : "";
 
             var controller = item.EftPosProtocol == 7 ? "/pos/v1/sale" : "/ecr/v1/transactions:sale";
@@ -148,7 +148,7 @@ namespace EftPosDataAccess.EftPos
         {
             if (pendingTokens.Count == 0) return;
 
-            var url = item.EftPosIP + (item.EftPosPort == 0 ? "" : ":" + item.EftPosPort);
+            var url = (item.EftPosProtocol == 7 ? "https://" : "") + item.EftPosIP + (item.EftPosPort == 0 ? "" : ":" + item.EftPosPort);
 
             var bearerToken = await BearerToken(httpClient, url, item);
 

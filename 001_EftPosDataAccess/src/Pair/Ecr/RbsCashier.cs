@@ -90,7 +90,7 @@ namespace EftPosDataAccess.Pair.Ecr
 
             var completedTask = await Task.WhenAny(connectTask, timeoutTask);
 
-            if (completedTask != connectTask)
+            if (completedTask != connectTask || !client.Connected)
             {
                 throw new Exception("Η ταμειακή μηχανή δεν ανταποκρίθηκε!");
             }

@@ -1,0 +1,119 @@
+using EftPosDataAccess.Errors;
+using EftPosDataAccess.General;
+using System.Globalization;
+using System.Net.Sockets;
+using System.Text;
+
+namespace EftPosDataAccess.Ecr
+{
+    /// <summary>
+    /// Datecs register that signs card payments itself (provider mode). Raw TCP to EcrIP:EcrPort as
+    /// RbsCashier, one command per connection, fields split by '/'; the first field of a reply is
+    /// 0 for success or a decimal code of the Datecs table.
+    /// </summary>
+    public class Datecs : IEcrHandler
+    {
+        #region RequestMethods
+
+        public async Task SaleRequest(EftPosFinalModel item, HttpClient httpClient)
+        {
+            // "@" is treated like an empty table name, so no register check is made.
+            if (!string.IsNullOrWhiteSpace(item.TableName) && item.TableName != "@")
+            {
+                if (item.TableAmount == 0)
+                {
+                    throw new Exception("Δεν μπορείτε να κλείσετε το τραπέζι με μηδενικό ποσό");
+                }
+
+                var total = Convert.ToDecimal((await Request(item, "T/" + item.TableName))[1], CultureInfo.InvariantCulture);
+                if (total == 0 || total < item.TableAmount)
+                {
+                    throw new Exception("Το ποσό της ταμειακής δεν συμφωνεί με το ποσό του τραπεζιού" + "\r\n" +
+                        "Τραπέζι ταμειακής: " + item.TableName + "\r\n" +
+                        "Σύνολο: " + total.ToString("c2") + "\r\n" +
+                        "Υπολείπονται: " + (item.TableAmount - total).ToString("c2"));
+                }
+            }
+
+            // The reply carries the signed data "uid;mark;timestamp", the signature in hex and the
+            // provider id the register signs under.
+            var amount = item.Amount.ToString("0.00", CultureInfo.InvariantCulture);
+            var net = item.NetValue.ToString("0.00", CultureInfo.InvariantCulture);
+            var result = await Request(item, $"S/{item.EftPosUid}/{amount}/{net}/{item.DocumentCode}/{item.EftPosTid}");
+
+            item.ProviderDateTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
+            item.ProviderData = result[1];
+            item.ProviderSignature = result[2];
+            item.ProviderSignatureBase64 = Convert.ToBase64String(Convert.FromHexString(result[2]));
+            item.ProviderId = result[3];
+        }
+
+        public async Task ResendRequest(EftPosFinalModel item, HttpClient httpClient, List<EftPosResendModel> pendingTokens)
+        {
+            // Each signed payment still unpaid comes as "uid:amount:documentCode".
+            foreach (var payment in (await Request(item, "P")).Skip(1).Where(x => x.Contains(':')))
+            {
+                var fields = payment.Split(':');
+                pendingTokens.Add(new EftPosResendModel(fields[0], null, fields[1], fields[2], item.EftPosID.ToString(), null, item.EftPosTid));
+            }
+        }
+
+        public async Task CloseTokensRequest(EftPosFinalModel item, HttpClient httpClient, List<EftPosResendModel> pendingTokens)
+        {
+            foreach (var payment in pendingTokens.Where(x => !string.IsNullOrWhiteSpace(x.EftPosResult)))
+            {
+                await Request(item, "U/" + payment.EftPosUid + "/" + payment.EftPosResult);
+            }
+        }
+
+        public async Task CancelSignature(EftPosFinalModel item, HttpClient httpClient)
+        {
+            try
+            {
+                await Request(item, "C/" + item.EftPosUid);
+            }
+            catch { }
+        }
+
+        private async Task<string[]> Request(EftPosFinalModel item, string message)
+        {
+            using var client = new TcpClient();
+
+            await ConnectAsync(client, item.EcrIP, item.EcrPort);
+
+            using var stream = client.GetStream();
+
+            using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(item.EcrTimeOut));
+
+            byte[] data = Encoding.UTF8.GetBytes(message);
+            await stream.WriteAsync(data, 0, data.Length, cts.Token);
+
+            var buffer = new byte[client.ReceiveBufferSize];
+            int bytesRead = await stream.ReadAsync(buffer, 0, buffer.Length, cts.Token);
+            var result = Encoding.UTF8.GetString(buffer, 0, bytesRead).Split('/');
+
+            if (!int.TryParse(result[0], out var error))
+            {
+                throw new Exception("Η ταμειακή μηχανή δεν ανταποκρίθηκε!");
+            }
+            if (error != 0)
+            {
+                throw new Exception(DatecsError.Get(error));
+            }
+            return result;
+        }
+
+        public async Task ConnectAsync(TcpClient client, string ipAddress, int port)
+        {
+            var connectTask = client.ConnectAsync(ipAddress, port);
+            var completedTask = await Task.WhenAny(connectTask, Task.Delay(2000));
+
+            if (completedTask != connectTask || !client.Connected)
+            {
+                throw new Exception("Η ταμειακή μηχανή δεν ανταποκρίθηκε!");
+            }
+        }
+
+        #endregion
+    }
+}
