@@ -7,7 +7,8 @@
 // In-process:  await using var s = await EftPosStandIn.StartAsync();   (free ports; or give them)
 //   s.SetTable("T1", 24.80m)   table total the register and Bratnet report (null: no total)
 //   s.Decline = "C04"          terminal declines sales with result code C04 ("999": answers one
-//                              header-error frame /999 instead); null approves again
+//                              header-error frame /999 instead; "-": the TCP link drops unanswered);
+//                              null approves again
 //   s.CreateHttpClient()       HttpClient through LoopbackHandler (https hosts -> this stand-in)
 using System.Collections.Concurrent;
 using System.Net;

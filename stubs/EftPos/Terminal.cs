@@ -5,7 +5,8 @@
 //   X/TID -> X/000/T{tid}     X/INIT:{ecr} -> X/000     K (pairing key from the register) -> K/000
 //   A|W sale -> frame 1 (in progress), frame 2 R/{session}/D../M{uid}/T1/C00/{card}:{auth}:{stan}:{tip}:{cents}/{txn}
 //     (token mode adds /A{auth}/{card}/Y{result}), then reads the ack and closes. A header error
-//     (003 syntax, 503 token MAC, 505 provider id, or Decline "nnn") is one frame ending /nnn.
+//     (003 syntax, 503 token MAC, 505 provider id, or Decline "nnn") is one frame ending /nnn;
+//     Decline "-" drops the link with no answer.
 //   L resend -> one frame per kept transaction of that mode (amount is the 4th ':' part), each
 //     acknowledged, then a frame ending C33.
 // A token is accepted when its MAC matches the pairing key the register gave for its R{ecr} field;
@@ -123,6 +124,8 @@ internal sealed class Terminal
         int.TryParse(field('F').Split(':')[0], out var cents);
         var (code, txn) = cents <= 0 ? ("003", null) : Sale(field('M'), cents, token, field('V'), x[..Math.Max(0, x.LastIndexOf(':'))], x[(x.LastIndexOf(':') + 1)..], session: session);
 
+        if (code == "-")
+            return; // the link drops without an answer
         if (!code.StartsWith('C'))
         {
             await WriteFrame(stream, $"{eft}{kind}/S{session}/{code}");
