@@ -4,7 +4,7 @@ using Android.Views;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
-using Com.Sothree.Slidinguppanel;
+using SOThree.SlidingUpPanelLib;
 using FFImageLoading;
 using Google.Android.Material.FloatingActionButton;
 using System;
@@ -218,7 +218,7 @@ public class CategoryActivity : Connection
             // CancelTask.
             _cts = new CancellationTokenSource(TimeSpan.FromSeconds(5));
 
-            var response = await ApiHelper.Get<List<ItemsStatusModel>, object>(this, "ItemsStatus", cancellationToken: _cts.Token);
+            var response = await ApiHelper.Get<List<ItemsStatusModel>, object>(this, "ItemsStatus", null, token: _cts.Token);
             // An empty or failed response leaves the stored availability as it is. Only a
             // non-empty list is inserted, inside one transaction.
             if (response.IsSuccess && response.Result.Count > 0)

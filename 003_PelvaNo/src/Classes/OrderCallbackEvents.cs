@@ -2,7 +2,7 @@ using Android.Content;
 using Android.Graphics;
 using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
-using Com.Sothree.Slidinguppanel;
+using SOThree.SlidingUpPanelLib;
 using PelvaNo.Activities;
 using PelvaNo.Activities_Optimized;
 using PelvaNo.Adapter;

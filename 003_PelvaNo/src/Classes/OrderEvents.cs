@@ -1,7 +1,7 @@
 using Android.Content;
 using AndroidX.AppCompat.Widget;
 using AndroidX.RecyclerView.Widget;
-using Com.Sothree.Slidinguppanel;
+using SOThree.SlidingUpPanelLib;
 using PelvaNo.Activities;
 using PelvaNo.Activities_Optimized;
 using PelvaNo.Adapter;

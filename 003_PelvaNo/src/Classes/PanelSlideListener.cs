@@ -1,6 +1,6 @@
 using Android.Runtime;
 using AndroidX.AppCompat.Widget;
-using Com.Sothree.Slidinguppanel;
+using SOThree.SlidingUpPanelLib;
 
 namespace PelvaNo.Classes
 {

@@ -14,7 +14,7 @@ namespace PelvaNo.WebApiHelpers
 {
     public class WebApiHelper
     {
-        public async static Task<(int, string)> OrderAsync(string ipAddress, Context orderPreviewMain, List<OrderContentModel> mOrderItems, string phoneid, int userid, string username, string tablename, int fiscalSituation, bool checkItemsStatus, bool printOrder, int roomID)
+        public async static Task<(int responseCode, string message)> OrderAsync(string ipAddress, Context orderPreviewMain, List<OrderContentModel> mOrderItems, string phoneid, int userid, string username, string tablename, int fiscalSituation, bool checkItemsStatus, bool printOrder, int roomID)
         {
             LoadingDialogHelper.Show(orderPreviewMain);
 
