@@ -29,7 +29,7 @@ using PelvaNo.Classes;
 using PelvaNo.Helpers;
 using PelvaNo.Models;
 using PelvaNo.Services;
-using static EftPosDataAccess.General;
+using EftPosDataAccess.General;
 
 namespace PelvaNo.Activities_Optimized
 {
@@ -870,7 +870,7 @@ namespace PelvaNo.Activities_Optimized
             {
                 ProviderPaymentModel model = new(2, providerUid, response.EftPosUid, response.EftPosResult, 0, response.ProviderSignature);
                 LoadingDialogHelper.Show(this);
-                await ApiHelper.Post(this, "Ecr/PaymentMethod", model);
+                await ApiHelper.Post<ProviderPaymentModel, object>(this, "Ecr/PaymentMethod", model, null);
                 LoadingDialogHelper.Hide();
             }
             else

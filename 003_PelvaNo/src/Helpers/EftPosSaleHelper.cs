@@ -6,8 +6,6 @@ using Java.Util;
 using System.Net.Http.Json;
 using System.Text;
 using PelvaNo.Classes;
-using PelvaNo.Fragments.Dialogs;
-using PelvaNo.Interfaces;
 using PelvaNo.Models;
 
 namespace PelvaNo.Helpers
@@ -128,7 +126,7 @@ namespace PelvaNo.Helpers
                             LoadingDialogHelper.Show(context);
                             // Status 1 reports a cancelled provider payment to the server, with no
                             // terminal result attached.
-                            ProviderPaymentModel model = new ProviderPaymentModel(status: 1, providerPaymynetInfo.ProviderUid, "", "", 0, null);
+                            ProviderPaymentModel model = new ProviderPaymentModel(paymentMethod: 1, providerPaymynetInfo.ProviderUid, "", "", 0, null);
                             await ApiHelper.Post<object, object>(context, "Ecr/PaymentMethod", model, null);
                             LoadingDialogHelper.Hide();
                             return;
@@ -149,7 +147,7 @@ namespace PelvaNo.Helpers
                 {
                     // Status 2 reports success together with the terminal's uid, result and
                     // signature.
-                    ProviderPaymentModel model = new ProviderPaymentModel(status: 2, providerPaymynetInfo.ProviderUid, eftPosResponseModel.EftPosUid, eftPosResponseModel.EftPosResult, 0, eftPosResponseModel.ProviderSignature);
+                    ProviderPaymentModel model = new ProviderPaymentModel(paymentMethod: 2, providerPaymynetInfo.ProviderUid, eftPosResponseModel.EftPosUid, eftPosResponseModel.EftPosResult, 0, eftPosResponseModel.ProviderSignature);
                     await ApiHelper.Post<object, object>(context, "Ecr/PaymentMethod", model, null);
                 }
             }

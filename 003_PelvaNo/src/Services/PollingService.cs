@@ -51,7 +51,7 @@ public class PollingService : Service
 
 			var cts = new CancellationTokenSource(TimeSpan.FromSeconds(5)); // Cancel after 5 second
 
-			var result = await ApiHelper.Get<EcrStateModel2, object>(AppActivityTracker.CurrentActivity!, "Ecr/Error", cancelWaitDialog: cts.Token);
+			var result = await ApiHelper.Get<EcrStateModel2, object>(AppActivityTracker.CurrentActivity!, "Ecr/Error", null, token: cts.Token);
 
 			if (result.IsSuccess)
 			{
