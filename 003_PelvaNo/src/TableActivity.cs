@@ -26,12 +26,14 @@ using PelvaNo.Adapter;
 using PelvaNo.Classes;
 using PelvaNo.Helpers;
 using PelvaNo.WebApiHelpers;
-using static PelvaNo.Activities.TransferTableDialog;
+using PelvaNo.Enums;
+using PelvaNo.Models;
+using EftPosDataAccess.General;
 
-namespace PelvaNo
+namespace PelvaNo.Activities_Optimized
 {
     [Activity(Name = "gr.torvevan.TableActivity", ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize, LaunchMode = Android.Content.PM.LaunchMode.SingleTask, Exported = true), IntentFilter(new string[] { Intent.ActionView, "gr.torvevan.TableActivity" }, Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable }, DataScheme = "mycallbackscheme", DataHost = "result")]
-    public class TableActivity : Activities.Connection
+    public class TableActivity : Connection
     {
         public enum TableSituation
         {
@@ -50,7 +52,7 @@ namespace PelvaNo
             TreatCancellation
         }
 
-        List<TableEventsModel> mItems;
+        List<TableItemsMobileModel> mItems;
         SwipeRefreshLayout refreshLayout;
         AndroidX.AppCompat.Widget.AppCompatTextView Total;
         AndroidX.AppCompat.Widget.AppCompatCheckBox chkCheckAll;
@@ -58,9 +60,10 @@ namespace PelvaNo
         CancellationTokenSource cts;
         AndroidX.AppCompat.Widget.AppCompatButton btnRefreshTable;
         adpTableItems adapter;
-        adpKitchenPreview kitchenAdapter;
+        adpKitchen kitchenAdapter;
         SlidingUpPanelLayout slidingUpPanel;
         bool parialPayment = false;
+        int RoomID => SettingsManager.Get("RoomID", 0);
 
         protected override void OnDestroy()
         {
@@ -160,7 +163,7 @@ namespace PelvaNo
                 btnRefreshTable = FindViewById<AndroidX.AppCompat.Widget.AppCompatButton>(Resource.Id.btnRefreshTable);
                 Total = FindViewById<AndroidX.AppCompat.Widget.AppCompatTextView>(Resource.Id.txtTotal);
 
-                mItems = new List<TableEventsModel>();
+                mItems = new List<TableItemsMobileModel>();
                 cts = new CancellationTokenSource();
 
                 btnFiscal.Click += new EventHandler(BtnFiscal_Click);
@@ -204,7 +207,7 @@ namespace PelvaNo
                 AndroidX.RecyclerView.Widget.LinearLayoutManager layoutManagerKitchen = new AndroidX.RecyclerView.Widget.LinearLayoutManager(this, AndroidX.RecyclerView.Widget.LinearLayoutManager.Vertical, false);
                 recycleviewKitchenItems.SetLayoutManager(layoutManagerKitchen);
 
-                kitchenAdapter = new adpKitchenPreview(new List<TableEventsModel>(mItems), this);
+                kitchenAdapter = new adpKitchen(new List<TableItemsMobileModel>(mItems), this);
                 recycleviewKitchenItems.SetAdapter(kitchenAdapter);
                 kitchenAdapter.ItemClick += new EventHandler<adpKitchenPreviewClickEventArgs>(KitchenAdapter_ItemClick);
 
@@ -274,7 +277,7 @@ namespace PelvaNo
 
             if (mItems.Any(x => x.SelectedQuantity > 0))
             {
-                List<OrderClass> mTableItems = new List<OrderClass>();
+                List<OrderContentModel> mTableItems = new List<OrderContentModel>();
                 var lines = mItems.Where(x => x.SelectedQuantity > 0).ToList();
 
                 List<int> ids = lines.Select(x => x.InventoryItemID).ToList();
@@ -284,7 +287,7 @@ namespace PelvaNo
                     var items = inventory.Where(x => x.InventoryItemID == item.InventoryItemID).FirstOrDefault();
                     if (items != null)
                     {
-                        mTableItems.Add(new OrderClass
+                        mTableItems.Add(new OrderContentModel
                         {
                             InventoryItemID = item.InventoryItemID,
                             Code = "",
@@ -339,10 +342,8 @@ namespace PelvaNo
                 try
                 {
                     LoadingDialogHelper.Show(this);
-                    var mAllTables = await WebApiHelper.TablesAsync(MyIp, this, cts);
-                    TransferTableDialog transferDialog = new TransferTableDialog();
-                    transferDialog.tableActivity = this;
-                    transferDialog.mAllTables = mAllTables;
+                    var mAllTables = (await ApiHelper.Get<List<TablesMobileModel>, object>(this, "Tables", null)).Result;
+                    TransferTableDialog transferDialog = new TransferTableDialog(this, mAllTables, await DatabaseHelper.dbAsync().Table<PdaTableImagesModel>().ToListAsync(), RoomTables);
                     FragmentTransaction ft = SupportFragmentManager.BeginTransaction();
                     transferDialog.Show(ft, null);
                 }
@@ -429,7 +430,7 @@ namespace PelvaNo
                         else
                             await TotalCardPaymentAsync();
                     };
-                    QuestionDialogHelper.Show(this, GetString(Resource.String.questionTitle), GetString(Resource.String.toSeperatePayment), GetString(Resource.String.cashCaption), GetString(Resource.String.cardCaption), null, mHandler, mHandler2);
+                    QuestionDialogHelper.Show(this, GetString(Resource.String.questionTitle), GetString(Resource.String.toSeperatePayment), GetString(Resource.String.cashCaption), GetString(Resource.String.cardCaption), SettingsManager.Get<bool>(SettingsManager.EnablePms) ? GetString(Resource.String.id_151) : null, mHandler, mHandler2, RoomCharge_Click);
                 }
                 else
                 {
@@ -460,17 +461,18 @@ namespace PelvaNo
             {
                 EventHandler<DialogClickEventArgs> mHandler = async (s, e) =>
                 {
-                    await RefreshTableAsync((int)TableSituation.MarkTableAsClosed, new List<TableEventsModel> { new TableEventsModel() });
+                    await RefreshTableAsync((int)TableSituation.MarkTableAsClosed, new List<TableItemsMobileModel> { new TableItemsMobileModel() });
                 };
                 QuestionDialogHelper.Show(this, GetString(Resource.String.questionTitle), GetString(Resource.String.markAsClosed), GetString(Resource.String.deleteCaption), GetString(Resource.String.textCancel), null, mHandler);
             }
         }
-        public void TransferToTableEvent(string tablename)
+        public void TransferToTableEvent(string tablename, int roomIDTo)
         {
             EventHandler<DialogClickEventArgs> mHandler = async (s, e) =>
             {
-                List<TableEventsModel> mTableItems = mItems.Where(x => x.SelectedQuantity > 0).ToList();
-                int serverResult = await WebApiHelper.TransferTableAsync(ApiNewMode, MyIp, this, cts, mTableItems, MyTableName, tablename, MyUserID, MyUserName, LockTables);
+                List<TableItemsMobileModel> mTableItems = mItems.Where(x => x.SelectedQuantity > 0).ToList();
+                int serverResult = (await ApiHelper.TableItemsMainAsync<List<TableItemsMobileModel>>(this, cts, MyTableName, PhoneID, MyUserID, MyUserName, PrintOnCancel, LockTables, mTableItems.Count > 0 ? (int)TableSituation.PartialTransfer : (int)TableSituation.FullTransfer,
+                    0, 0, 0, 0, 0, tablename, EftPosID, mTableItems.Count > 0 ? mTableItems : new List<TableItemsMobileModel> { new TableItemsMobileModel() }, roomID: RoomID, roomIDTo: roomIDTo)).StatusCode;
 
                 if (serverResult == 405)
                 {
@@ -489,6 +491,24 @@ namespace PelvaNo
                 }
             };
             QuestionDialogHelper.Show(this, GetString(Resource.String.questionTitleTransferTable), GetString(Resource.String.toTransferTo) + " " + tablename + "?", GetString(Resource.String.saveCaption), GetString(Resource.String.cancelCaption), null, mHandler);
+        }
+        private async void RoomCharge_Click(object sender, DialogClickEventArgs e)
+        {
+            var rooms = await ApiHelper.Get<List<PmsRoomsModel>, object>(this, "Pms/Rooms", null);
+            if (rooms.IsSuccess)
+            {
+                new RoomChargeDialog(this, rooms.Result).Show(SupportFragmentManager.BeginTransaction(), null);
+            }
+        }
+        public async void RoomChargeEvent(string roomID)
+        {
+            if (await ApiHelper.PaymentAsync(this, MyTableName, MyUserID, MyUserName, (int)PaymentMethodEnum.Credit, EftPosID, pmsRoomID: roomID, paymentUid: Guid.NewGuid().ToString(), roomID: RoomID))
+            {
+                SetResult(Result.Ok, new Intent());
+                base.OnBackPressed();
+                OverridePendingTransition(Resource.Animation.anim_enter_back, Resource.Animation.anim_out_back);
+                ToastHelper.Show(this, GetString(Resource.String.printed), "");
+            }
         }
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
@@ -516,7 +536,7 @@ namespace PelvaNo
                                 decimal mValue = Convert.ToDecimal(QuestionDialogHelper.MainValue);
                                 if (mItems.Where(x => x.SelectedQuantity > 0).Count() == 0)
                                 {
-                                    await RefreshTableAsync((int)TableSituation.FullDiscount, new List<TableEventsModel> { new TableEventsModel() }, discountvalue: mValue);
+                                    await RefreshTableAsync((int)TableSituation.FullDiscount, new List<TableItemsMobileModel> { new TableItemsMobileModel() }, discountvalue: mValue);
                                 }
                                 else
                                 {
@@ -532,8 +552,14 @@ namespace PelvaNo
                     {
                         EventHandler<DialogClickEventArgs> mHandler = async (s, e) =>
                         {
-                            List<TableEventsModel> mTableItems = mItems.Where(x => x.SelectedQuantity > 0).ToList();
-                            await WebApiHelper.PrintFiscalAsync(ApiNewMode, MyIp, this, cts, mTableItems, MyTableName);
+                            List<TableItemsMobileModel> mTableItems = mItems.Where(x => x.SelectedQuantity > 0).ToList();
+                            if ((await ApiHelper.Post(this, "Table/Fiscal", mTableItems, new { tableName = MyTableName, roomID = RoomID })).IsSuccess)
+                            {
+                                Intent intent = new Intent();
+                                intent.PutExtra("mReceipt", true);
+                                SetResult(Result.Ok, intent);
+                                base.OnBackPressed();
+                            }
                         };
                         QuestionDialogHelper.Show(this, GetString(Resource.String.questionTitle), GetString(Resource.String.textPrintFiscalFull), GetString(Resource.String.deleteCaption), GetString(Resource.String.textCancel), null, mHandler);
                     }
@@ -544,8 +570,14 @@ namespace PelvaNo
                     {
                         EventHandler<DialogClickEventArgs> mHandler = async (s, e) =>
                         {
-                            List<TableEventsModel> mTableItems = mItems.Where(x => x.SelectedQuantity > 0).ToList();
-                            await WebApiHelper.ReprintAsync(ApiNewMode, MyIp, this, cts, mTableItems, MyTableName);
+                            List<TableItemsMobileModel> mTableItems = mItems.Where(x => x.SelectedQuantity > 0).ToList();
+                            if ((await ApiHelper.Post(this, "Table/Reprint", mTableItems, new { mNumber = MyTableName })).IsSuccess)
+                            {
+                                Intent intent = new Intent();
+                                intent.PutExtra("mBill", true);
+                                SetResult(Result.Ok, intent);
+                                base.OnBackPressed();
+                            }
                         };
                         QuestionDialogHelper.Show(this, GetString(Resource.String.questionTitle), GetString(Resource.String.textReprintFiscal), GetString(Resource.String.deleteCaption), GetString(Resource.String.textCancel), null, mHandler);
                     }
@@ -569,7 +601,7 @@ namespace PelvaNo
         }
         public async void UpdateQuantity(int inventoryTransTempID, decimal quantity)
         {
-            await RefreshTableAsync((int)TableSituation.UpdateQuantity, new List<TableEventsModel> { new TableEventsModel() }, inventorytranstempid: inventoryTransTempID, quantity: quantity);
+            await RefreshTableAsync((int)TableSituation.UpdateQuantity, new List<TableItemsMobileModel> { new TableItemsMobileModel() }, inventorytranstempid: inventoryTransTempID, quantity: quantity);
         }
         public void PassFromAdapter(int paymentMethod, int inventoryTransTempID, decimal quantity, int inventoryitemid)
         {
@@ -577,7 +609,7 @@ namespace PelvaNo
             {
                 string documentNumber = PhoneID + "-" + AA.ToString();
 
-                var tableResult = await WebApiHelper.OrderAsync(MyIp, this, new List<OrderClass>(), documentNumber, PhoneID, MyUserID, MyUserName, MyTableName, paymentMethod, CheckItemsStatus, inventoryTransTempID, quantity);
+                var tableResult = await WebApiHelper.OrderAsync(MyIp, this, new List<OrderContentModel>(), PhoneID, MyUserID, MyUserName, MyTableName, paymentMethod, CheckItemsStatus, false, RoomID);
                 if (tableResult.Item1 == 401)
                 {
                     ToastHelper.Show(this, GetString(Resource.String.WrongWifi), "");
@@ -596,7 +628,7 @@ namespace PelvaNo
 
                 if (tableResult.Item1 == 200)
                 {
-                    mItems = JsonSerializer.Deserialize<List<TableEventsModel>>(tableResult.Item2);
+                    mItems = JsonSerializer.Deserialize<List<TableItemsMobileModel>>(tableResult.Item2);
                     if (mItems != null && mItems.Count > 0)
                     {
                         Total.Text = GetString(Resource.String.totalTable) + " " + mItems.Where(x => !x.IsPaid).Sum(x => x.Quantity * x.DiscountPrice).ToString("c2");
@@ -623,15 +655,18 @@ namespace PelvaNo
         }
         private async Task PartialCashPaymentAsync()
         {
-            await RefreshTableAsync((int)TableSituation.PartialPayment, mItems.Where(x => x.SelectedQuantity > 0).ToList(), printed: (int)PaymentType.Cash);
+            await RefreshTableAsync((int)TableSituation.PartialPayment, mItems.Where(x => x.SelectedQuantity > 0).ToList(), printed: (int)PaymentMethodEnum.Cash);
         }
         private async Task PartialCardPaymentAsync()
         {
-            await RefreshTableAsync((int)TableSituation.PartialPayment, mItems.Where(x => x.SelectedQuantity > 0).ToList(), printed: (int)PaymentType.Card);
+            // With NfcPayment the card was charged in the Viva app already
+            var eftPos = NfcPayment ? new EftPosResponseModel() : await EftPosSaleHelper.Execute(this, (int)PaymentMethodEnum.Card, EftPosID, mItems.Sum(x => x.SelectedQuantity * x.DiscountPrice), "231", 0, "@");
+            if (!eftPos.Status) return;
+            await RefreshTableAsync((int)TableSituation.PartialPayment, mItems.Where(x => x.SelectedQuantity > 0).ToList(), printed: (int)PaymentMethodEnum.Card, eftPos: eftPos);
         }
         private async Task TotalCashPaymentAsync(bool change = false, double value = 0)
         {
-            var eftposResult = await WebApiHelper.PaymentAsync(ApiNewMode, MyIp, this, cts, MyTableName, MyUserID, MyUserName, (int)PaymentType.Cash, EftPosID);
+            var eftposResult = await ApiHelper.PaymentAsync(this, MyTableName, MyUserID, MyUserName, (int)PaymentMethodEnum.Cash, EftPosID, paymentUid: Guid.NewGuid().ToString(), roomID: RoomID);
             if (eftposResult)
             {
                 if (change)
@@ -651,10 +686,21 @@ namespace PelvaNo
         }
         private async Task TotalCardPaymentAsync()
         {
-            var eftposResult = await WebApiHelper.PaymentAsync(ApiNewMode, MyIp, this, cts, MyTableName, MyUserID, MyUserName, (int)PaymentType.Card, EftPosID);
+            string paymentUid = Guid.NewGuid().ToString();
+            decimal amount = mItems.Where(x => !x.IsPaid).Sum(x => x.Quantity * x.DiscountPrice);
+            var eftPos = NfcPayment ? new EftPosResponseModel() : await EftPosSaleHelper.Execute(this, (int)PaymentMethodEnum.Card, EftPosID, amount, "231", amount, SettingsManager.Get("EcrTableName", ""));
+            if (!eftPos.Status) return;
+            var eftposResult = await ApiHelper.PaymentAsync(this, MyTableName, MyUserID, MyUserName, (int)PaymentMethodEnum.Card, EftPosID, eftPos.EftPosUid, eftPos.EftPosResult, "", paymentUid, eftPos.ProviderFlag, RoomID, eftPos.ProviderSignature);
             if (eftposResult)
             {
-                SetResult(Result.Ok, new Intent());
+                Intent intent = new Intent();
+                if (eftPos.ProviderFlag)
+                {
+                    // the floor plan charges the provider's document (EftPosSaleHelper.GetPaymentUid)
+                    intent.PutExtra("mPaymentUid", paymentUid);
+                    intent.PutExtra("mEftPosID", EftPosID);
+                }
+                SetResult(Result.Ok, intent);
                 base.OnBackPressed();
                 OverridePendingTransition(Resource.Animation.anim_enter_back, Resource.Animation.anim_out_back);
                 ToastHelper.Show(this, GetString(Resource.String.printed), "");
@@ -662,27 +708,26 @@ namespace PelvaNo
         }
         private void KitchenAdapter_ItemClick(object sender, adpKitchenPreviewClickEventArgs e)
         {
-            List<TableEventsModel> mKitchenItems = e.mKitchenItems;
-            TableEventsModel item = mKitchenItems[e.Position];
+            TableItemsMobileModel item = e.Item;
             var position = e.Position;
             EventHandler<DialogClickEventArgs> mHandler = async (s, e) =>
             {
-                bool reply = await WebApiHelper.KitchenQuantityAsync(ApiNewMode, MyIp, this, cts, item.InventoryTransTempID, false);
+                bool reply = (await ApiHelper.Post<object, bool, object>(this, "Table/KitchenQuantity", null, new { inventorytranstempid = item.InventoryTransTempID, served = false })).Result;
                 if (reply)
                 {
-                    mKitchenItems.RemoveAt(position);
+                    kitchenAdapter.RemoveAt(position);
                     kitchenAdapter.NotifyItemRemoved(position);
                 }
             };
 
             EventHandler<DialogClickEventArgs> mHandler2 = async (s, e) =>
             {
-                bool reply = await WebApiHelper.KitchenQuantityAsync(ApiNewMode, MyIp, this, cts, item.InventoryTransTempID, true);
+                bool reply = (await ApiHelper.Post<object, bool, object>(this, "Table/KitchenQuantity", null, new { inventorytranstempid = item.InventoryTransTempID, served = true })).Result;
                 if (reply)
                 {
                     if (item.KitchenQuantity - 1 <= 0)
                     {
-                        mKitchenItems.RemoveAt(position);
+                        kitchenAdapter.RemoveAt(position);
                         kitchenAdapter.NotifyItemRemoved(position);
                     }
                     else
@@ -698,7 +743,7 @@ namespace PelvaNo
         }
         private void Adapter_ItemClick(object sender, adpTableItemsClickEventArgs e)
         {
-            TableEventsModel item;
+            TableItemsMobileModel item;
             int position;
             try
             {
@@ -809,7 +854,7 @@ namespace PelvaNo
         private void Adapter_ItemLongClick(object sender, adpTableItemsClickEventArgs e)
         {
             int position = e.Position;
-            TableEventsModel item = mItems[e.Position];
+            TableItemsMobileModel item = mItems[e.Position];
             if (!item.IsPaid)
             {
                 if (item.Situation == (int)TableSituation.Sale || item.Situation == (int)TableSituation.PartialDiscount)
@@ -877,19 +922,19 @@ namespace PelvaNo
                 animator.Start();
             }
         }
-        private async Task<bool> RefreshTableAsync(int situation = (int)TableSituation.Sale, List<TableEventsModel> mTableItems = null, decimal discountvalue = 0, int inventorytranstempid = 0, int printed = 0, decimal quantity = 0, int inventoryitemid = 0)
+        private async Task<bool> RefreshTableAsync(int situation = (int)TableSituation.Sale, List<TableItemsMobileModel> mTableItems = null, decimal discountvalue = 0, int inventorytranstempid = 0, int printed = 0, decimal quantity = 0, int inventoryitemid = 0, EftPosResponseModel eftPos = null)
         {
             btnRefreshTable.Visibility = ViewStates.Invisible;
             refreshLayout.Refreshing = true;
             bool value = false;
-            var response = await WebApiHelper.TableItemsMainAsync(ApiNewMode, MyIp, null, cts, MyTableName, PhoneID, MyUserID, MyUserName, PrintOnCancel, LockTables, situation, discountvalue, inventorytranstempid, printed, quantity, inventoryitemid: inventoryitemid,
-               eftposId: EftPosID, _items: mTableItems);
+            var response = await ApiHelper.TableItemsMainAsync<List<TableItemsMobileModel>>(this, cts, MyTableName, PhoneID, MyUserID, MyUserName, PrintOnCancel, LockTables, situation, discountvalue, inventorytranstempid, printed, quantity, inventoryitemid, null,
+               EftPosID, mTableItems, eftPos?.EftPosUid, eftPos?.EftPosResult, eftPos == null ? null : Guid.NewGuid().ToString(), RoomID, 0, eftPos?.ProviderSignature);
 
-            if (response.Item2 == 401)//WrongWifi
+            if (response.StatusCode == 401)//WrongWifi
             {
                 ToastHelper.Show(this, GetString(Resource.String.WrongWifi), "");
             }
-            else if (response.Item2 == 406)
+            else if (response.StatusCode == 406)
             {
                 EventHandler<DialogClickEventArgs> mHandler = (s, e) =>
                 {
@@ -900,9 +945,9 @@ namespace PelvaNo
                 QuestionDialogHelper.Show(this, GetString(Resource.String.questionTitle), GetString(Resource.String.noInventoryItems), GetString(Resource.String.textOK),
                     null, null, mHandler, null, null, DialogFlag.Empty, 0, null, false);
             }
-            else if (response.Item2 == 200)
+            else if (response.StatusCode == 200)
             {
-                mItems = response.Item1;
+                mItems = response.Result;
                 if (mItems != null && mItems.Count > 0)
                 {
                     Total.Text = GetString(Resource.String.totalTable) + " " + mItems.Where(x => !x.IsPaid).Sum(x => x.Quantity * x.DiscountPrice).ToString("c2");
@@ -911,7 +956,7 @@ namespace PelvaNo
                 kitchenAdapter.updateKitchenItems(mItems.Where(x => x.KitchenQuantity > 0).ToList());
                 value = true;
             }
-            else if (response.Item2 == 0)
+            else if (response.StatusCode == 0)
             {
                 if (cts != null)
                 {
@@ -920,9 +965,9 @@ namespace PelvaNo
                     kitchenAdapter.updateKitchenItems(mItems);
                     ToastHelper.Show(this, GetString(Resource.String.exceptionError), "");
                     btnRefreshAnimation();
-                    if (response.Item3 != null)
+                    if (response.Error != null)
                     {
-                        CatchException.LogFile(Class.SimpleName, response.Item3);
+                        CatchException.LogFile(Class.SimpleName, new Exception(response.Error));
                     }
                 }
                 else
@@ -937,9 +982,9 @@ namespace PelvaNo
         {
             TableActivity tableItemsMain;
             AndroidX.AppCompat.Widget.AppCompatTextView total;
-            List<TableEventsModel> mItems;
+            List<TableItemsMobileModel> mItems;
             string myTableName;
-            public addPanelSlideListener(TableActivity tableItemsMain, AndroidX.AppCompat.Widget.AppCompatTextView total, List<TableEventsModel> mItems, string myTableName)
+            public addPanelSlideListener(TableActivity tableItemsMain, AndroidX.AppCompat.Widget.AppCompatTextView total, List<TableItemsMobileModel> mItems, string myTableName)
             {
                 this.tableItemsMain = tableItemsMain;
                 this.total = total;
