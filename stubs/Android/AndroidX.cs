@@ -1,6 +1,8 @@
 // Stand-in for the AndroidX / Material libraries the app uses: AppCompatActivity with its action
-// bar, AppCompat dialogs (recorded on the device while showing), AppCompat widgets (registered
-// under their Java names for layout inflation) and HtmlCompat.
+// bar, AppCompat dialogs (recorded on the device while showing), AppCompat widgets and the other
+// layout widgets (registered under their Java names for layout inflation), PopupMenu, SearchView,
+// ContextCompat, HtmlCompat, notifications (recorded), Snackbar (recorded), and the namespaces
+// the app only imports.
 using System.Net;
 using System.Text.RegularExpressions;
 using Android.Content;
@@ -10,7 +12,7 @@ using StandIn;
 
 namespace AndroidX.AppCompat.App
 {
-    public class AppCompatActivity : Android.App.Activity
+    public class AppCompatActivity : Fragment.App.FragmentActivity
     {
         ActionBar _actionBar;
         /// <summary>Null for the NoActionBar themes.</summary>
@@ -37,6 +39,8 @@ namespace AndroidX.AppCompat.App
         public AppCompatDialog(Context context) : base(context) { }
     }
 
+    public class AppCompatDialogFragment : Fragment.App.DialogFragment { }
+
     /// <summary>Title, message, optional content view and up to three buttons; a button runs its
     /// handler and dismisses the dialog.</summary>
     public class AlertDialog : AppCompatDialog
@@ -44,7 +48,6 @@ namespace AndroidX.AppCompat.App
         internal AlertDialog(Context context) : base(context) { }
         internal string Title { get; set; }
         internal string Message { get; set; }
-        internal View View { get; set; }
         /// <summary>Button texts by which: -1 positive, -2 negative, -3 neutral.</summary>
         internal Dictionary<int, string> Buttons { get; } = new();
         internal readonly Dictionary<int, EventHandler<DialogClickEventArgs>> Handlers = new();
@@ -59,20 +62,26 @@ namespace AndroidX.AppCompat.App
         {
             readonly Context _context;
             int _layout;
+            View _view;
             string _title, _message;
             readonly List<(int which, string text, EventHandler<DialogClickEventArgs> handler)> _buttons = new();
 
             public Builder(Context context, int themeResId) { _context = context; }
             public Builder SetView(int layoutResId) { _layout = layoutResId; return this; }
+            public Builder SetView(View view) { _view = view; return this; }
             public Builder SetTitle(string title) { _title = title; return this; }
+            public Builder SetTitle(int titleId) => SetTitle(_context.GetString(titleId));
             public Builder SetMessage(string message) { _message = message; return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _buttons.Add((-1, text, handler)); return this; }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _buttons.Add((-2, text, handler)); return this; }
             public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { _buttons.Add((-3, text, handler)); return this; }
+            public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(_context.GetString(textId), handler);
+            public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(_context.GetString(textId), handler);
+            public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(_context.GetString(textId), handler);
 
             public AlertDialog Create()
             {
-                var d = new AlertDialog(_context) { Title = _title, Message = _message };
+                var d = new AlertDialog(_context) { Title = _title, Message = _message, View = _view };
                 if (_layout != 0) d.View = LayoutInflater.From(_context).Inflate(_layout, null);
                 foreach (var (which, text, handler) in _buttons) { d.Buttons[which] = text; d.Handlers[which] = handler; }
                 return d;
@@ -100,6 +109,176 @@ namespace AndroidX.AppCompat.Widget
     public class SwitchCompat(Context context) : Android.Widget.CompoundButton(context);
     [Register("androidx/appcompat/widget/AppCompatImageView")]
     public class AppCompatImageView(Context context) : Android.Widget.ImageView(context);
+    [Register("androidx/appcompat/widget/AppCompatRadioButton")]
+    public class AppCompatRadioButton(Context context) : Android.Widget.RadioButton(context);
+
+    /// <summary>A search box (an options-menu action view): a new query text, typed (the
+    /// device's `type search ...`) or set in code, raises QueryTextChange.</summary>
+    [Register("androidx/appcompat/widget/SearchView")]
+    public class SearchView(Context context) : Android.Widget.LinearLayout(context)
+    {
+        internal string Query { get; private set; } = "";
+        public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
+
+        public void SetQuery(string query, bool submit)
+        {
+            query ??= "";
+            if (query == Query) return;
+            Query = query;
+            QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(true, query));
+        }
+
+        public void ClearFocus() { }
+
+        public class QueryTextChangeEventArgs(bool handled, string newText) : EventArgs
+        {
+            public bool Handled { get; set; } = handled;
+            public string NewText { get; } = newText;
+        }
+    }
+
+    /// <summary>Show puts it on the device (StandIn.Platform.Popup); choosing an item (the device's
+    /// `popup`) dismisses it and raises MenuItemClick; an item with a submenu opens the submenu.</summary>
+    public class PopupMenu : Java.Lang.Object
+    {
+        readonly Context _context;
+        public PopupMenu(Context context, View anchor) { _context = context; Anchor = anchor; }
+        internal View Anchor { get; }
+        public IMenu Menu { get; } = new Android.Views.Menu();
+        public MenuInflater MenuInflater => new(_context);
+        /// <summary>The menu on screen: Menu, or the submenu opened from it.</summary>
+        internal IMenu Shown { get; private set; }
+        public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
+
+        public void SetForceShowIcon(bool forceShowIcon) { }
+        public void Show() { Shown = Menu; Platform.Popup = this; }
+        public void Dismiss() { Shown = null; if (Platform.Popup == this) Platform.Popup = null; }
+
+        internal void Choose(IMenuItem item)
+        {
+            if (item.HasSubMenu) { Shown = item.SubMenu; return; }
+            Dismiss();
+            MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(item));
+        }
+
+        public class MenuItemClickEventArgs(IMenuItem item) : EventArgs
+        {
+            public IMenuItem Item { get; } = item;
+            public bool Handled { get; set; } = true;
+        }
+    }
+}
+
+namespace AndroidX.Core.Content
+{
+    public static class ContextCompat
+    {
+        /// <summary>A drawable (or colour) resource; unknown ids throw as on Android.</summary>
+        public static Android.Graphics.Drawables.Drawable GetDrawable(Context context, int id)
+        {
+            Platform.Res.GetResourceEntryName(id);
+            return new Android.Graphics.Drawables.Drawable(id);
+        }
+
+        public static Android.Content.Res.ColorStateList GetColorStateList(Context context, int id) => Android.Content.Res.ColorStateList.Load(id);
+    }
+}
+
+namespace AndroidX.Core.App
+{
+    public static class NotificationCompat
+    {
+        public const int PriorityHigh = 1;
+
+        public class Builder(Context context, string channelId) : Java.Lang.Object
+        {
+            string _title, _text;
+            public Builder SetContentTitle(string title) { _title = title; return this; }
+            public Builder SetContentText(string text) { _text = text; return this; }
+            public Builder SetSmallIcon(int icon) => this;
+            public Builder SetPriority(int pri) => this;
+            public Builder SetOngoing(bool ongoing) => this;
+            public Builder SetAutoCancel(bool autoCancel) => this;
+            public Android.App.Notification Build() => new() { Title = _title, Text = _text };
+        }
+    }
+
+    /// <summary>A posted notification is recorded as an event ("notification: title — text").</summary>
+    public class NotificationManagerCompat : Java.Lang.Object
+    {
+        public static NotificationManagerCompat From(Context context) => new();
+        public void Notify(int id, Android.App.Notification notification) => Platform.Events.Enqueue("notification: " + notification);
+    }
+}
+
+namespace AndroidX.CardView.Widget
+{
+    [Register("androidx/cardview/widget/CardView")]
+    public class CardView(Context context) : Android.Widget.FrameLayout(context)
+    {
+        public float Radius { get; set; }
+        public bool UseCompatPadding { get; set; }
+    }
+}
+
+namespace AndroidX.ConstraintLayout.Widget
+{
+    [Register("androidx/constraintlayout/widget/ConstraintLayout")]
+    public class ConstraintLayout(Context context) : ViewGroup(context);
+}
+
+namespace AndroidX.SwipeRefreshLayout.Widget
+{
+    /// <summary>The user's pull (the device's `pull`) shows the spinner and raises Refresh.</summary>
+    [Register("androidx/swiperefreshlayout/widget/SwipeRefreshLayout")]
+    public class SwipeRefreshLayout(Context context) : ViewGroup(context)
+    {
+        public bool Refreshing { get; set; }
+        public event EventHandler Refresh;
+
+        internal void Pull()
+        {
+            Refreshing = true;
+            Refresh?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}
+
+namespace AndroidX.SlidingPaneLayout.Widget
+{
+    /// <summary>Two panes; when open the side pane shows over the main one.</summary>
+    [Register("androidx/slidingpanelayout/widget/SlidingPaneLayout")]
+    public class SlidingPaneLayout(Context context) : ViewGroup(context)
+    {
+        public bool IsOpen { get; private set; }
+        public bool OpenPane() => IsOpen = true;
+        public bool Close() { IsOpen = false; return true; }
+    }
+}
+
+namespace Google.Android.Material.FloatingActionButton
+{
+    [Register("com/google/android/material/floatingactionbutton/FloatingActionButton")]
+    public class FloatingActionButton(Context context) : global::Android.Widget.ImageView(context);
+
+    [Register("com/google/android/material/floatingactionbutton/ExtendedFloatingActionButton")]
+    public class ExtendedFloatingActionButton(Context context) : global::Android.Widget.Button(context);
+}
+
+namespace Google.Android.Material.Snackbar
+{
+    /// <summary>Shown = recorded on the device ("snackbar: text").</summary>
+    public class Snackbar : Java.Lang.Object
+    {
+        public const int LengthIndefinite = -2;
+        public const int LengthShort = -1;
+        public const int LengthLong = 0;
+        readonly string _text;
+        Snackbar(string text) { _text = text; }
+        public static Snackbar Make(View view, string text, int duration) =>
+            view != null ? new(text) : throw new ArgumentException("No suitable parent found from the given view.");
+        public void Show() => Platform.Events.Enqueue("snackbar: " + _text);
+    }
 }
 
 namespace AndroidX.Core.Text
@@ -107,12 +286,23 @@ namespace AndroidX.Core.Text
     public static class HtmlCompat
     {
         /// <summary>The text without its tags (ToString of the result).</summary>
+        public const int FromHtmlModeLegacy = 0;
         public static Android.Text.ISpanned FromHtml(string source, int flags) =>
             new Android.Text.PlainText(WebUtility.HtmlDecode(Regex.Replace(source, "<[^>]*>", "")));
     }
 }
 
-namespace Google.Android.Material.Dialog
-{
-    internal static class __Namespace { }
-}
+// Namespaces the app only imports.
+namespace Google.Android.Material.Dialog { internal static class __Namespace { } }
+namespace Google.Android.Material.Card { internal static class __Namespace { } }
+namespace Google.Android.Material.AppBar { internal static class __Namespace { } }
+namespace AndroidX.Core.View { internal static class __Namespace { } }
+namespace AndroidX.Core.Provider { internal static class __Namespace { } }
+namespace AndroidX.CoordinatorLayout.Widget { internal static class __Namespace { } }
+namespace Android.Preferences { internal static class __Namespace { } }
+namespace Android.Provider { public static class DocumentsContract { } }
+namespace Android.Telephony { internal static class __Namespace { } }
+namespace Android.Webkit { internal static class __Namespace { } }
+namespace Android.Accessibilities { internal static class __Namespace { } }
+namespace Android.Renderscripts { public sealed class ScriptGroup { ScriptGroup() { } } }
+namespace FFImageLoading.Views { internal static class __Namespace { } }

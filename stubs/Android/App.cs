@@ -1,5 +1,7 @@
 // Stand-in for Android.App: Application, Activity (lifecycle driven by StandIn.Platform on the UI
-// thread, options menu, results), Dialog, and the manifest attributes.
+// thread, options menu, results, new intents, configuration changes), Dialog, Service,
+// notifications, the manifest attributes; Android.Media; Lottie; FFImageLoading (the SVG given
+// is kept on the image view).
 using Android.Content;
 using Android.Views;
 using StandIn;
@@ -15,9 +17,26 @@ namespace Android.App
         public string Label { get; set; }
         public string Name { get; set; }
         public string Theme { get; set; }
-        public Content.PM.ScreenOrientation ScreenOrientation { get; set; }
+        public Content.PM.ScreenOrientation ScreenOrientation { get; set; } = Content.PM.ScreenOrientation.Unspecified;
         public Content.PM.ConfigChanges ConfigurationChanges { get; set; }
         public Content.PM.LaunchMode LaunchMode { get; set; }
+        public bool Exported { get; set; }
+    }
+
+    /// <summary>The data an activity answers for (a VIEW link such as mycallbackscheme://result).</summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute(string[] actions) : Attribute
+    {
+        public string[] Actions { get; } = actions;
+        public string[] Categories { get; set; }
+        public string DataScheme { get; set; }
+        public string DataHost { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ServiceAttribute : Attribute
+    {
+        public Content.PM.ForegroundService ForegroundServiceType { get; set; }
         public bool Exported { get; set; }
     }
 
@@ -37,6 +56,7 @@ namespace Android.App
         bool _menuBuilt;
         /// <summary>The options menu built by OnCreateOptionsMenu, or null if it returned false.</summary>
         internal IMenu OptionsMenu { get; private set; }
+        Window _window;
         /// <summary>Raised after each OnResume (views that run on their own, like Lottie, start then).</summary>
         internal event Action AfterResume;
 
@@ -52,8 +72,12 @@ namespace Android.App
         internal void Create()
         {
             Title = Manifest?.Label ?? "PelvaNo";
+            Platform.Res.Configuration.Orientation = Platform.OrientationFor(this);
             OnCreate(null);
         }
+
+        internal void NewIntent(Intent intent) => OnNewIntent(intent);
+        internal void ConfigurationChanged(Content.Res.Configuration config) => OnConfigurationChanged(config);
 
         internal void Resume()
         {
@@ -82,6 +106,9 @@ namespace Android.App
         protected virtual void OnResume() { }
         protected virtual void OnDestroy() { }
         protected virtual void OnActivityResult(int requestCode, [Runtime.GeneratedEnum] Result resultCode, Intent data) { }
+        protected virtual void OnNewIntent(Intent intent) { }
+        public virtual void OnConfigurationChanged(Content.Res.Configuration newConfig) { }
+        public virtual void OnLowMemory() { }
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual void OnBackPressed() => Finish();
@@ -93,7 +120,9 @@ namespace Android.App
         public override void StartActivity(Intent intent) => Platform.StartActivity(intent, this, -1);
         public void StartActivityForResult(Type type, int requestCode) =>
             Platform.StartActivity(new Intent(this, type), this, requestCode);
+        public void StartActivityForResult(Intent intent, int requestCode) => Platform.StartActivity(intent, this, requestCode);
 
+        public void SetResult(Result resultCode) => SetResult(resultCode, null);
         public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
@@ -111,6 +140,17 @@ namespace Android.App
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public MenuInflater MenuInflater => new(this);
         public IWindowManager WindowManager { get; } = new WindowManager();
+        /// <summary>Its DecorView holds the content root.</summary>
+        public Window Window
+        {
+            get
+            {
+                if (_window != null) return _window;
+                var decor = new Widget.FrameLayout(this);
+                decor.AddView(ContentView);
+                return _window = new Window(decor);
+            }
+        }
     }
 
     /// <summary>A dialog window. Show/Dismiss record it on the device (StandIn.Platform.Dialogs).</summary>
@@ -118,6 +158,8 @@ namespace Android.App
     {
         public Dialog(Context context) { Context = context; }
         public Context Context { get; }
+        /// <summary>The dialog's own view (content), if any.</summary>
+        internal View View { get; set; }
         public Window Window { get; } = new();
         public bool IsShowing { get; private set; }
         internal bool Cancelable { get; private set; } = true;
@@ -137,6 +179,69 @@ namespace Android.App
             IsShowing = false;
             Platform.Dialogs.Remove(this);
             DismissEvent?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public enum StartCommandResult { NotSticky = 2, Sticky = 1, RedeliverIntent = 3 }
+    [Flags] public enum StartCommandFlags { None = 0, Redelivery = 1, Retry = 2 }
+
+    /// <summary>Started and stopped through Context.StartService/StopService (StandIn.Platform.Services).</summary>
+    public abstract class Service : Context
+    {
+        public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
+        public abstract OS.IBinder OnBind(Intent intent);
+        public virtual void OnCreate() { }
+        public virtual void OnDestroy() { }
+        public virtual void OnTaskRemoved(Intent rootIntent) { }
+        public void StopSelf() => Platform.StopService(GetType());
+        /// <summary>Recorded as an event ("foreground: title").</summary>
+        public void StartForeground(int id, Notification notification, Content.PM.ForegroundService foregroundServiceType) =>
+            Platform.Events.Enqueue("foreground: " + notification.Title);
+    }
+
+    public class Notification : Java.Lang.Object
+    {
+        internal string Title { get; init; }
+        internal string Text { get; init; }
+        public override string ToString() => string.IsNullOrEmpty(Text) ? Title : Title + " — " + Text;
+    }
+
+    public enum NotificationImportance { Default = 3, High = 4 }
+
+    public class NotificationChannel(string id, string name, NotificationImportance importance) : Java.Lang.Object
+    {
+        public string Id { get; } = id;
+        public string Description { get; set; }
+        internal bool Vibration { get; private set; }
+        public void EnableVibration(bool vibration) => Vibration = vibration;
+        public void SetSound(Net.Uri sound, Media.AudioAttributes audioAttributes) { }
+    }
+
+    public class NotificationManager : Java.Lang.Object
+    {
+        internal static HashSet<string> Channels { get; } = new();
+        public void CreateNotificationChannel(NotificationChannel channel) { lock (Channels) Channels.Add(channel.Id); }
+    }
+}
+
+namespace Android.Media
+{
+    public enum RingtoneType { Ringtone = 1, Notification = 2, Alarm = 4 }
+    public enum AudioContentType { Sonification = 4 }
+    public enum AudioUsageKind { Notification = 5 }
+
+    public static class RingtoneManager
+    {
+        public static Net.Uri GetDefaultUri(RingtoneType type) => Net.Uri.Parse("content://settings/system/" + type.ToString().ToLowerInvariant() + "_sound");
+    }
+
+    public class AudioAttributes : Java.Lang.Object
+    {
+        public class Builder : Java.Lang.Object
+        {
+            public Builder SetContentType(AudioContentType contentType) => this;
+            public Builder SetUsage(AudioUsageKind usage) => this;
+            public AudioAttributes Build() => new();
         }
     }
 }
@@ -192,6 +297,45 @@ namespace FFImageLoading
         public void Initialize() { }
         /// <summary>Nothing is cached here: a completed task (it is Wait()ed on the UI thread).</summary>
         public Task InvalidateCacheAsync(Cache.CacheType cacheType) => Task.CompletedTask;
+        public Work.TaskParameter LoadString(string data, Work.DataEncodingType encoding = Work.DataEncodingType.RAW) => new(data);
+    }
+
+    /// <summary>Loading into an image view: the view keeps the SVG text and the decode size.</summary>
+    public static class TaskParameterExtensions
+    {
+        public static void Into(this Work.TaskParameter parameters, Android.Widget.ImageView imageView)
+        {
+            imageView.Svg = parameters.Data;
+            imageView.SvgSize = parameters.Resolver is Svg.Platform.SvgDataResolver r ? (r.Width, r.Height) : default;
+        }
+
+        public static Task IntoAsync(this Work.TaskParameter parameters, Android.Widget.ImageView imageView)
+        {
+            parameters.Into(imageView);
+            return Task.CompletedTask;
+        }
+    }
+}
+
+namespace FFImageLoading.Work
+{
+    public enum DataEncodingType { RAW = 0, Raw = 0, Base64Encoded = 1 }
+    public interface IDataResolver { }
+
+    public class TaskParameter(string data)
+    {
+        internal string Data { get; } = data;
+        internal IDataResolver Resolver { get; private set; }
+        public TaskParameter WithCustomDataResolver(IDataResolver resolver) { Resolver = resolver; return this; }
+    }
+}
+
+namespace FFImageLoading.Svg.Platform
+{
+    public class SvgDataResolver(int vectorWidth, int vectorHeight) : Work.IDataResolver
+    {
+        internal int Width { get; } = vectorWidth;
+        internal int Height { get; } = vectorHeight;
     }
 }
 

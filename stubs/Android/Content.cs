@@ -1,6 +1,6 @@
 // Stand-in for Android.Content (Context, Intent, SharedPreferences), Android.Content.Res (the
 // compiled resources read at run time: R.txt, values[-en]/strings.xml, layout and menu XML),
-// Android.Content.PM, Android.OS and Android.Util.
+// Android.Content.PM, Android.OS, Android.Net and Android.Util.
 using System.Text;
 using System.Text.Json;
 using System.Xml.Linq;
@@ -13,6 +13,10 @@ namespace Android.Content
     public class Context : Java.Lang.Object
     {
         public const string PowerService = "power";
+        public const string WifiService = "wifi";
+        public const string VibratorService = "vibrator";
+        public const string InputMethodService = "input_method";
+        public const string NotificationService = "notification";
 
         public Res.Resources Resources => Platform.Res;
         public string PackageName => "gr.torvevan";
@@ -26,24 +30,58 @@ namespace Android.Content
         public object GetSystemService(string name) => name switch
         {
             PowerService => new OS.PowerManager(),
+            WifiService => new Net.Wifi.WifiManager(),
+            VibratorService => new OS.Vibrator(),
+            InputMethodService => new Views.InputMethods.InputMethodManager(),
+            NotificationService => new App.NotificationManager(),
             _ => null,
         };
 
         public virtual void StartActivity(Type type) => StartActivity(new Intent(this, type));
         public virtual void StartActivity(Intent intent) => Platform.StartActivity(intent, null, -1);
+
+        /// <summary>Services run on the UI thread: created once, OnStartCommand for each start.</summary>
+        public ComponentName StartService(Intent service) { Platform.StartService(service); return new(service.ComponentType); }
+        public ComponentName StartForegroundService(Intent service) => StartService(service);
+        public bool StopService(Intent name) => Platform.StopService(name.ComponentType);
     }
 
+    public sealed class ComponentName(Type type) : Java.Lang.Object
+    {
+        public string ClassName { get; } = type?.FullName;
+    }
+
+    [Flags]
+    public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000, ExcludeFromRecents = 0x800000 }
+
+    /// <summary>Extras keep their .NET type; a getter of another type gives the default value.</summary>
     public class Intent : Java.Lang.Object
     {
+        public const string ActionView = "android.intent.action.VIEW";
+        public const string CategoryDefault = "android.intent.category.DEFAULT";
+        public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
         readonly Dictionary<string, object> _extras = new();
         public Intent() { }
         public Intent(Context packageContext, Type type) { ComponentType = type; }
+        public Intent(string action, Net.Uri uri) { Action = action; Data = uri; }
         /// <summary>The activity class this intent starts; null for a system action.</summary>
         public Type ComponentType { get; private set; }
         public string Action { get; private set; }
+        public Net.Uri Data { get; set; }
+        public ActivityFlags Flags { get; private set; }
         public Intent SetAction(string action) { Action = action; return this; }
+        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
+        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent PutExtra(string name, string value) { _extras[name] = value; return this; }
+        public Intent PutExtra(string name, int value) { _extras[name] = value; return this; }
+        public Intent PutExtra(string name, double value) { _extras[name] = value; return this; }
+        public Intent PutExtra(string name, bool value) { _extras[name] = value; return this; }
+        public bool HasExtra(string name) => _extras.ContainsKey(name);
         public string GetStringExtra(string name) => _extras.GetValueOrDefault(name) as string;
+        public int GetIntExtra(string name, int defaultValue) => _extras.GetValueOrDefault(name) is int v ? v : defaultValue;
+        public double GetDoubleExtra(string name, double defaultValue) => _extras.GetValueOrDefault(name) is double v ? v : defaultValue;
+        public bool GetBooleanExtra(string name, bool defaultValue) => _extras.GetValueOrDefault(name) is bool v ? v : defaultValue;
+        public override string ToString() => $"{Action} {Data}".Trim();
     }
 
     public interface ISharedPreferences : Runtime.IJavaObject
@@ -142,14 +180,21 @@ namespace Android.Content.PM
     public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
     [Flags] public enum ConfigChanges { KeyboardHidden = 0x20, Orientation = 0x80, ScreenSize = 0x400 }
     public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2 }
+    [Flags] public enum ForegroundService { TypeDataSync = 1 }
 }
 
 namespace Android.Content.Res
 {
+    public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2 }
+    [Flags] public enum UiMode { NightUndefined = 0, NightNo = 16, NightYes = 32, NightMask = 48 }
+
     public class Configuration : Java.Lang.Object
     {
         public Java.Util.Locale Locale { get; private set; }
         public void SetLocale(Java.Util.Locale locale) => Locale = locale;
+        /// <summary>Set by the device (rotate) for the activity on top.</summary>
+        public Orientation Orientation { get; set; } = Orientation.Portrait;
+        public UiMode UiMode { get; set; } = UiMode.NightNo;
     }
 
     /// <summary>The app's compiled resources: ids from R.txt, texts and XML from the copied
@@ -225,6 +270,14 @@ namespace Android.Content.Res
             return sb.ToString();
         }
 
+        /// <summary>A colour given in values (colors.xml), or null if it is a file resource.</summary>
+        internal string ColorValue(int id)
+        {
+            var name = GetResourceEntryName(id);
+            var file = Path.Combine(_dir, "values", "colors.xml");
+            return File.Exists(file) ? XDocument.Load(file).Root!.Elements("color").FirstOrDefault(e => (string)e.Attribute("name") == name)?.Value.Trim() : null;
+        }
+
         /// <summary>The XML of a layout or menu resource.</summary>
         internal XElement Xml(int id)
         {
@@ -242,10 +295,68 @@ namespace Android.OS
 {
     public sealed class Bundle : Java.Lang.Object { }
 
+    public enum BuildVersionCodes { O = 26, UpsideDownCake = 34 }
+
+    public static class Build
+    {
+        public static class VERSION { public static BuildVersionCodes SdkInt => BuildVersionCodes.UpsideDownCake; }
+    }
+
+    public interface IBinder : Runtime.IJavaObject { }
+
+    /// <summary>The token of the window views are attached to.</summary>
+    internal sealed class Binder : Java.Lang.Object, IBinder { internal static Binder Token { get; } = new(); }
+
     public class PowerManager : Java.Lang.Object
     {
         public bool IsIgnoringBatteryOptimizations(string packageName) => false;
     }
+
+    /// <summary>Records the last vibration (ms) for the device.</summary>
+    public class Vibrator : Java.Lang.Object
+    {
+        internal static long Last { get; private set; }
+        public void Vibrate(VibrationEffect vibe) => Last = vibe.Milliseconds;
+        public void Vibrate(long milliseconds) => Last = milliseconds;
+    }
+
+    public class VibrationEffect : Java.Lang.Object
+    {
+        VibrationEffect(long milliseconds) { Milliseconds = milliseconds; }
+        internal long Milliseconds { get; }
+        public static VibrationEffect CreateOneShot(long milliseconds, int amplitude) => new(milliseconds);
+    }
+}
+
+namespace Android.Net
+{
+    public sealed class Uri : Java.Lang.Object
+    {
+        readonly string _text;
+        Uri(string text) { _text = text; }
+        public static Uri Parse(string uriString) => new(uriString);
+        public string Scheme => _text.Contains(':') ? _text[.._text.IndexOf(':')] : null;
+
+        /// <summary>The decoded value of the first key=value in the query, or null.</summary>
+        public string GetQueryParameter(string key)
+        {
+            int q = _text.IndexOf('?');
+            if (q < 0) return null;
+            foreach (var pair in _text[(q + 1)..].Split('#')[0].Split('&'))
+            {
+                var kv = pair.Split('=', 2);
+                if (System.Uri.UnescapeDataString(kv[0]) == key) return kv.Length > 1 ? System.Uri.UnescapeDataString(kv[1].Replace('+', ' ')) : "";
+            }
+            return null;
+        }
+
+        public override string ToString() => _text;
+    }
+}
+
+namespace Android.Net.Wifi
+{
+    public class WifiManager : Java.Lang.Object { }
 }
 
 namespace Android.Util

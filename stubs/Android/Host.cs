@@ -88,6 +88,12 @@ namespace StandIn
         /// <summary>Every activity created since the start, in order.</summary>
         public static List<Activity> History { get; } = new();
         public static List<Android.App.Dialog> Dialogs { get; } = new();
+        /// <summary>The popup menu on screen (one at a time), or null.</summary>
+        public static AndroidX.AppCompat.Widget.PopupMenu Popup { get; internal set; }
+        /// <summary>Running services by class.</summary>
+        public static Dictionary<Type, Service> Services { get; } = new();
+        /// <summary>How the phone is held (the device's rotate turns it).</summary>
+        public static Android.Content.Res.Orientation DeviceOrientation { get; private set; } = Android.Content.Res.Orientation.Portrait;
         /// <summary>Toasts, snackbars, screens started outside the app, in order ("toast: ...").</summary>
         public static ConcurrentQueue<string> Events { get; } = new();
         public static ConcurrentBag<Exception> Crashes { get; private set; } = new();
@@ -99,6 +105,8 @@ namespace StandIn
             Loop.Invoke(() =>
             {
                 foreach (var d in Dialogs.ToList()) d.Dismiss();
+                Popup = null;
+                foreach (var t in Services.Keys.ToList()) StopService(t);
                 foreach (var a in Stack.ToList()) a.Destroy();
                 Stack.Clear(); History.Clear(); Events.Clear(); Crashes = new();
                 Android.Content.SharedPreferences.CloseAll();
@@ -110,6 +118,7 @@ namespace StandIn
                 Directory.CreateDirectory(Path.Combine(home, "Documents"));
                 Environment.SetEnvironmentVariable("HOME", home);
                 Res = new Resources(Path.Combine(Path.GetDirectoryName(app.Location)!, "Resources"));
+                DeviceOrientation = Android.Content.Res.Orientation.Portrait;
                 Java.Util.Locale.Default = new("el");
                 Application = new Application();
                 RegisterPackages(app);
@@ -142,9 +151,16 @@ namespace StandIn
             {
                 if (intent.ComponentType == null)
                 {
-                    // A system screen (settings...): shown outside the app; the user comes back.
-                    Events.Enqueue("outside the app: " + intent.Action);
+                    // A system screen (settings...) or another app (a link): shown outside the
+                    // app; the user comes back.
+                    Events.Enqueue("outside the app: " + intent);
                     Top?.Resume();
+                    return;
+                }
+                var manifest = intent.ComponentType.GetCustomAttribute<ActivityAttribute>();
+                if (manifest?.LaunchMode == Android.Content.PM.LaunchMode.SingleTask && Stack.FirstOrDefault(x => x.GetType() == intent.ComponentType) is Activity existing)
+                {
+                    BringBack(existing, intent);
                     return;
                 }
                 var a = (Activity)Activator.CreateInstance(intent.ComponentType);
@@ -158,6 +174,84 @@ namespace StandIn
             });
         }
 
+        /// <summary>A single-task activity started again: the ones above it finish, it gets the intent.</summary>
+        static void BringBack(Activity a, Intent intent)
+        {
+            var above = Stack.Skip(Stack.IndexOf(a) + 1).ToList();
+            Stack.RemoveRange(Stack.IndexOf(a) + 1, above.Count);
+            foreach (var x in above) x.Destroy();
+            a.NewIntent(intent);
+            Resume(a);
+        }
+
+        /// <summary>Another app opens a link (e.g. the payment app answering
+        /// mycallbackscheme://result?...): the activity whose IntentFilter takes the scheme gets it.</summary>
+        public static void OpenUri(string uri)
+        {
+            var data = Android.Net.Uri.Parse(uri);
+            var type = App.GetTypes().FirstOrDefault(t => t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.DataScheme == data.Scheme))
+                ?? throw new InvalidOperationException($"no activity takes {data.Scheme}:");
+            var intent = new Intent(Application, type).SetAction(Intent.ActionView);
+            intent.Data = data;
+            StartActivity(intent, null, -1);
+        }
+
+        /// <summary>Resumes an activity back on top, after a configuration change it missed.</summary>
+        static void Resume(Activity a)
+        {
+            ApplyOrientation(a);
+            a.Resume();
+        }
+
+        /// <summary>The orientation an activity runs in: its manifest's, else the device's.</summary>
+        internal static Android.Content.Res.Orientation OrientationFor(Activity a) => a.Manifest?.ScreenOrientation switch
+        {
+            Android.Content.PM.ScreenOrientation.Portrait => Android.Content.Res.Orientation.Portrait,
+            Android.Content.PM.ScreenOrientation.Landscape => Android.Content.Res.Orientation.Landscape,
+            _ => DeviceOrientation,
+        };
+
+        /// <summary>Turns the phone: the activity on top gets OnConfigurationChanged if it declares
+        /// orientation changes, else it is created again.</summary>
+        public static void Rotate()
+        {
+            Loop.Post(() =>
+            {
+                DeviceOrientation = DeviceOrientation == Android.Content.Res.Orientation.Portrait
+                    ? Android.Content.Res.Orientation.Landscape : Android.Content.Res.Orientation.Portrait;
+                if (Top != null) ApplyOrientation(Top);
+            });
+        }
+
+        static void ApplyOrientation(Activity a)
+        {
+            var o = OrientationFor(a);
+            if (Res.Configuration.Orientation == o) return;
+            Res.Configuration.Orientation = o;
+            if (a.Manifest?.ConfigurationChanges.HasFlag(Android.Content.PM.ConfigChanges.Orientation) == true) a.ConfigurationChanged(Res.Configuration);
+            else Recreate(a);
+        }
+
+        internal static void StartService(Intent intent)
+        {
+            Loop.Post(() =>
+            {
+                if (!Services.TryGetValue(intent.ComponentType, out var s))
+                {
+                    Services[intent.ComponentType] = s = (Service)Activator.CreateInstance(intent.ComponentType);
+                    s.OnCreate();
+                }
+                s.OnStartCommand(intent, Android.App.StartCommandFlags.None, 1);
+            });
+        }
+
+        internal static bool StopService(Type type)
+        {
+            if (!Services.Remove(type, out var s)) return false;
+            s.OnDestroy();
+            return true;
+        }
+
         internal static void Finish(Activity a)
         {
             Loop.Post(() =>
@@ -167,7 +261,7 @@ namespace StandIn
                 Stack.RemoveAt(i);
                 if (a.Caller != null && a.RequestCode >= 0 && Stack.Contains(a.Caller))
                     a.Caller.DeliverResult(a.RequestCode, a.ResultCode, a.ResultData);
-                if (i == Stack.Count && Top != null) Top.Resume();
+                if (i == Stack.Count && Top != null) Resume(Top);
                 a.Destroy();
             });
         }

@@ -6,15 +6,35 @@ using System.Reflection;
 
 namespace Java.Lang
 {
-    /// <summary>Base of every platform object. Handle is non-zero until Dispose.</summary>
+    /// <summary>Base of every platform object. Handle is non-zero until Dispose. A string or int
+    /// converts to an Object wrapping it (java.lang.String / Integer): ToString gives it back.</summary>
     public class Object : Android.Runtime.IJavaObject, IDisposable
     {
         static long _next;
         IntPtr _handle = new IntPtr(Interlocked.Increment(ref _next));
+        object _value;
         public IntPtr Handle => _handle;
         public Class Class => new Class(GetType());
         public void Dispose() { Dispose(true); _handle = IntPtr.Zero; }
         protected virtual void Dispose(bool disposing) { }
+
+        public static implicit operator Object(string value) => value == null ? null : new Object { _value = value };
+        public static implicit operator Object(int value) => new Object { _value = value };
+        public static explicit operator int(Object value) => Convert.ToInt32(value._value);
+        public override string ToString() => _value?.ToString() ?? base.ToString();
+    }
+
+    public interface IRunnable : Android.Runtime.IJavaObject { void Run(); }
+
+    public class Runnable(Action action) : Object, IRunnable
+    {
+        public void Run() => action();
+    }
+
+    public static class JavaSystem
+    {
+        /// <summary>Native libraries are linked into the process here: nothing to load.</summary>
+        public static void LoadLibrary(string libName) { }
     }
 
     public sealed class Class : Object
@@ -53,6 +73,10 @@ namespace Java.Util
         public static Locale Default { get; set; } = new("el");
     }
 }
+
+namespace Java.Util.Regex { internal static class __Namespace { } }
+namespace Java.Text { internal static class __Namespace { } }
+namespace Java.Net { internal static class __Namespace { } }
 
 namespace Android.Runtime
 {

@@ -12,7 +12,7 @@ namespace Android.Views
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 
     [Flags]
-    public enum GravityFlags { NoGravity = 0, Left = 3, Top = 48, Right = 5, Bottom = 80, CenterHorizontal = 1, CenterVertical = 16, Center = 17 }
+    public enum GravityFlags { NoGravity = 0, Left = 3, Top = 48, Right = 5, Bottom = 80, Start = 8388611, End = 8388613, CenterHorizontal = 1, CenterVertical = 16, Center = 17 }
 
     public interface IViewParent : Runtime.IJavaObject { }
 
@@ -26,6 +26,24 @@ namespace Android.Views
         public ViewStates Visibility { get; set; }
         public float TranslationX { get; set; }
         public float TranslationY { get; set; }
+        public float ScaleX { get; set; } = 1;
+        public float ScaleY { get; set; } = 1;
+        public float Alpha { get; set; } = 1;
+        public float Rotation { get; set; }
+        public float Elevation { get; set; }
+        public Java.Lang.Object Tag { get; set; }
+        public Graphics.Drawables.Drawable Background { get; set; }
+        public ViewGroup.LayoutParams LayoutParameters { get; set; }
+        /// <summary>Position in the parent, set by the parent that lays it out (rows, floor plan).</summary>
+        public int Left { get; internal set; }
+        public int Top { get; internal set; }
+        public int Width { get; internal set; }
+        public int Height { get; internal set; }
+        public int Right => Left + Width;
+        public int Bottom => Top + Height;
+        public OS.IBinder WindowToken => Parent != null ? OS.Binder.Token : null;
+        /// <summary>The last view animation started on it (its end state is not kept, as on Android).</summary>
+        internal Animations.Animation Animation { get; private set; }
 
         public event EventHandler Click;
         public event EventHandler<LongClickEventArgs> LongClick;
@@ -48,6 +66,13 @@ namespace Android.Views
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
         public virtual View FindViewById(int id) => Id == id ? this : null;
 
+        public float GetY() => Top + TranslationY;
+        public void SetY(float y) => TranslationY = y - Top;
+
+        public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : new Graphics.Drawables.Drawable(resid);
+        public void SetBackgroundColor(Graphics.Color color) => Background = new Graphics.Drawables.ColorDrawable(color);
+        public void StartAnimation(Animations.Animation animation) => Animation = animation;
+
         public ViewPropertyAnimator Animate() => new(this);
 
         /// <summary>Reads the XML attributes (android: namespace, local names) this view knows.</summary>
@@ -67,10 +92,21 @@ namespace Android.Views
         public int ChildCount => _children.Count;
         public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
 
-        public void AddView(View child)
+        public void AddView(View child) => AddView(child, _children.Count);
+        public void AddView(View child, LayoutParams @params) { child.LayoutParameters = @params; AddView(child); }
+
+        internal void AddView(View child, int index)
         {
+            (child.Parent as ViewGroup)?.RemoveView(child);
             child.Parent = this;
-            _children.Add(child);
+            _children.Insert(index, child);
+            if (child.LayoutParameters is MarginLayoutParams m) { child.Left = m.LeftMargin; child.Top = m.TopMargin; }
+            if (child.LayoutParameters is { } lp) { child.Width = Math.Max(lp.Width, 0); child.Height = Math.Max(lp.Height, 0); }
+        }
+
+        public void RemoveView(View child)
+        {
+            if (_children.Remove(child)) child.Parent = null;
         }
 
         public void RemoveAllViews()
@@ -86,17 +122,41 @@ namespace Android.Views
                 if (c.FindViewById(id) is View v) return v;
             return null;
         }
+
+        public class LayoutParams : Java.Lang.Object
+        {
+            public const int MatchParent = -1;
+            public const int WrapContent = -2;
+            public LayoutParams(int width, int height) { Width = width; Height = height; }
+            public int Width { get; set; }
+            public int Height { get; set; }
+        }
+
+        public class MarginLayoutParams(int width, int height) : LayoutParams(width, height)
+        {
+            public int LeftMargin { get; set; }
+            public int TopMargin { get; set; }
+            public int RightMargin { get; set; }
+            public int BottomMargin { get; set; }
+            public int MarginStart { get => LeftMargin; set => LeftMargin = value; }
+            public int MarginEnd { get => RightMargin; set => RightMargin = value; }
+        }
     }
 
-    /// <summary>Applies the end values at once (the animation has run).</summary>
+    /// <summary>Applies the end values at once (the animation has run); the end action runs next
+    /// on the UI thread, whether or not Start is called.</summary>
     public sealed class ViewPropertyAnimator : Java.Lang.Object
     {
         readonly View _view;
         internal ViewPropertyAnimator(View view) { _view = view; }
         public ViewPropertyAnimator TranslationX(float value) { _view.TranslationX = value; return this; }
         public ViewPropertyAnimator TranslationY(float value) { _view.TranslationY = value; return this; }
+        public ViewPropertyAnimator Alpha(float value) { _view.Alpha = value; return this; }
+        public ViewPropertyAnimator Rotation(float value) { _view.Rotation = value; return this; }
         public ViewPropertyAnimator SetDuration(long duration) => this;
         public ViewPropertyAnimator SetInterpolator(Animation.ITimeInterpolator value) => this;
+        public ViewPropertyAnimator WithEndAction(Java.Lang.IRunnable runnable) { Platform.Loop.Post(runnable.Run); return this; }
+        public void Start() { }
     }
 
     public class LayoutInflater : Java.Lang.Object
@@ -153,11 +213,20 @@ namespace Android.Views
 
     public class InflateException(string message) : Exception(message);
 
+    public enum ShowAsAction { Never = 0, IfRoom = 1, Always = 2, WithText = 4, CollapseActionView = 8 }
+
     public interface IMenuItem : Runtime.IJavaObject
     {
         int ItemId { get; }
         Java.Lang.ICharSequence TitleFormatted { get; }
         bool IsVisible { get; }
+        View ActionView { get; }
+        bool HasSubMenu { get; }
+        IMenu SubMenu { get; }
+        IMenuItem SetTitle(Java.Lang.ICharSequence title);
+        IMenuItem SetVisible(bool visible);
+        void SetShowAsAction(ShowAsAction actionEnum);
+        bool CollapseActionView();
     }
 
     public interface IMenu : Runtime.IJavaObject
@@ -165,42 +234,78 @@ namespace Android.Views
         IMenuItem GetItem(int index);
         IMenuItem FindItem(int id);
         int Size();
+        IMenuItem Add(int groupId, int itemId, int order, string title);
     }
 
     internal sealed class MenuItem(int id, string title, bool visible) : Java.Lang.Object, IMenuItem
     {
         public int ItemId { get; } = id;
-        public Java.Lang.ICharSequence TitleFormatted { get; } = new Text.PlainText(title);
-        public bool IsVisible { get; } = visible;
+        internal int Order { get; init; }
+        public Java.Lang.ICharSequence TitleFormatted { get; private set; } = new Text.PlainText(title);
+        public bool IsVisible { get; private set; } = visible;
+        public View ActionView { get; internal set; }
+        internal bool ActionViewExpanded { get; set; }
+        public bool HasSubMenu => SubMenu != null;
+        public IMenu SubMenu { get; internal set; }
+        public IMenuItem SetTitle(Java.Lang.ICharSequence title) { TitleFormatted = title; return this; }
+        public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
+        public void SetShowAsAction(ShowAsAction actionEnum) { }
+        public bool CollapseActionView() { ActionViewExpanded = false; return ActionView != null; }
     }
 
     internal sealed class Menu : Java.Lang.Object, IMenu
     {
-        internal readonly List<IMenuItem> Items = new();
+        internal readonly List<MenuItem> Items = new();
         public IMenuItem GetItem(int index) => Items[index];
-        public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
+        /// <summary>Searches submenus too, as Android does.</summary>
+        public IMenuItem FindItem(int id) =>
+            Items.FirstOrDefault(i => i.ItemId == id) ?? Items.Select(i => i.SubMenu?.FindItem(id)).FirstOrDefault(i => i != null);
         public int Size() => Items.Count;
+
+        /// <summary>Kept sorted by order (stable).</summary>
+        public IMenuItem Add(int groupId, int itemId, int order, string title)
+        {
+            var item = new MenuItem(itemId, title, true) { Order = order };
+            Items.Insert(Items.Count(i => i.Order <= order), item);
+            return item;
+        }
     }
 
     public class MenuInflater : Java.Lang.Object
     {
         static readonly XNamespace Android = "http://schemas.android.com/apk/res/android";
-        internal MenuInflater(Context context) { }
+        readonly Context _context;
+        internal MenuInflater(Context context) { _context = context; }
 
-        public void Inflate(int menuRes, IMenu menu)
+        public void Inflate(int menuRes, IMenu menu) => Add((Menu)menu, Platform.Res.Xml(menuRes));
+
+        /// <summary>Items in XML order; a nested &lt;menu&gt; becomes the item's submenu; an
+        /// actionViewClass (any namespace) is created as the item's action view.</summary>
+        void Add(Menu menu, XElement xml)
         {
-            foreach (var item in Platform.Res.Xml(menuRes).Descendants("item"))
-                ((Menu)menu).Items.Add(new MenuItem(
+            foreach (var item in xml.Elements("item"))
+            {
+                var m = new MenuItem(
                     LayoutInflater.ResourceId((string)item.Attribute(Android + "id"), "id"),
                     Platform.Res.Text((string)item.Attribute(Android + "title")),
-                    (string)item.Attribute(Android + "visible") != "false"));
+                    (string)item.Attribute(Android + "visible") != "false");
+                if (item.Attributes().FirstOrDefault(a => a.Name.LocalName == "actionViewClass") is XAttribute cls)
+                    m.ActionView = (View)Activator.CreateInstance(Java.Interop.TypeManager.GetJavaToManagedType(cls.Value), _context);
+                if (item.Element("menu") is XElement sub) Add((Menu)(m.SubMenu = new Menu()), sub);
+                menu.Items.Add(m);
+            }
         }
     }
 
     public class Window : Java.Lang.Object
     {
+        internal Window(View decorView = null) { DecorView = decorView; }
+        public View DecorView { get; }
         public GravityFlags Gravity { get; private set; }
+        /// <summary>Width and height set by SetLayout (0 = as the content wants).</summary>
+        internal (int width, int height) Layout { get; private set; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
+        public void SetLayout(int width, int height) => Layout = (width, height);
     }
 
     public interface IWindowManager : Runtime.IJavaObject
@@ -225,12 +330,43 @@ namespace Android.Views
 
 namespace Android.Views.Animations
 {
-    public class DecelerateInterpolator : Java.Lang.Object, Animation.ITimeInterpolator { }
+    /// <summary>A view animation resource; it changes nothing that the app reads back.</summary>
+    public class Animation : Java.Lang.Object
+    {
+        internal Animation(int resId) { ResId = resId; }
+        internal int ResId { get; }
+    }
+
+    public static class AnimationUtils
+    {
+        public static Animation LoadAnimation(Context context, int id)
+        {
+            Platform.Res.GetResourceEntryName(id);
+            return new Animation(id);
+        }
+    }
+
+    public class DecelerateInterpolator : Java.Lang.Object, global::Android.Animation.ITimeInterpolator { }
+    public class OvershootInterpolator(float tension) : Java.Lang.Object, global::Android.Animation.ITimeInterpolator { }
+}
+
+namespace Android.Views.InputMethods
+{
+    [Flags] public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+
+    /// <summary>There is no soft keyboard: hiding it always succeeds.</summary>
+    public class InputMethodManager : Java.Lang.Object
+    {
+        public bool HideSoftInputFromWindow(OS.IBinder windowToken, HideSoftInputFlags flags) => true;
+    }
 }
 
 namespace Android.Text
 {
     public interface ISpanned : Java.Lang.ICharSequence { }
+
+    [Flags]
+    public enum InputTypes { ClassText = 1, ClassNumber = 2, NumberFlagDecimal = 8192, TextFlagCapCharacters = 4096 }
 
     /// <summary>A char sequence holding plain text.</summary>
     internal sealed class PlainText(string text) : Java.Lang.Object, ISpanned
@@ -257,6 +393,11 @@ namespace Android
         {
             public const int Home = 16908332;
             public const int Content = 16908290;
+        }
+
+        public static class Attribute
+        {
+            public const int StatePressed = 16842919;
         }
     }
 }

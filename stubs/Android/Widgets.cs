@@ -26,6 +26,17 @@ namespace Android.Widget
 
         public string Hint { get; set; }
         internal bool IsPassword { get; private set; }
+        public Text.InputTypes InputType { get; set; }
+        public float TextSize { get; set; } = 14;
+        public GravityFlags Gravity { get; set; }
+        public Graphics.PaintFlags PaintFlags { get; set; }
+        /// <summary>The text colour: a colour, or the default colour of a colour state list.</summary>
+        internal int TextColor { get; private set; } = unchecked((int)0xFF000000);
+        internal int Lines { get; private set; }
+
+        public void SetTextColor(Graphics.Color color) => TextColor = color;
+        public void SetTextColor(Content.Res.ColorStateList colors) => TextColor = colors.DefaultColor;
+        public void SetLines(int lines) => Lines = lines;
 
         public event EventHandler<Text.TextChangedEventArgs> TextChanged;
         public event EventHandler<Text.AfterTextChangedEventArgs> AfterTextChanged;
@@ -39,7 +50,14 @@ namespace Android.Widget
         }
     }
 
-    public class EditText : TextView { public EditText(Context context) : base(context) { } }
+    public class EditText : TextView
+    {
+        public EditText(Context context) : base(context) { }
+        internal int Selection { get; private set; }
+        internal bool SelectAllOnFocus { get; private set; }
+        public void SetSelection(int index) => Selection = index <= Text.Length ? index : throw new IndexOutOfRangeException($"setSelection({index}) out of range");
+        public void SetSelectAllOnFocus(bool selectAllOnFocus) => SelectAllOnFocus = selectAllOnFocus;
+    }
     public class Button : TextView { public Button(Context context) : base(context) { } }
 
     public class CompoundButton : Button
@@ -77,9 +95,68 @@ namespace Android.Widget
     }
 
     public class CheckBox : CompoundButton { public CheckBox(Context context) : base(context) { } }
-    public class ImageView : View { public ImageView(Context context) : base(context) { } }
-    public class LinearLayout : ViewGroup { public LinearLayout(Context context) : base(context) { } }
-    public class FrameLayout : ViewGroup { public FrameLayout(Context context) : base(context) { } }
+    public class RadioButton : CompoundButton { public RadioButton(Context context) : base(context) { } }
+
+    public class ImageView : View
+    {
+        public ImageView(Context context) : base(context) { }
+        /// <summary>What it shows when loaded through ImageService: the SVG text and its decode size.</summary>
+        internal string Svg { get; set; }
+        internal (int width, int height) SvgSize { get; set; }
+        internal ScaleType Scale { get; private set; }
+        public void SetScaleType(ScaleType scaleType) => Scale = scaleType;
+
+        public sealed class ScaleType : Java.Lang.Object
+        {
+            ScaleType() { }
+            public static ScaleType FitXy { get; } = new();
+        }
+    }
+
+    public class LinearLayout : ViewGroup
+    {
+        public LinearLayout(Context context) : base(context) { }
+        public new class LayoutParams(int width, int height) : MarginLayoutParams(width, height);
+    }
+
+    public class FrameLayout : ViewGroup
+    {
+        public FrameLayout(Context context) : base(context) { }
+
+        public new class LayoutParams(int width, int height) : MarginLayoutParams(width, height)
+        {
+            public LayoutParams(int width, int height, GravityFlags gravity) : this(width, height) { Gravity = gravity; }
+            public GravityFlags Gravity { get; set; }
+        }
+    }
+
+    /// <summary>A value picker. Setting Value in code raises nothing; a user's pick (the device's
+    /// `pick`) raises ValueChanged.</summary>
+    public class NumberPicker : LinearLayout
+    {
+        public NumberPicker(Context context) : base(context) { }
+        public int MinValue { get; set; }
+        public int MaxValue { get; set; }
+        public int Value { get; set; }
+        public bool WrapSelectorWheel { get; set; }
+        internal string[] DisplayedValues { get; private set; }
+        public void SetDisplayedValues(string[] displayedValues) => DisplayedValues = displayedValues;
+        public event EventHandler<ValueChangeEventArgs> ValueChanged;
+
+        internal void Pick(int value)
+        {
+            if (value < MinValue || value > MaxValue) throw new ArgumentOutOfRangeException(nameof(value), $"{value} is not within {MinValue}..{MaxValue}");
+            int old = Value;
+            Value = value;
+            if (old != value) ValueChanged?.Invoke(this, new ValueChangeEventArgs(old, value));
+        }
+
+        public class ValueChangeEventArgs(int oldVal, int newVal) : EventArgs
+        {
+            public int OldVal { get; } = oldVal;
+            public int NewVal { get; } = newVal;
+        }
+    }
 
     public enum ToastLength { Short = 0, Long = 1 }
 
