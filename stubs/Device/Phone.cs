@@ -93,8 +93,24 @@ namespace StandIn
             WaitIdle();
         }
 
-        public void Tap(string selector) { var v = Find(selector); Do(() => v.PerformClick()); }
-        public void Long(string selector) { var v = Find(selector); Do(() => v.PerformLongClick()); }
+        public void Tap(string selector) { var v = Find(selector); Do(() => Touch(v, x => x.PerformClick())); }
+        public void Long(string selector) { var v = Find(selector); Do(() => Touch(v, x => x.PerformLongClick())); }
+
+        /// <summary>Android's touch dispatch at the view's centre: a view that does not handle the touch
+        /// passes it to the siblings under it at that point (a floor-plan label: its table image), then
+        /// to its parent (a row's text: the row).</summary>
+        static void Touch(View v, Func<View, bool> perform)
+        {
+            for (View x = v; x != null; x = x.Parent as View)
+            {
+                if (perform(x)) return;
+                if (x.Parent is not ViewGroup g) continue;
+                int cx = x.Left + x.Width / 2, cy = x.Top + x.Height / 2, i = 0;
+                while (i < g.ChildCount && g.GetChildAt(i) != x) i++;
+                for (i--; i >= 0; i--)
+                    if (g.GetChildAt(i) is { Visibility: ViewStates.Visible } s && s.Left <= cx && cx < s.Right && s.Top <= cy && cy < s.Bottom && perform(s)) return;
+            }
+        }
         public void Type(string selector, string text) { var v = Find<EditText>(selector); Do(() => v.Text = text); }
         public void Check(string selector, bool on) { var v = Find<CompoundButton>(selector); Do(() => v.Checked = on); }
         public void Wait(int ms) { Thread.Sleep(ms); WaitIdle(); }
