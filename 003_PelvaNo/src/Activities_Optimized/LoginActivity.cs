@@ -75,7 +75,6 @@ public class LoginActivity : AppCompatActivity
             switch (xResult)
             {
                 case 0:
-#if NEXT_SCREENS
                     // the error polling runs only for users with the PdaCheckErrors right
                     if (SettingsManager.Get<bool>(SettingsManager.PdaCheckErrors))
                     {
@@ -84,7 +83,6 @@ public class LoginActivity : AppCompatActivity
                     // the tables screen replaces the numpad when the user keeps the tables always visible
                     StartActivity(SettingsManager.Get<bool>("TablesAlwaysVisibile") ? typeof(TablesTopViewActivity) : typeof(NumpadActivity));
                     Finish();
-#endif
                     break;
                 case 1:
                     ToastHelper.Show(this, GetString(Resource.String.AuthorizationFailed), "");
