@@ -246,11 +246,13 @@ namespace AndroidX.SwipeRefreshLayout.Widget
 
 namespace AndroidX.SlidingPaneLayout.Widget
 {
-    /// <summary>Two panes; when open the side pane shows over the main one.</summary>
+    /// <summary>Two panes on a phone: the second child (the main content) covers the first,
+    /// which shows only while the layout is open.</summary>
     [Register("androidx/slidingpanelayout/widget/SlidingPaneLayout")]
     public class SlidingPaneLayout(Context context) : ViewGroup(context)
     {
         public bool IsOpen { get; private set; }
+        internal override bool Shows(View child) => ChildCount < 2 || (child == GetChildAt(0)) == IsOpen;
         public bool OpenPane() => IsOpen = true;
         public bool Close() { IsOpen = false; return true; }
     }

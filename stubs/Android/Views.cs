@@ -48,6 +48,10 @@ namespace Android.Views
         public event EventHandler Click;
         public event EventHandler<LongClickEventArgs> LongClick;
 
+        /// <summary>Takes a touch (else the touch goes to the view beneath or the parent).</summary>
+        internal virtual bool Clickable => Click != null;
+        internal bool LongClickable => LongClick != null;
+
         public virtual bool PerformClick()
         {
             if (Click == null) return false;
@@ -90,6 +94,8 @@ namespace Android.Views
         public ViewGroup(Context context) : base(context) { }
 
         public int ChildCount => _children.Count;
+        /// <summary>Whether a child is on screen when visible (a pane layout hides one).</summary>
+        internal virtual bool Shows(View child) => true;
         public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
 
         public void AddView(View child) => AddView(child, _children.Count);

@@ -58,7 +58,11 @@ namespace Android.Widget
         public void SetSelection(int index) => Selection = index <= Text.Length ? index : throw new IndexOutOfRangeException($"setSelection({index}) out of range");
         public void SetSelectAllOnFocus(bool selectAllOnFocus) => SelectAllOnFocus = selectAllOnFocus;
     }
-    public class Button : TextView { public Button(Context context) : base(context) { } }
+    public class Button : TextView
+    {
+        public Button(Context context) : base(context) { }
+        internal override bool Clickable => true;
+    }
 
     public class CompoundButton : Button
     {

@@ -2,10 +2,14 @@
 // used by the console device (Program.cs) and by the tests (no screen scraping).
 // Every action runs on the UI thread and returns once the app is idle again.
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.App;
 using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.App;
+using AndroidX.AppCompat.Widget;
+using AndroidX.RecyclerView.Widget;
+using SOThree.SlidingUpPanelLib;
 
 namespace StandIn
 {
@@ -54,7 +58,7 @@ namespace StandIn
         // ---------------- finding views
 
         /// <summary>The window the user touches: the open dialog's view, else the activity's.</summary>
-        View Window => (Dialog as AlertDialog)?.View ?? (Dialog != null ? null : Activity?.ContentView);
+        View Window => Dialog != null ? Dialog.View : Activity?.ContentView;
 
         static IEnumerable<(View view, int depth)> Visible(View v, int depth = 0)
         {
@@ -62,7 +66,8 @@ namespace StandIn
             yield return (v, depth);
             if (v is ViewGroup g)
                 for (int i = 0; i < g.ChildCount; i++)
-                    foreach (var c in Visible(g.GetChildAt(i), depth + 1)) yield return c;
+                    if (g.Shows(g.GetChildAt(i)))
+                        foreach (var c in Visible(g.GetChildAt(i), depth + 1)) yield return c;
         }
 
         /// <summary>Selector: an id name, "id#n" (n-th match from 0, e.g. a row) or "\"text\"".</summary>
@@ -93,31 +98,121 @@ namespace StandIn
             WaitIdle();
         }
 
-        public void Tap(string selector) { var v = Find(selector); Do(() => Touch(v, x => x.PerformClick())); }
-        public void Long(string selector) { var v = Find(selector); Do(() => Touch(v, x => x.PerformLongClick())); }
+        public void Tap(string selector) { var v = Touched(Find(selector), x => x.Clickable); Do(() => v?.PerformClick()); }
+        public void Long(string selector) { var v = Touched(Find(selector), x => x.LongClickable); Do(() => v?.PerformLongClick()); }
 
-        /// <summary>Android's touch dispatch at the view's centre: a view that does not handle the touch
-        /// passes it to the siblings under it at that point (a floor-plan label: its table image), then
-        /// to its parent (a row's text: the row).</summary>
-        static void Touch(View v, Func<View, bool> perform)
+        /// <summary>Android's touch dispatch at the view's centre: a view that does not take the touch
+        /// (no listener; buttons always take it) passes it to the siblings under it at that point (a
+        /// floor-plan label: its table image), then to its parent (a row's text: the row).</summary>
+        static View Touched(View v, Func<View, bool> takes)
         {
-            for (View x = v; x != null; x = x.Parent as View)
+            float x = 0, y = 0;
+            bool placed = false; // the spot is known once a view with a size is reached
+            for (; v != null; v = v.Parent as View)
             {
-                if (perform(x)) return;
-                if (x.Parent is not ViewGroup g) continue;
-                int cx = x.Left + x.Width / 2, cy = x.Top + x.Height / 2, i = 0;
-                while (i < g.ChildCount && g.GetChildAt(i) != x) i++;
-                for (i--; i >= 0; i--)
-                    if (g.GetChildAt(i) is { Visibility: ViewStates.Visible } s && s.Left <= cx && cx < s.Right && s.Top <= cy && cy < s.Bottom && perform(s)) return;
+                if (takes(v)) return v;
+                if (!placed && v.Width > 0) (x, y, placed) = (v.Left + v.Width / 2f, v.Top + v.Height / 2f, true);
+                if (v.Parent is not ViewGroup g) break;
+                for (int i = IndexOf(g, v) - 1; placed && i >= 0; i--)
+                    if (g.GetChildAt(i) is { Visibility: ViewStates.Visible } b && takes(b) && b.Left <= x && x < b.Right && b.Top <= y && y < b.Bottom) return b;
+                (x, y) = (x + g.Left, y + g.Top);
             }
+            return null;
         }
-        public void Type(string selector, string text) { var v = Find<EditText>(selector); Do(() => v.Text = text); }
+
+        static int IndexOf(ViewGroup g, View child)
+        {
+            for (int i = 0; i < g.ChildCount; i++) if (g.GetChildAt(i) == child) return i;
+            return -1;
+        }
+
+        /// <summary>Types into an EditText, or into the search box of an options-menu item.</summary>
+        public void Type(string selector, string text)
+        {
+            if (Dialog == null && Activity != null && MenuItems(Activity).FirstOrDefault(i => IdName(i.ItemId) == selector)?.ActionView is SearchView sv)
+            {
+                Do(() => sv.SetQuery(text, false));
+                return;
+            }
+            var v = Find<EditText>(selector);
+            Do(() => v.Text = text);
+        }
+
+        /// <summary>Sets the NumberPicker of the open dialog, as the user's scroll does.</summary>
+        public void Pick(int value)
+        {
+            var picker = Visible(Dialog?.View).Select(x => x.view).OfType<NumberPicker>().FirstOrDefault()
+                ?? throw new DeviceException("no number picker on screen");
+            if (value < picker.MinValue || value > picker.MaxValue) throw new DeviceException($"{value} is not within {picker.MinValue}..{picker.MaxValue}");
+            Do(() => picker.Pick(value));
+        }
+
+        /// <summary>Chooses an item of the open popup menu (its submenus too) by title or id name.</summary>
+        public void Popup(string item)
+        {
+            var popup = Platform.Popup ?? throw new DeviceException("no popup menu");
+            var shown = Items(popup.Shown);
+            var choice = shown.Concat(shown.Where(i => i.HasSubMenu).SelectMany(i => Items(i.SubMenu)))
+                .FirstOrDefault(i => i.TitleFormatted?.ToString() == item.Trim('"') || IdName(i.ItemId) == item)
+                ?? throw new DeviceException($"no popup item {item}");
+            if (!shown.Contains(choice)) Do(() => popup.Choose(shown.First(i => i.HasSubMenu && Items(i.SubMenu).Contains(choice))));
+            Do(() => popup.Choose(choice));
+        }
+
+        static List<IMenuItem> Items(IMenu m) => m == null ? [] : Enumerable.Range(0, m.Size()).Select(m.GetItem).Where(i => i.IsVisible).ToList();
+
+        RecyclerView Rows(string recycler, params int[] rows)
+        {
+            var rv = Find<RecyclerView>(recycler);
+            foreach (var r in rows)
+                if (r < 0 || r >= rv.ChildCount) throw new DeviceException($"{recycler} has no row {r}");
+            return rv.TouchHelper != null ? rv : throw new DeviceException($"{recycler} has no swipe/drag");
+        }
+
+        /// <summary>Swipes a row of a RecyclerView across, left or right.</summary>
+        public void Swipe(string recycler, int row, string direction)
+        {
+            int dir = direction == "left" ? ItemTouchHelper.Left : direction == "right" ? ItemTouchHelper.Right : throw new DeviceException("swipe left or right");
+            var helper = Rows(recycler, row).TouchHelper;
+            bool moved = false;
+            Do(() => moved = helper.Swipe(row, dir));
+            if (!moved) throw new DeviceException($"row {row} does not swipe {direction}");
+        }
+
+        /// <summary>Long-presses a row of a RecyclerView and drags it onto another row.</summary>
+        public void Drag(string recycler, int from, int to)
+        {
+            var helper = Rows(recycler, from, to).TouchHelper;
+            bool moved = false;
+            Do(() => moved = helper.Drag(from, to));
+            if (!moved) throw new DeviceException($"row {from} does not drag");
+        }
+
+        /// <summary>Turns the phone between portrait and landscape.</summary>
+        public void Rotate() { Platform.Rotate(); WaitIdle(); }
+
+        /// <summary>Pulls a SwipeRefreshLayout down (refresh).</summary>
+        public void Pull(string selector)
+        {
+            var v = Find<AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout>(selector);
+            Do(v.Pull);
+        }
+
+        /// <summary>Another app opens a link into this one (e.g. the payment app's answer).</summary>
+        public void Open(string uri)
+        {
+            try { Platform.Loop.Invoke(() => Platform.OpenUri(uri)); }
+            catch (InvalidOperationException e) { throw new DeviceException(e.Message); }
+            WaitIdle();
+        }
+
         public void Check(string selector, bool on) { var v = Find<CompoundButton>(selector); Do(() => v.Checked = on); }
         public void Wait(int ms) { Thread.Sleep(ms); WaitIdle(); }
 
         /// <summary>System back: cancels a cancelable dialog, else the activity's OnBackPressed.</summary>
         public void Back()
         {
+            if (Platform.Popup is PopupMenu p) { Do(p.Dismiss); return; }
             var d = Dialog;
             if (d != null) { if (d.Cancelable) Do(d.Dismiss); return; }
             var a = Activity ?? throw new DeviceException("the app is closed");
@@ -128,6 +223,7 @@ namespace StandIn
         public void Menu(string item)
         {
             var a = Activity ?? throw new DeviceException("the app is closed");
+            if (Dialog != null) throw new DeviceException("a dialog is open");
             IMenuItem choice;
             if (item == "home")
             {
@@ -136,7 +232,7 @@ namespace StandIn
             }
             else
                 choice = MenuItems(a).FirstOrDefault(i => i.IsVisible &&
-                    (i.TitleFormatted?.ToString() == item.Trim('"') || IdName(i.ItemId) == item))
+                    (i.TitleFormatted?.ToString() == item.Trim('"') || (IdName(i.ItemId) ?? i.ItemId.ToString()) == item))
                     ?? throw new DeviceException($"no menu item {item}");
             Do(() => a.OnOptionsItemSelected(choice));
         }
@@ -179,6 +275,13 @@ namespace StandIn
                     case "back": Back(); break;
                     case "menu": Menu(rest); break;
                     case "button": Button(rest); break;
+                    case "pick": Pick(int.Parse(rest)); break;
+                    case "popup": Popup(rest); break;
+                    case "swipe": Swipe(first, int.Parse(after.Split(' ')[0]), after.Split(' ').Last()); break;
+                    case "drag": Drag(first, int.Parse(after.Split(' ')[0]), int.Parse(after.Split(' ').Last())); break;
+                    case "rotate": Rotate(); break;
+                    case "pull": Pull(rest); break;
+                    case "open": Open(rest); break;
                     case "wait": Wait(int.Parse(rest)); break;
                     default: throw new DeviceException($"unknown command {cmd}");
                 }
@@ -199,6 +302,8 @@ namespace StandIn
                 if (Activity == null) sb.AppendLine("(the app is closed)");
                 else Render(sb, Activity, "");
                 if (Dialog is Dialog d) RenderDialog(sb, d);
+                if (Platform.Popup?.Shown is IMenu pm)
+                    sb.AppendLine("-- popup: " + string.Join(" | ", Items(pm).Select(i => $"{i.TitleFormatted} ({IdName(i.ItemId)}){(i.HasSubMenu ? " >" : "")}")));
                 foreach (var e in TakeEvents()) sb.AppendLine(e);
                 foreach (var c in Crashes.Except(_crashes).ToList()) { _crashes.Add(c); sb.AppendLine("!! crash: " + c); }
             });
@@ -215,7 +320,7 @@ namespace StandIn
                 sb.Append($"  [{(bar.DisplayHomeAsUp ? "< " : "")}{a.Title}{(bar.Subtitle != null ? " | " + bar.Subtitle : "")}]");
             sb.AppendLine();
             RenderViews(sb, a.ContentView);
-            var items = MenuItems(a).Where(i => i.IsVisible).Select(i => $"{i.TitleFormatted} ({IdName(i.ItemId)})").ToList();
+            var items = MenuItems(a).Where(i => i.IsVisible).Select(i => $"{i.TitleFormatted} ({IdName(i.ItemId) ?? i.ItemId.ToString()})").ToList();
             if (items.Count > 0 && prefix == "") sb.AppendLine("  menu: " + string.Join(" | ", items));
         }
 
@@ -224,7 +329,7 @@ namespace StandIn
             var ad = d as AlertDialog;
             sb.AppendLine($"-- dialog: {ad?.Title}" + (d.Cancelable ? "" : " (not cancelable)"));
             if (ad?.Message != null) sb.AppendLine("  " + ad.Message);
-            if (ad?.View != null) RenderViews(sb, ad.View);
+            if (d.View != null) RenderViews(sb, d.View);
             if (ad?.Buttons.Count > 0)
                 sb.AppendLine("  buttons: " + string.Join(" | ", ad.Buttons.OrderBy(b => -b.Key).Select(b =>
                     $"{(b.Key == -1 ? "positive" : b.Key == -2 ? "negative" : "neutral")} \"{b.Value}\"")));
@@ -234,8 +339,11 @@ namespace StandIn
         {
             foreach (var (v, depth) in Visible(root))
             {
+                if (v.Parent is RecyclerView rv) sb.AppendLine($"  [{IdName(rv.Id)} row {IndexOf(rv, v)}]");
                 var name = IdName(v.Id);
-                if (name == null && v is not TextView || name == "content") continue;
+                var svg = (v as ImageView)?.Svg;
+                var bg = v.Background?.ResId is int res and not 0 ? IdName(res) : null;
+                if (name == null && v is not TextView && svg == null && bg == null || name == "content") continue;
                 var line = new StringBuilder($"  {name ?? "-"} {v.GetType().Name}");
                 if (v is CompoundButton cb) line.Append(cb.Checked ? " [x]" : " [ ]");
                 if (v is TextView t)
@@ -244,7 +352,13 @@ namespace StandIn
                     if (t.IsPassword) text = new string('*', text.Length);
                     line.Append($" \"{text.Replace("\r", "").Replace("\n", "\n    ")}\"");
                     if (t.Hint != null && text.Length == 0) line.Append($" (hint: {t.Hint})");
+                    if (t.PaintFlags.HasFlag(Android.Graphics.PaintFlags.StrikeThruText)) line.Append(" (struck)");
                 }
+                if (svg != null && Regex.Match(svg, @"fill\s*[=:]\s*[""']?(#[0-9A-Fa-f]{3,8})") is { Success: true } fill) line.Append($" (svg fill {fill.Groups[1].Value})");
+                if (bg != null) line.Append($" (background {bg})");
+                if (v is SlidingUpPanelLayout panel) line.Append($" (panel {panel.GetPanelState()})");
+                if (v is NumberPicker np)
+                    line.Append($" (value {np.Value} of {np.MinValue}..{np.MaxValue}" + (np.DisplayedValues is { } dv ? ": " + string.Join(" | ", dv) : "") + ")");
                 sb.AppendLine(line.ToString());
             }
         }
