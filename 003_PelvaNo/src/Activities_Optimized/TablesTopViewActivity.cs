@@ -806,7 +806,7 @@ namespace PelvaNo.Activities_Optimized
                                             GetString(Resource.String.tableReprintConfirmation),
                                             null,
                                             null,
-                                            GetString(Resource.String.noText),
+                                            GetString(Resource.String.okText),
                                             null,
                                             null,
                                             async (s, c) =>
