@@ -272,8 +272,6 @@ namespace Google.Android.Material.Snackbar
     /// <summary>Shown = recorded on the device ("snackbar: text").</summary>
     public class Snackbar : Java.Lang.Object
     {
-        public const int LengthIndefinite = -2;
-        public const int LengthShort = -1;
         public const int LengthLong = 0;
         readonly string _text;
         Snackbar(string text) { _text = text; }

@@ -319,7 +319,7 @@ namespace FFImageLoading
 
 namespace FFImageLoading.Work
 {
-    public enum DataEncodingType { RAW = 0, Raw = 0, Base64Encoded = 1 }
+    public enum DataEncodingType { RAW = 0, Raw = 0 }
     public interface IDataResolver { }
 
     public class TaskParameter(string data)

@@ -13,7 +13,6 @@ namespace Android.Content
     public class Context : Java.Lang.Object
     {
         public const string PowerService = "power";
-        public const string WifiService = "wifi";
         public const string VibratorService = "vibrator";
         public const string InputMethodService = "input_method";
         public const string NotificationService = "notification";
@@ -30,7 +29,6 @@ namespace Android.Content
         public object GetSystemService(string name) => name switch
         {
             PowerService => new OS.PowerManager(),
-            WifiService => new Net.Wifi.WifiManager(),
             VibratorService => new OS.Vibrator(),
             InputMethodService => new Views.InputMethods.InputMethodManager(),
             NotificationService => new App.NotificationManager(),
@@ -48,11 +46,11 @@ namespace Android.Content
 
     public sealed class ComponentName(Type type) : Java.Lang.Object
     {
-        public string ClassName { get; } = type?.FullName;
+        internal Type Type { get; } = type;
     }
 
     [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000, ExcludeFromRecents = 0x800000 }
+    public enum ActivityFlags { NewTask = 0x10000000, ExcludeFromRecents = 0x800000 }
 
     /// <summary>Extras keep their .NET type; a getter of another type gives the default value.</summary>
     public class Intent : Java.Lang.Object
@@ -352,11 +350,6 @@ namespace Android.Net
 
         public override string ToString() => _text;
     }
-}
-
-namespace Android.Net.Wifi
-{
-    public class WifiManager : Java.Lang.Object { }
 }
 
 namespace Android.Util

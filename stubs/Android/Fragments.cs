@@ -211,7 +211,7 @@ namespace Google.Android.Material.Tabs
         }
 
         public int TabCount => _tabs.Count;
-        public int SelectedTabPosition { get; private set; } = -1;
+        internal int SelectedTabPosition { get; private set; } = -1;
         public Tab NewTab() => new(this);
 
         public void AddTab(Tab tab)

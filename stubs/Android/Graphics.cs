@@ -12,11 +12,6 @@ namespace Android.Graphics
     {
         readonly int _argb;
         public Color(int argb) { _argb = argb; }
-        public byte A => (byte)(_argb >> 24);
-        public byte R => (byte)(_argb >> 16);
-        public byte G => (byte)(_argb >> 8);
-        public byte B => (byte)_argb;
-        public int ToArgb() => _argb;
         public static implicit operator int(Color color) => color._argb;
 
         /// <summary>#RRGGBB or #AARRGGBB.</summary>

@@ -158,17 +158,15 @@ namespace AndroidX.RecyclerView.Widget
 
     public class LinearLayoutManager(Context context, int orientation, bool reverseLayout) : RecyclerView.LayoutManager
     {
-        public const int Horizontal = 0;
         public const int Vertical = 1;
-        public int Orientation { get; } = orientation;
+        internal int Orientation { get; } = orientation;
     }
 
     /// <summary>Any span count is taken (the app's settings may give 0).</summary>
     public class GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout)
         : LinearLayoutManager(context, orientation, reverseLayout)
     {
-        public GridLayoutManager(Context context, int spanCount) : this(context, spanCount, Vertical, false) { }
-        public int SpanCount { get; } = spanCount;
+        internal int SpanCount { get; } = spanCount;
         internal SpanSizeLookup Spans { get; private set; }
         public void SetSpanSizeLookup(SpanSizeLookup spanSizeLookup) => Spans = spanSizeLookup;
 
@@ -182,7 +180,6 @@ namespace AndroidX.RecyclerView.Widget
 
     public class DividerItemDecoration(Context context, int orientation) : RecyclerView.ItemDecoration
     {
-        public const int Horizontal = 0;
         public const int Vertical = 1;
         public Android.Graphics.Drawables.Drawable Drawable { get; set; }
         public void SetDrawable(Android.Graphics.Drawables.Drawable drawable) => Drawable = drawable;

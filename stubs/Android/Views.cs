@@ -142,10 +142,7 @@ namespace Android.Views
         {
             public int LeftMargin { get; set; }
             public int TopMargin { get; set; }
-            public int RightMargin { get; set; }
-            public int BottomMargin { get; set; }
-            public int MarginStart { get => LeftMargin; set => LeftMargin = value; }
-            public int MarginEnd { get => RightMargin; set => RightMargin = value; }
+            public int MarginEnd { get; set; }
         }
     }
 
