@@ -10,6 +10,9 @@
 //                              header-error frame /999 instead; "-": the TCP link drops unanswered);
 //                              null approves again
 //   s.CreateHttpClient()       HttpClient through LoopbackHandler (https hosts -> this stand-in)
+//   s.Install(sessionKey, apiKey)   the set-up an installer's TerminalFinder and Pair leave for rows kept
+//                              elsewhere (the back office's): register and terminal paired under
+//                              "ECR0110K/R{ecr}/K1:{pairingId}:{key}", CommonWeb API key redeemed
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
@@ -33,6 +36,7 @@ public sealed class EftPosStandIn : IAsyncDisposable
     internal readonly Terminal Terminal = new();
     internal readonly Register Register;
     internal readonly ConcurrentDictionary<string, decimal?> Tables = new();
+    internal readonly HashSet<string> ApiKeys = new();
 
     public int TerminalPort { get; }
     public int RegisterPort { get; }
@@ -73,6 +77,14 @@ public sealed class EftPosStandIn : IAsyncDisposable
     }
 
     public void SetTable(string name, decimal? total) => Tables[name] = total;
+
+    public void Install(string sessionKey, string apiKey)
+    {
+        var k = sessionKey.Split('/')[2].Split(':');
+        Register.Pair(Tid, k[1], k[2]);
+        Terminal.Pair(EcrId, k[1], k[2]);
+        lock (ApiKeys) ApiKeys.Add(apiKey);
+    }
 
     public HttpClient CreateHttpClient() => new(new LoopbackHandler(HttpPort));
 

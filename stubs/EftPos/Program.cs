@@ -1,7 +1,7 @@
 // Stand-in program for the EFT-POS terminal, cash registers and payment providers (EftPosStandIn.cs):
 //   dotnet run --project stubs/EftPos -- [terminalPort=5091] [registerPort=5092] [httpPort=5093]
-//       [--table NAME=TOTAL ...] [--decline CODE]
-// then, one a line on standard input:  table NAME TOTAL|-   decline CODE|off
+//       [--table NAME=TOTAL ...] [--decline CODE] [--install SESSIONKEY=APIKEY]
+// then, one a line on standard input:  table NAME TOTAL|-   decline CODE|off   install SESSIONKEY APIKEY
 using System.Globalization;
 using Stubs.EftPos;
 
@@ -23,6 +23,8 @@ void Command(string line)
         standIn.SetTable(w[1], w[2] == "-" ? null : decimal.Parse(w[2], CultureInfo.InvariantCulture));
     else if (w.Length == 2 && w[0] == "decline")
         standIn.Decline = w[1] == "off" ? null : w[1];
+    else if (w.Length == 3 && w[0] == "install")
+        standIn.Install(w[1], w[2]);
     else
         return;
     Console.WriteLine("ok: " + line);

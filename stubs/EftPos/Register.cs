@@ -29,6 +29,7 @@ internal sealed class Register(ConcurrentDictionary<string, decimal?> tables)
 
     public string EcrId = "ADH00000001";
     readonly Dictionary<string, (string Id, string Key)> pairings = new();
+    public void Pair(string tid, string pairingId, string key) { lock (this) pairings[tid] = (pairingId, key); }
     readonly Dictionary<string, Open> tokens = new(), signed = new();
 
     public async Task Serve(NetworkStream stream)

@@ -36,7 +36,7 @@ internal static class WebServices
     public static void Map(WebApplication app, EftPosStandIn s)
     {
         var bearers = new HashSet<string>();
-        var apiKeys = new HashSet<string>();
+        var apiKeys = s.ApiKeys;
         var receipts = new List<Receipt>();
         var sessions = new Dictionary<string, Session>();
         var terminal = s.Terminal;

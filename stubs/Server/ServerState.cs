@@ -163,6 +163,9 @@ public class ServerState
 	/// <summary>Everything printed so far, oldest first (also written to the console).</summary>
 	public IReadOnlyList<Print> Prints { get { lock (this) return [.. _prints]; } }
 
+	/// <summary>The banner's answers to the ECR errors so far: (error Guid, command, EFT-POS id).</summary>
+	public IReadOnlyList<(string Guid, int Command, int EftPosID)> Answers { get { lock (this) return [.. _errors.Where(e => e.Command != null).Select(e => (e.Guid!, e.Command!.Value, e.CommandEftPosID))]; } }
+
 	internal ServerState(string seedPath)
 	{
 		_seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedPath), Json)!;
