@@ -120,7 +120,7 @@ namespace PelvaNo.Helpers
                 
                 if (!eftPosResponseModel.Status)
                 {
-                    QuestionDialogHelper.Show(context, context.GetString(Resource.String.Error), eftPosResponseModel.Error, context.GetString(Resource.String.TryAgain), context.GetString(Resource.String.Cancel), null,
+                    QuestionDialogHelper.Show(context, context.GetString(Resource.String.Error), eftPosResponseModel.Error, context.GetString(Resource.String.Cancel), context.GetString(Resource.String.TryAgain), null,
                         async (s, e) =>
                         {
                             LoadingDialogHelper.Show(context);

@@ -235,7 +235,7 @@ public static class BannerHelper
 			return;
 		}
 
-		QuestionDialogHelper.Show(activity, activity.GetString(Resource.String.select_device)!, "", activity.GetString(Resource.String.cancel)!, activity.GetString(Resource.String.done)!,
+		QuestionDialogHelper.Show(activity, activity.GetString(Resource.String.select_device)!, "", activity.GetString(Resource.String.done)!, activity.GetString(Resource.String.cancel)!,
 		null, (s, e) =>
 		{
 			// The dialog's value is used as an index into the list in the order it was shown, so
