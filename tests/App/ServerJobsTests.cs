@@ -44,7 +44,7 @@ public class ServerJobsTests
             .First(t => (string)t!["TableName"]! == table)!["Situation"]!;
 
     /// <summary>A table on the floor plan: the fill of its SVG and its badges ("circle 3|green_flag ").</summary>
-    static (string fill, string badges) Plan(Phone phone, string table)
+    internal static (string fill, string badges) Plan(Phone phone, string table)
     {
         var plan = phone.Find<FrameLayout>("mainlayoutTables");
         string fill = null;
@@ -61,7 +61,7 @@ public class ServerJobsTests
         return (fill, string.Join("|", badges));
     }
 
-    static string Message(Phone phone) => ((AlertDialog)phone.Dialog).Message;
+    internal static string Message(Phone phone) => ((AlertDialog)phone.Dialog).Message;
 
     [Fact]
     public async Task LogIn_WrongPasswordIsRefused_RightOneLoadsCatalogueAndRights_OpensTheUsersHome()
