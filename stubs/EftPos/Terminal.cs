@@ -132,7 +132,8 @@ internal sealed class Terminal
             return;
         }
         await WriteFrame(stream, $"{eft}{kind}/S{session}/P");
-        await Task.Delay(100);
+        // the card is presented a moment later; the library reads each frame with one read
+        await Task.Delay(500);
         var time = $"D{DateTime.Now:yyyyMMddHHmmss}";
         await WriteFrame(stream, txn == null
             ? $"{eft}R/S{session}/{time}/M{field('M')}/T1/{code}/0:0:0:0:{cents}/"
