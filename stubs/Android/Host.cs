@@ -65,6 +65,8 @@ namespace StandIn
         void Run()
         {
             SetSynchronizationContext(this);
+            // the phone's locale: Greek, so amounts read "12,80 €" as the app's users see them
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("el-GR");
             foreach (var (cb, state) in _queue.GetConsumingEnumerable())
             {
                 try { cb(state); }

@@ -9,6 +9,9 @@ namespace PelvaNo.Tests.App;
 /// server (stubs/Server) and logged in as a user of its seed.</summary>
 internal static class AppSession
 {
+    /// <summary>An amount as the screens show it in the phone's locale (Greek).</summary>
+    internal static string Euro(decimal amount) => amount.ToString("c2", new System.Globalization.CultureInfo("el-GR"));
+
     /// <summary>parameters: more settings typed on the Parameters screen (e.g. the EFT-POS id).</summary>
     internal static Phone Login(ServerHost server, string username, string password, Action<Phone> parameters = null)
     {

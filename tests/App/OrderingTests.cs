@@ -59,11 +59,11 @@ public class OrderingTests
 
         // 11 + 1 (salad) + 0.50 + 0.30, twice
         Assert.IsType<InventoryActivity>(phone.Activity);
-        Assert.Equal(["12.80"], Column(phone, "recyclerViewBasket", "pOrderPrice"));
+        Assert.Equal(["12,80"], Column(phone, "recyclerViewBasket", "pOrderPrice"));
         Assert.Equal(["Σαλάτα, Τζατζίκι, Μουστάρδα, χωρίς αλάτι"], Column(phone, "recyclerViewBasket", "pOrderExtras"));
         phone.Back();
         Assert.IsType<CategoryActivity>(phone.Activity);
-        Assert.Equal(["25.60"], Column(phone, "recyclerViewBasket", "pOrderTotal"));
+        Assert.Equal(["25,60"], Column(phone, "recyclerViewBasket", "pOrderTotal"));
         Assert.Empty(phone.Crashes);
     }
 
@@ -79,7 +79,7 @@ public class OrderingTests
         Assert.Equal(["Τζατζίκι", "Χωριάτικη σαλάτα", "Πατάτες τηγανητές"], Column(phone, "recyclerViewInventory", "txtInventoryName"));
 
         phone.Tap("\"Ποτά\"");
-        Assert.Equal(["1.00", "5.00", "6.00", "2.50"], Column(phone, "recyclerViewInventory", "txtInventoryPrice"));
+        Assert.Equal(["1,00", "5,00", "6,00", "2,50"], Column(phone, "recyclerViewInventory", "txtInventoryPrice"));
         phone.Type("search", "καφ");
         Assert.Equal(["Ελληνικός καφές"], Column(phone, "recyclerViewInventory", "txtInventoryName"));
         phone.Type("search", "");
@@ -87,12 +87,12 @@ public class OrderingTests
         phone.Pick(1);
         phone.Button("positive");
         Assert.Equal("Βραδινός", ((AppCompatActivity)phone.Activity).SupportActionBar.Subtitle);
-        Assert.Equal(["1.00", "5.50", "6.50", "2.50"], Column(phone, "recyclerViewInventory", "txtInventoryPrice"));
+        Assert.Equal(["1,00", "5,50", "6,50", "2,50"], Column(phone, "recyclerViewInventory", "txtInventoryPrice"));
 
         phone.Tap("\"Μπύρα\"");
         phone.Tap("\"Νερό 1lt\"");
         Assert.Equal(["Μπύρα", "Νερό 1lt"], Column(phone, "recyclerViewBasket", "pOrderDescription"));
-        Assert.Equal(["5.50", "1.00"], Column(phone, "recyclerViewBasket", "pOrderPrice"));
+        Assert.Equal(["5,50", "1,00"], Column(phone, "recyclerViewBasket", "pOrderPrice"));
         Assert.Empty(phone.Crashes);
     }
 
@@ -118,12 +118,12 @@ public class OrderingTests
         phone.Tap("\"Ρύζι\"");
         phone.Tap("\"Σαλάτα\"");
         phone.Tap("btnAddExtra");
-        Assert.Equal(["12.00", "12.00"], Column(phone, "recyclerViewBasket", "pOrderPrice"));
+        Assert.Equal(["12,00", "12,00"], Column(phone, "recyclerViewBasket", "pOrderPrice"));
 
         phone.Swipe("recyclerViewBasket", 1, "left");
         phone.Pick(1);
         phone.Button("positive");
-        Assert.Equal(["36.00", "0.00"], Column(phone, "recyclerViewBasket", "pOrderTotal"));
+        Assert.Equal(["36,00", "0,00"], Column(phone, "recyclerViewBasket", "pOrderTotal"));
         Assert.Equal(3, Basket("2").Single(x => x.Name == "Μουσακάς").Situation);
 
         phone.Drag("recyclerViewBasket", 1, 0);

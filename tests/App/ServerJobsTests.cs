@@ -155,7 +155,7 @@ public class ServerJobsTests
         await using var server = await ServerWithOrders("2");
         var phone = AppSession.Login(server, "admin", "1234");
         phone.Long("\"2\"");
-        Assert.Equal($"Σύνολο: {17m:c2}", Platform.Popup.Menu.GetItem(0).TitleFormatted.ToString());
+        Assert.Equal("Σύνολο: " + AppSession.Euro(17m), Platform.Popup.Menu.GetItem(0).TitleFormatted.ToString());
 
         phone.Popup("menuBill");
         Assert.Contains("green_flag ", Plan(phone, "2").badges);
@@ -185,7 +185,7 @@ public class ServerJobsTests
         phone.Tap("fabMoreOptions");
         phone.Tap("fabTablesClosed");
         Assert.Equal("2", phone.Find<TextView>("txtTableName").Text);
-        Assert.Equal($"{17m:c2}", phone.Find<TextView>("txtAmount").Text);
+        Assert.Equal(AppSession.Euro(17m), phone.Find<TextView>("txtAmount").Text);
         phone.Tap("txtTableName");
         Assert.Equal("Επανεκτύπωση της απόδειξης;", Message(phone));
         phone.Button("Ναι");

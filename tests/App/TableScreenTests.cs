@@ -47,7 +47,7 @@ public class TableScreenTests
         catch (DeviceException) { return list; }
     }
 
-    static string Total(decimal amount) => $"Σύνολο: {amount:c2}";
+    static string Total(decimal amount) => "Σύνολο: " + AppSession.Euro(amount);
 
     static string Shown(Phone phone) => phone.Find<TextView>("txtTotal").Text;
 
@@ -61,11 +61,11 @@ public class TableScreenTests
         waiter.Tap("btnEnter");
         Assert.IsType<TableActivity>(waiter.Activity);
         Assert.Equal("Τραπέζι 3", waiter.Activity.Title);
-        Assert.Equal(["2", "3", "0.75"], Texts(waiter, "txtQuantity"));
+        Assert.Equal(["2", "3", "0,75"], Texts(waiter, "txtQuantity"));
         Assert.Equal(["Χωριάτικη σαλάτα", "Μπύρα", "Τσιπούρα σχάρας (κιλό)"], Texts(waiter, "txtDescription").Take(3));
-        Assert.Equal([$"{16m:c2}", $"{15m:c2}", $"{36m:c2}"], Texts(waiter, "txtPrice"));
+        Assert.Equal([AppSession.Euro(16m), AppSession.Euro(15m), AppSession.Euro(36m)], Texts(waiter, "txtPrice"));
         Assert.Equal(Total(67), Shown(waiter));
-        Assert.Equal(["2", "3", "0.75"], Texts(waiter, "txtKitchenQuantity"));
+        Assert.Equal(["2", "3", "0,75"], Texts(waiter, "txtKitchenQuantity"));
         waiter.Back();
         Assert.IsType<NumpadActivity>(waiter.Activity);
 
@@ -108,7 +108,7 @@ public class TableScreenTests
         phone.Menu("discount");
         phone.Type("EditTextDiscount", "10");
         phone.Tap("btnDiscount");
-        Assert.Equal($"{44m:c2}", phone.Find<TextView>("txtTotalDiscount").Text);
+        Assert.Equal(AppSession.Euro(44m), phone.Find<TextView>("txtTotalDiscount").Text);
         phone.Button("positive");
         Assert.Equal(Total(43.99m), Shown(phone));
 
@@ -160,7 +160,7 @@ public class TableScreenTests
         phone.Button("positive");
         phone.Tap("txtKitchenQuantity#0");
         phone.Button("negative");
-        Assert.Equal(["2", "0.75"], Texts(phone, "txtKitchenQuantity"));
+        Assert.Equal(["2", "0,75"], Texts(phone, "txtKitchenQuantity"));
         Assert.Equal([0m, 2m, 0.75m], (await Lines(server, "3")).Select(l => (decimal)l!["KitchenQuantity"]!));
 
         phone.Menu("printfiscal");
@@ -187,7 +187,7 @@ public class TableScreenTests
         phone.Tap("\"3\"");
         phone.Tap("txtDescription#1");
         phone.Tap("btnFiscal");
-        Assert.Contains($"Απόδειξη για {5m:c2}", phone.Screen());
+        Assert.Contains("Απόδειξη για " + AppSession.Euro(5m), phone.Screen());
         phone.Button("positive");
         Assert.Equal(Total(62), Shown(phone));
         Assert.Contains(server.State.Prints, p => p.Text == "ΑΠΟΔΕΙΞΗ ΛΙΑΝΙΚΗΣ 5.00 τρόπος 1");
@@ -198,7 +198,7 @@ public class TableScreenTests
         phone.Type("EditTextChange", "100");
         phone.Button("positive");
         Assert.IsType<TablesTopViewActivity>(phone.Activity);
-        Assert.Contains($"snackbar: Ρέστα: {38m:c2}", phone.TakeEvents());
+        Assert.Contains("snackbar: Ρέστα: " + AppSession.Euro(38m), phone.TakeEvents());
         Assert.Contains(server.State.Prints, p => p.Text == "ΑΠΟΔΕΙΞΗ ΛΙΑΝΙΚΗΣ 62.00 τρόπος 1");
         Assert.Equal(0, (int)(await Table(server, "3"))["Situation"]!);
 
@@ -220,7 +220,7 @@ public class TableScreenTests
         phone.TakeEvents();
         phone.Tap("btnFiscal");
         phone.Button("negative");
-        Assert.Contains(phone.TakeEvents(), e => e.StartsWith("outside the app: ") && e.Contains("vivapayclient://pay/v1?") && e.Contains("amount=67.00"));
+        Assert.Contains(phone.TakeEvents(), e => e.StartsWith("outside the app: ") && e.Contains("vivapayclient://pay/v1?") && e.Contains("amount=6700"));
         Assert.NotEmpty(await Lines(server, "3"));
 
         phone.Open("mycallbackscheme://result?status=success&message=OK");
