@@ -10,10 +10,8 @@
 //   GET  /api/Table/Total?mNumber=T            [{TableName, Total, TableAmount, NetValue}]
 //   POST /api/Table/Reprint?mNumber=T          bill print (Bill+1), or the last document of a closed table
 //   POST /api/Table/Fiscal?tableName=T&roomID=R | ?mNumber=T | ?mNumber=@@@   fiscal receipt(s), Situation 3
-//   POST /api/Table/Fiscal/RePrint?mNumber=T   the table's fiscal receipt (or last document) again
 //   POST /api/Table/Close                      TableCloseModel: pays and frees the table; reply: document number
-//   POST /api/Table/MainEvents?tablename=..&situation=..   TableSituationEnum 0-12 on the body's lines
-//        (UpdatePrice 11 takes the new price in discountvalue); reply: the table's lines
+//   POST /api/Table/MainEvents?tablename=..&situation=..   the table screen's TableSituation on the body's lines; reply: the table's lines
 //   POST /api/Table/KitchenQuantity?inventorytranstempid=N&served=True|False   reply: true
 //   POST /api/Order/                           OrderHeaderModel: 200 lines, 401 user/empty, 403 stock short
 //   GET  /api/ItemsStatus                      [{InventoryItemID, Stock}]
@@ -27,13 +25,12 @@
 //        {ErrorTitle, ErrorText, UserID, TerminalID, EftPosError, IpAddress}; reply: it, with its Guid
 //   POST /api/                                 EcrCommandModel {Command, EftPosID, Guid}: the banner's answer
 using System.Text.Json;
-using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 
 namespace PelvaNo.Server;
 
-public sealed class ServerHost : IAsyncDisposable, IDisposable
+public sealed class ServerHost : IAsyncDisposable
 {
 	readonly WebApplication _app;
 
@@ -71,22 +68,12 @@ public sealed class ServerHost : IAsyncDisposable, IDisposable
 		await _app.DisposeAsync();
 	}
 
-	public void Dispose() => DisposeAsync().AsTask().GetAwaiter().GetResult();
-
 	static (WebApplication app, ServerState state) Build(string[] args, string? seedPath)
 	{
 		var builder = WebApplication.CreateBuilder(args);
 		if (args.Length == 0) builder.Logging.SetMinimumLevel(LogLevel.Warning);
 		var app = builder.Build();
 		var state = new ServerState(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
-
-		// The app's login sends "PdaLogin//user/pass" when its id starts with '/': treat "//" as "/".
-		app.Use((context, next) =>
-		{
-			context.Request.Path = new PathString(Regex.Replace(context.Request.Path.Value ?? "", "/{2,}", "/"));
-			return next(context);
-		});
-		app.UseRouting();
 
 		IResult Run(Func<IResult> f) { lock (state) return f(); }
 		async Task<T?> Body<T>(HttpRequest r)
@@ -110,7 +97,6 @@ public sealed class ServerHost : IAsyncDisposable, IDisposable
 		app.MapGet("/api/Table/Total", (HttpRequest r) => Run(() => state.Total(Table(r))));
 		app.MapPost("/api/Table/Reprint", (HttpRequest r) => Run(() => state.Reprint(Table(r))));
 		app.MapPost("/api/Table/Fiscal", (HttpRequest r) => Run(() => state.Fiscal(Table(r))));
-		app.MapPost("/api/Table/Fiscal/RePrint", (HttpRequest r) => Run(() => state.FiscalReprint(Table(r))));
 		app.MapPost("/api/Table/Close", (HttpRequest r) => WithBody<CloseBody>(r, state.Close));
 		app.MapPost("/api/Table/MainEvents", (HttpRequest r) => WithBody<List<Line>>(r, lines => state.MainEvents(new Query(r.Query), lines)));
 		app.MapPost("/api/Table/KitchenQuantity", (HttpRequest r) =>

@@ -40,7 +40,6 @@ internal class Line
 	public string? ExtraItemsNames { get; set; } = "[]";
 	public decimal ExtrasPrice { get; set; }
 	public int CatalogID { get; set; }
-	public int Family { get; set; }
 	public decimal VatValue { get; set; }
 	public Line Copy() => (Line)MemberwiseClone();
 }
@@ -158,7 +157,7 @@ public class ServerState
 	readonly List<Doc> _docs = [];
 	readonly List<EcrError> _errors = [];
 	readonly List<Print> _prints = [];
-	int _lineId, _trnNo, _kitchenNo, _ecrStateCalls;
+	int _lineId, _trnNo, _kitchenNo;
 
 	/// <summary>Everything printed so far, oldest first (also written to the console).</summary>
 	public IReadOnlyList<Print> Prints { get { lock (this) return [.. _prints]; } }
@@ -232,7 +231,7 @@ public class ServerState
 		login["PdaTableDesignerModel"] = new JsonArray([.. _seed.Tables.Select(t => t.DeepClone())]);
 		login["PdaTableImagesModel"] = new JsonArray([.. _seed.TableImages.Select(i => new JsonObject { ["TableImage"] = i })]);
 		login["PdaUserRightsModel"] = user.Rights.DeepClone();
-		login["PdaUserCredentialsModel"] = new JsonObject { ["UserID"] = user.UserID, ["Username"] = user.Username, ["UserRightsID"] = user.UserID };
+		login["PdaUserCredentialsModel"] = new JsonObject { ["UserID"] = user.UserID, ["Username"] = user.Username };
 		return Ok(login);
 	}
 
@@ -296,14 +295,6 @@ public class ServerState
 		if (!_tables.TryGetValue(table, out var t)) return Err(404, "Το τραπέζι δεν υπάρχει: " + table);
 		if (!t.Lines.Any(l => !l.IsPaid)) return Err(406, "Το τραπέζι δεν έχει είδη");
 		FiscalPrint(t);
-		return Results.Ok();
-	}
-
-	// P: the fiscal receipt of an open table again, else the table's last document.
-	internal IResult FiscalReprint(string table)
-	{
-		if (!_tables.TryGetValue(table, out var t) || t.FiscalNo == 0) return ReprintDocument(table);
-		Add(new Print("reprint", t.Name, t.FiscalNo, $"ΑΠΟΔΕΙΞΗ {t.FiscalAmount:0.00}"));
 		return Results.Ok();
 	}
 
@@ -492,23 +483,13 @@ public class ServerState
 				t.Lines.ForEach(l => l.TableIsClosed = true);
 				break;
 			case 7: // UpdateQuantity
-			case 11: // UpdatePrice (the new unit price comes in discountvalue)
 				var line = t.Lines.Find(l => l.InventoryTransTempID == q.I("inventorytranstempid") && !l.IsPaid);
 				if (line is null) return Err(404, "Η γραμμή δεν υπάρχει");
-				if (situation == 11)
-				{
-					line.Price = line.DiscountPrice = value;
-					break;
-				}
 				decimal quantity = q.D("quantity"), diff = quantity - line.Quantity;
 				if (_seed.Stock.ContainsKey(line.InventoryItemID)) _seed.Stock[line.InventoryItemID] -= diff;
 				line.KitchenQuantity = Math.Max(0, diff > 0 ? line.KitchenQuantity + diff : Math.Min(line.KitchenQuantity, quantity));
 				line.Quantity = quantity;
 				if (quantity <= 0) t.Lines.Remove(line);
-				break;
-			case 8: // resend to the kitchen
-				var resend = picked.Count > 0 ? picked.Select(p => p.line).ToList() : t.Lines.Where(l => !l.IsPaid).ToList();
-				Add(new Print("kitchen", t.Name, ++_kitchenNo, "ΕΠΑΝΑΠΟΣΤΟΛΗ " + Describe(resend)));
 				break;
 			case 9: // PartialTransfer
 			case 10: // FullTransfer
@@ -521,14 +502,6 @@ public class ServerState
 				target.Lines.AddRange(moved);
 				target.Situation = target.Situation is 0 or 1 ? 1 : 2;
 				Add(new Print("kitchen", to, ++_kitchenNo, $"*[Μεταφορά]: Από τραπέζι: {t.Name} σε τραπέζι: {to}: {Describe(moved)}"));
-				break;
-			case 12: // TreatCancellation
-				foreach (var (l, qty) in picked.Where(p => p.line.Situation == 3))
-				{
-					var n = Take(t, l, qty);
-					n.Situation = 0;
-					n.DiscountPrice = n.Price;
-				}
 				break;
 			default:
 				return Err(400, "Άγνωστη ενέργεια " + situation);
@@ -585,12 +558,7 @@ public class ServerState
 		}).ToList());
 
 	// Library (RbsCashier) before a register sale; the reply is the number of open ECR errors.
-	internal IResult EcrState()
-	{
-		_ecrStateCalls++;
-		Console.WriteLine($"[ecr] state request {_ecrStateCalls}");
-		return Results.Text(_errors.Count(e => e.Command is null).ToString());
-	}
+	internal IResult EcrState() => Results.Text(_errors.Count(e => e.Command is null).ToString());
 
 	// N: the first error nobody has answered yet.
 	internal IResult EcrErrorNow() => Ok((object?)_errors.Find(e => e.Command is null) ?? new EcrError());
