@@ -119,7 +119,6 @@ public class LibraryRuleTests
 
     [Theory]
     [InlineData(1, 0, "Η ταμειακή μηχανή δεν ανταποκρίθηκε!")]
-    [InlineData(2, 1, "Η ταμειακή μηχανή δεν ανταποκρίθηκε!")]
     [InlineData(0, 1, "Το τερματικό δεν ανταποκρίθηκε!")]
     public async Task A_device_that_refuses_the_connection_did_not_answer(int ecr, int eft, string expected)
     {

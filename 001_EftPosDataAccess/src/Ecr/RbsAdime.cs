@@ -1,8 +1,6 @@
 using EftPosDataAccess.Errors;
 using EftPosDataAccess.General;
 using System.Globalization;
-using System.Net.Sockets;
-using System.Text;
 
 namespace EftPosDataAccess.Ecr
 {
@@ -35,23 +33,7 @@ namespace EftPosDataAccess.Ecr
 
         public async Task SaleRequest(EftPosFinalModel item, HttpClient httpClient)
         {
-            // "@" is treated like an empty table name, so no register check is made.
-            if (!string.IsNullOrWhiteSpace(item.TableName) && item.TableName != "@")
-            {
-                if (item.TableAmount == 0)
-                {
-                    throw new Exception("Δεν μπορείτε να κλείσετε το τραπέζι με μηδενικό ποσό");
-                }
-
-                var total = Convert.ToDecimal((await Request(item, "&/TABLE/" + item.TableName)).Split('/')[1], CultureInfo.InvariantCulture);
-                if (total == 0 || total < item.TableAmount)
-                {
-                    throw new Exception("Το ποσό της ταμειακής δεν συμφωνεί με το ποσό του τραπεζιού" + "\r\n" +
-                        "Τραπέζι ταμειακής: " + item.TableName + "\r\n" +
-                        "Σύνολο: " + total.ToString("c2") + "\r\n" +
-                        "Υπολείπονται: " + (item.TableAmount - total).ToString("c2"));
-                }
-            }
+            await EcrTcp.CheckTable(item, async () => Convert.ToDecimal((await Request(item, "&/TABLE/" + item.TableName)).Split('/')[1], CultureInfo.InvariantCulture));
 
             // The token is issued for this uid, amount and document type and signed with the
             // terminal's session key; the terminal sale sends it on.
@@ -89,41 +71,12 @@ namespace EftPosDataAccess.Ecr
 
         private async Task<string> Request(EftPosFinalModel item, string message)
         {
-            using var client = new TcpClient();
-
-            await ConnectAsync(client, item.EcrIP, item.EcrPort);
-
-            using var stream = client.GetStream();
-
-            using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(item.EcrTimeOut));
-
-            byte[] data = Encoding.UTF8.GetBytes(message);
-            await stream.WriteAsync(data, 0, data.Length, cts.Token);
-
-            var buffer = new byte[client.ReceiveBufferSize];
-            int bytesRead = await stream.ReadAsync(buffer, 0, buffer.Length, cts.Token);
-            var result = Encoding.UTF8.GetString(buffer, 0, bytesRead);
-
-            if (string.IsNullOrWhiteSpace(result))
-            {
-                throw new Exception("Η ταμειακή μηχανή δεν ανταποκρίθηκε!");
-            }
+            var result = await EcrTcp.Request(item, message);
             if (!result.StartsWith("00"))
             {
                 throw new Exception(RbsAdimeError.Get(Convert.ToInt32(result.Split('/').FirstOrDefault().Trim(), 16)));
             }
             return result;
-        }
-
-        public async Task ConnectAsync(TcpClient client, string ipAddress, int port)
-        {
-            var connectTask = client.ConnectAsync(ipAddress, port);
-            var completedTask = await Task.WhenAny(connectTask, Task.Delay(2000));
-
-            if (completedTask != connectTask || !client.Connected)
-            {
-                throw new Exception("Η ταμειακή μηχανή δεν ανταποκρίθηκε!");
-            }
         }
 
         #endregion

@@ -59,18 +59,9 @@ namespace EftPosDataAccess.Ecr
             item.ProviderId = response.extraData;
         }
 
-        public async Task ResendRequest(EftPosFinalModel item, HttpClient httpClient, List<EftPosResendModel> pendingTokens)
-        {
-            using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
-            var result = await httpClient.GetStringAsync("http://" + item.IpAddress + "/api/Ecr/OpenReceipts", cts.Token);
-            var responseResult = JsonSerializer.Deserialize<List<EftPosResendModel>>(result);
-
-            // As with BratnetProvider, only signed entries are queued, with the part before '|'.
-            foreach (var item2 in responseResult!.Where(x => x.ProviderSignature?.Length > 5))
-            {
-                pendingTokens.Add(new EftPosResendModel(item2.EftPosUid, item2.ProviderUid, item2.ProviderSignature.Split('|').FirstOrDefault()));
-            }
-        }
+        // The back office lists the open signed receipts of either provider alike.
+        public Task ResendRequest(EftPosFinalModel item, HttpClient httpClient, List<EftPosResendModel> pendingTokens) =>
+            new BratnetProvider().ResendRequest(item, httpClient, pendingTokens);
 
         private async Task<string> HttpRequest(HttpClient httpClient, EftPosFinalModel item, string model)
         {
