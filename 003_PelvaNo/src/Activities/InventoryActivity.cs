@@ -231,7 +231,7 @@ public class InventoryActivity : Connection
         int selected = Math.Max(catalogs.FindIndex(x => x.CatalogID == CatalogID), 0);
 
         QuestionDialogHelper.Show(this, GetString(Resource.String.lbl_catalog), "", GetString(Resource.String.lwQuestionYes), GetString(Resource.String.lwCancel), null,
-            presitiveClickCallback: (s, e) =>
+            okEvent: (s, e) =>
             {
                 // MainValue stays null when the wheel was not moved.
                 var catalog = catalogs[QuestionDialogHelper.MainValue == null ? selected : Convert.ToInt32(QuestionDialogHelper.MainValue)];
@@ -244,7 +244,7 @@ public class InventoryActivity : Connection
 
                 selectedInventoryFragment?.UpdateCatalogPrice(CatalogID);
             },
-            dialogFlag: DialogFlag.SelectCatalog, value: selected, arrayOfElements: catalogs.Select(x => x.CatalogName).ToArray());
+            dialogFlag: DialogFlag.SelectCatalog, value: selected, array: catalogs.Select(x => x.CatalogName).ToArray());
     }
 
     /// <summary>
@@ -348,12 +348,12 @@ public class InventoryActivity : Connection
         else
         {
             QuestionDialogHelper.Show(this, GetString(Resource.String.question), GetString(Resource.String.item_order_delete), GetString(Resource.String.deleteOrder), GetString(Resource.String.cancel), SaveOrder ? GetString(Resource.String.saveOrder) : null,
-             presitiveClickCallback: async (s, e) =>
+             okEvent: async (s, e) =>
              {
                  await DatabaseHelper.dbAsync().QueryAsync<OrderContentModel>("Delete from OrderContentModel where TableName= ? ", MyTableName);
                  base.OnBackPressed();
              },
-             neutralClickCallback: SaveOrder ? (s, e) => base.OnBackPressed() : null);
+             neutralEvent: SaveOrder ? (s, e) => base.OnBackPressed() : null);
         }
     }
 
@@ -375,8 +375,8 @@ public class InventoryActivity : Connection
             else if (FiscalMethod == 2)
             {
                 QuestionDialogHelper.Show(this, GetString(Resource.String.question), $"{GetString(Resource.String.tableBasketCheckout)} {MyTableName}?", GetString(Resource.String.Cash), GetString(Resource.String.EPS),
-                    presitiveClickCallback: (s, e) => SendReceipt(0, printOrder),
-                    negativeClickCallback: (s, e) => SendReceipt(1, printOrder));
+                    okEvent: (s, e) => SendReceipt(0, printOrder),
+                    cancelEvent: (s, e) => SendReceipt(1, printOrder));
             }
         }
         else

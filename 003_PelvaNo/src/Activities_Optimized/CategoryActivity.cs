@@ -312,12 +312,12 @@ public class CategoryActivity : Connection
         // appears only when SaveOrder is set, and it leaves with the rows kept. Cancel stays on
         // the screen.
         QuestionDialogHelper.Show(this, GetString(Resource.String.question), GetString(Resource.String.item_order_delete), GetString(Resource.String.deleteOrder), GetString(Resource.String.cancel), SaveOrder ? GetString(Resource.String.saveOrder) : null,
-         presitiveClickCallback: async (s, e) =>
+         okEvent: async (s, e) =>
          {
              await DatabaseHelper.dbAsync().QueryAsync<OrderContentModel>("Delete from OrderContentModel where TableName= ? ", MyTableName);
              base.OnBackPressed();
          },
-         neutralClickCallback: SaveOrder ? (s, e) =>
+         neutralEvent: SaveOrder ? (s, e) =>
          {
              base.OnBackPressed();
          }
@@ -351,11 +351,11 @@ public class CategoryActivity : Connection
             else if (FiscalMethod == 2)
             {
                 QuestionDialogHelper.Show(this, GetString(Resource.String.question), $"{GetString(Resource.String.tableBasketCheckout)} {MyTableName}?", GetString(Resource.String.Cash), GetString(Resource.String.EPS),
-         presitiveClickCallback: (s, e) =>
+         okEvent: (s, e) =>
           {
               SendReceipt(0, printOrder);
           },
-         negativeClickCallback: (s, e) =>
+         cancelEvent: (s, e) =>
          {
              SendReceipt(1, printOrder);
          });

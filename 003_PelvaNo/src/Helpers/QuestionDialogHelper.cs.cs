@@ -39,8 +39,8 @@ namespace PelvaNo.Helpers
         /// </summary>
         public static void Show(Context context, string title, string message,
                                 string ok, string cancel = null, string neutral = null,
-                                EventHandler<DialogClickEventArgs> presitiveClickCallback = null, EventHandler<DialogClickEventArgs> negativeClickCallback = null, EventHandler<DialogClickEventArgs> neutralClickCallback = null,
-                                DialogFlag dialogFlag = DialogFlag.Empty, decimal value = 0, string[] arrayOfElements = null, bool userPageInputValue = true)
+                                EventHandler<DialogClickEventArgs> okEvent = null, EventHandler<DialogClickEventArgs> cancelEvent = null, EventHandler<DialogClickEventArgs> neutralEvent = null,
+                                DialogFlag dialogFlag = DialogFlag.Empty, decimal value = 0, string[] array = null, bool cancelable = true)
         {
             View view = null;
 
@@ -182,13 +182,13 @@ namespace PelvaNo.Helpers
 
                             break;
                         }
-                    // MainValue is the index into arrayOfElements, not the displayed text. It must be
+                    // MainValue is the index into array, not the displayed text. array must be
                     // non-null and non-empty.
                     case DialogFlag.SelectCatalog or DialogFlag.SelectSituation:
                         {
                             var pickerValue = view.FindViewById<NumberPicker>(Resource.Id.pickerValue);
-                            pickerValue.SetDisplayedValues(arrayOfElements);
-                            pickerValue.MaxValue = arrayOfElements.Length - 1;
+                            pickerValue.SetDisplayedValues(array);
+                            pickerValue.MaxValue = array.Length - 1;
                             pickerValue.Value = Convert.ToInt32(value);
                             pickerValue.WrapSelectorWheel = false;
                             pickerValue.ValueChanged += (object sender, NumberPicker.ValueChangeEventArgs e) =>
@@ -242,22 +242,22 @@ namespace PelvaNo.Helpers
 
                 if (ok != null)
                 {
-                    alert.SetPositiveButton(ok, presitiveClickCallback);
+                    alert.SetPositiveButton(ok, okEvent);
                 }
                 if (cancel != null)
                 {
-                    alert.SetNegativeButton(cancel, negativeClickCallback);
+                    alert.SetNegativeButton(cancel, cancelEvent);
                 }
                 if (neutral != null)
                 {
-                    alert.SetNeutralButton(neutral, neutralClickCallback);
+                    alert.SetNeutralButton(neutral, neutralEvent);
                 }
 
                 using AlertDialog alertDialog = alert.Create();
                 // The window is only available after Create, which is why gravity is set at this
                 // point.
                 alertDialog.Window.SetGravity(GravityFlags.Bottom);
-                alertDialog.SetCancelable(userPageInputValue);
+                alertDialog.SetCancelable(cancelable);
                 alertDialog.Show();
 
                 // The keyboard is hidden on dismiss because it would otherwise stay open over the

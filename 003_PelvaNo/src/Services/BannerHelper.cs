@@ -249,6 +249,6 @@ public static class BannerHelper
 			SendRequest(ecrCommand, ipAddress, activity);
 
 		},
-		null, null, DialogFlag.SelectSituation, arrayOfElements: [.. eftPos.Select(x => x.Description)], userPageInputValue: true);
+		null, null, DialogFlag.SelectSituation, array: [.. eftPos.Select(x => x.Description)], cancelable: true);
 	}
 }
