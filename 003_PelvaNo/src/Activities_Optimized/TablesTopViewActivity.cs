@@ -352,7 +352,7 @@ namespace PelvaNo.Activities_Optimized
 
             // The route is the room ID followed by "/1", e.g. room 4 requests "4/1". The token
             // cancels after 20 seconds and any earlier table request is cancelled first.
-            var response = await ApiHelper.Get<List<TablesMobileModel>>(this, "Tables", null, newRoomID + "/1", true, _cts.Token);
+            var response = await ApiHelper.Get<List<TablesMobileModel>, object>(this, "Tables", null, newRoomID + "/1", true, _cts.Token);
 
             if (response.IsSuccess)
             {
@@ -597,7 +597,7 @@ namespace PelvaNo.Activities_Optimized
             // A new long-press cancels the total request from the previous one; this request waits
             // at most 5 seconds.
             _ctstableAmount = new CancellationTokenSource(TimeSpan.FromSeconds(5));
-            var response = await ApiHelper.Get<List<TableTotalModel>>(this, "Table/Total", new { mNumber = tableName }, null, false, _ctstableAmount.Token);
+            var response = await ApiHelper.Get<List<TableTotalModel>, object>(this, "Table/Total", new { mNumber = tableName }, null, false, _ctstableAmount.Token);
 
             if (response.IsSuccess && (response.Result?.Count > 0))
             {
@@ -978,7 +978,7 @@ namespace PelvaNo.Activities_Optimized
             FabButtonClickEvent();
 
             LoadingDialogHelper.Show(this);
-            var response = await ApiHelper.Get<List<TablesClosedModel>>(this, "Tables/Closed");
+            var response = await ApiHelper.Get<List<TablesClosedModel>, object>(this, "Tables/Closed", null);
             LoadingDialogHelper.Hide();
 
             if (response.IsSuccess)

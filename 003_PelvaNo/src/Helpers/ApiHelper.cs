@@ -116,10 +116,6 @@ namespace PelvaNo.Helpers
             return response.IsSuccess;
         }
 
-        // The same GET for callers that give only the result type (query object optional).
-        public static Task<ApiResponseModel<T>> Get<T>(Context context, string controller, object parameters = null, object id = null, bool error = true, CancellationToken? token = null) where T : new()
-            => Get<T, object>(context, controller, parameters, id, error, token);
-
         /// <summary>
         /// Returns a response object instead of throwing; on failure IsSuccess is false, and
         /// StatusCode is -1 only when the caller's token cancelled the request.
