@@ -1005,9 +1005,9 @@ namespace PelvaNo.Activities_Optimized
                 }
                 else if (p2 == SlidingUpPanelLayout.PanelState.Collapsed)
                 {
-                    if (mItems.Count > 0)
+                    if (tableItemsMain.mItems.Count > 0)
                     {
-                        total.Text = tableItemsMain.GetString(Resource.String.totalTable) + " " + mItems.Where(x => !x.IsPaid).Sum(x => x.Quantity * x.DiscountPrice).ToString("c2");
+                        total.Text = tableItemsMain.GetString(Resource.String.totalTable) + " " + tableItemsMain.mItems.Where(x => !x.IsPaid).Sum(x => x.Quantity * x.DiscountPrice).ToString("c2");
                     }
                     else
                     {
