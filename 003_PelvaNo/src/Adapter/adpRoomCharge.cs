@@ -51,13 +51,12 @@ namespace PelvaNo.Adapter
             txtRoomName = ItemView.FindViewById<AppCompatTextView>(Resource.Id.txtRoomName);
             txtCustomerName = ItemView.FindViewById<AppCompatTextView>(Resource.Id.txtCustomerName);
 
-            itemView.Click += (sender, e) => clickListener(new adpRoomChargeClickEventArgs { View = itemView, Position = BindingAdapterPosition });
+            itemView.Click += (sender, e) => clickListener(new adpRoomChargeClickEventArgs { Position = BindingAdapterPosition });
         }
     }
 
     public class adpRoomChargeClickEventArgs : EventArgs
     {
-        public View View { get; set; }
         public int Position { get; set; }
     }
 }

@@ -19,12 +19,10 @@ namespace PelvaNo.Adapter
         public event EventHandler<adpTableItemsClickEventArgs> ItemClick;
         public event EventHandler<adpTableItemsClickEventArgs> ItemLongClick;
         private List<TableItemsMobileModel> _mItems;
-        private readonly TableActivity _context;
 
         public adpTableItems(List<TableItemsMobileModel> mItems, TableActivity context)
         {
             _mItems = mItems;
-            _context = context;
         }
 
         /// <summary>
@@ -80,14 +78,13 @@ namespace PelvaNo.Adapter
             txtDescription = ItemView.FindViewById<AppCompatTextView>(Resource.Id.txtDescription);
             txtPrice = ItemView.FindViewById<AppCompatTextView>(Resource.Id.txtPrice);
 
-            itemView.Click += (sender, e) => clickListener(new adpTableItemsClickEventArgs { View = itemView, Position = BindingAdapterPosition });
-            itemView.LongClick += (sender, e) => longClickListener(new adpTableItemsClickEventArgs { View = itemView, Position = BindingAdapterPosition });
+            itemView.Click += (sender, e) => clickListener(new adpTableItemsClickEventArgs { Position = BindingAdapterPosition });
+            itemView.LongClick += (sender, e) => longClickListener(new adpTableItemsClickEventArgs { Position = BindingAdapterPosition });
         }
     }
 
     public class adpTableItemsClickEventArgs : EventArgs
     {
-        public View View { get; set; }
         public int Position { get; set; }
     }
 }

@@ -16,12 +16,10 @@ namespace PelvaNo.Adapter
     {
         public event EventHandler<adpTablesClosedClickEventArgs> ItemClick;
         private readonly List<TablesClosedModel> _mItems;
-        private readonly TablesTopViewActivity _context;
 
         public adpTablesClosed(List<TablesClosedModel> mItems, TablesTopViewActivity context)
         {
             _mItems = mItems;
-            _context = context;
         }
 
         public void updateOrderItems(List<TablesClosedModel> newItems)
@@ -72,7 +70,7 @@ namespace PelvaNo.Adapter
             txtAmount = ItemView.FindViewById<AppCompatTextView>(Resource.Id.txtAmount);
 
             // The event carries the item bound last, so a tap reprints the document shown on the row.
-            itemView.Click += (sender, e) => clickListener(new adpTablesClosedClickEventArgs { Item = _currentItem, View = itemView, Position = BindingAdapterPosition });
+            itemView.Click += (sender, e) => clickListener(new adpTablesClosedClickEventArgs { Item = _currentItem });
         }
 
         public void BindData(TablesClosedModel item)
@@ -83,8 +81,6 @@ namespace PelvaNo.Adapter
 
     public class adpTablesClosedClickEventArgs : EventArgs
     {
-        public View View { get; set; }
-        public int Position { get; set; }
         public TablesClosedModel Item { get; set; }
     }
 }

@@ -73,13 +73,12 @@ namespace PelvaNo.Adapter
             txtTableName = ItemView.FindViewById<AppCompatTextView>(Resource.Id.txtTableName);
             imgTableImage = ItemView.FindViewById<AppCompatImageView>(Resource.Id.imgTableImage);
 
-            itemView.Click += (sender, e) => clickListener(new adpTransferTableClickEventArgs { View = itemView, Position = BindingAdapterPosition });
+            itemView.Click += (sender, e) => clickListener(new adpTransferTableClickEventArgs { Position = BindingAdapterPosition });
         }
     }
 
     public class adpTransferTableClickEventArgs : EventArgs
     {
-        public View View { get; set; }
         public int Position { get; set; }
     }
 }
