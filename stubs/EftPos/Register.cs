@@ -22,7 +22,7 @@ internal sealed class Register(ConcurrentDictionary<string, decimal?> tables)
 {
     sealed class Open
     {
-        public string Uid, Doc, Key, Token;
+        public string Uid, Doc, Key;
         public decimal Amount;
         public bool Closed;
     }
@@ -69,8 +69,8 @@ internal sealed class Register(ConcurrentDictionary<string, decimal?> tables)
                     if (amount <= 0) return "C8/";
                     if (Field(2) == "") return "CD/";
                     var body = $"ECR0110A/S{EftPosStandIn.Random("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789", 6)}/F{(int)(amount * 100)}:978:2/D{DateTime.Now:yyyyMMddHHmmss}/R{EcrId}/H1/T{Field(4)}/M0/Q";
-                    var token = tokens[Field(2)] = new Open { Uid = Field(2), Amount = amount, Doc = Field(4), Key = p.Key, Token = body + "/Z" + EftPosStandIn.Mac(p.Key, body) };
-                    return "00/" + token.Token;
+                    tokens[Field(2)] = new Open { Uid = Field(2), Amount = amount, Doc = Field(4), Key = p.Key };
+                    return $"00/{body}/Z{EftPosStandIn.Mac(p.Key, body)}";
                 case "PENDING":
                     return "00" + List(tokens);
                 case "CLOSE":

@@ -29,12 +29,10 @@ internal sealed class Terminal
     public string Tid = "12345678";
     public string Decline;
     readonly Dictionary<string, (string Id, string Key)> pairings = new();
-    readonly HashSet<string> boundEcrs = new();
     readonly List<Txn> txns = new();
     int counter;
 
     public void Pair(string ecrId, string pairingId, string key) { lock (this) pairings[ecrId] = (pairingId, key); }
-    public void Bind(string ecrId) { lock (this) boundEcrs.Add(ecrId); }
     public List<Txn> Transactions(Func<Txn, bool> which) { lock (this) return txns.Where(which).ToList(); }
 
     /// <summary>Checks and approves one sale: "C00" with the kept transaction, else the decline
@@ -97,10 +95,7 @@ internal sealed class Terminal
         else if (kind == 'X' && message.EndsWith("/TID"))
             await WriteFrame(stream, $"{eft}X/000/T{Tid}");
         else if (kind == 'X' && message.Contains("/INIT:"))
-        {
-            Bind(message[(message.IndexOf("/INIT:") + 6)..]);
             await WriteFrame(stream, $"{eft}X/000");
-        }
         else if (kind == 'K' && field('K').Split(':') is { Length: 3 } k)
         {
             Pair(field('R'), k[1], k[2]);

@@ -9,8 +9,8 @@
 //   Bratnet    /v4 (Basic): POST orders/openTables, createSimSign, createSign, updatePayments,
 //              cancelSign, cancelSimSign (errors in response.paroxosError)
 //   RbsProvider POST /tokens (Basic): signatures per payment, errors as extCode + matException
-//   back office (for runs without stubs/Server): POST /api/Ecr/State, GET /api/Ecr/OpenReceipts
-//              (signed provider payments not yet settled or cancelled)
+//   back office (for runs without stubs/Server): GET /api/Ecr/OpenReceipts (signed provider
+//              payments not yet settled or cancelled); RbsCashier's state call needs no answer
 // Sales go through the one Terminal (same approvals, declines and kept transactions as its TCP link).
 using System.Text;
 using System.Text.Json;
@@ -80,12 +80,9 @@ internal static class WebServices
             switch (op)
             {
                 case "ecrbind":
-                    terminal.Bind((string)b["internalid"]);
                     return Json(new { });
                 case "ecrkeyexchange":
                     terminal.Pair((string)b["internalid"], (string)b["pairingid"], (string)b["pairingkey"]);
-                    return Json(new { });
-                case "getpending":
                     return Json(new { });
                 case "txninit":
                     var token = (string)b["EcrTokenData"]?["AmountCommand"];
@@ -240,7 +237,6 @@ internal static class WebServices
         });
 
         // ---- back office
-        app.MapPost("/api/Ecr/State", () => Json(new { }));
         app.MapGet("/api/Ecr/OpenReceipts", () =>
         {
             lock (receipts)
