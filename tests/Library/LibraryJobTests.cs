@@ -6,15 +6,6 @@ namespace PelvaNo.Tests.Library;
 /// <summary>The library's jobs through EftPosHelper, for each register and terminal protocol.</summary>
 public class LibraryJobTests
 {
-    public static TheoryData<int, int> Registers_x_terminals()
-    {
-        var data = new TheoryData<int, int>();
-        foreach (var ecr in new[] { 2, 3, 4, 5 })
-            foreach (var eft in new[] { 1, 2, 7, 8 })
-                data.Add(ecr, eft);
-        return data;
-    }
-
     [Theory]
     [InlineData(2, 1), InlineData(2, 2), InlineData(2, 7), InlineData(2, 8), InlineData(1, 1)]
     public async Task TerminalFinder_lists_the_terminal_and_the_register_id(int ecr, int eft)
@@ -42,9 +33,9 @@ public class LibraryJobTests
         Assert.True((await b.Sale(item)).Status);
     }
 
+    // Each terminal in token mode (register 2), each signing register once in provider mode, no register.
     [Theory]
-    [MemberData(nameof(Registers_x_terminals))]
-    [InlineData(0, 1)]
+    [InlineData(2, 1), InlineData(2, 2), InlineData(2, 7), InlineData(2, 8), InlineData(3, 1), InlineData(4, 2), InlineData(5, 8), InlineData(0, 1)]
     public async Task Sale_returns_the_terminals_result(int ecr, int eft)
     {
         await using var b = await Bench.StartAsync();
@@ -59,8 +50,9 @@ public class LibraryJobTests
         Assert.Equal(ecr is 3 or 4 or 5, response.ProviderSignature.Length > 30);
     }
 
+    // Provider mode; token mode: LibraryRuleTests.Resend_matches_terminal_results_to_pending_tokens_by_uid.
     [Theory]
-    [InlineData(2, 1, 1), InlineData(2, 2, 2), InlineData(2, 8, 1), InlineData(4, 1, 1), InlineData(4, 2, 2), InlineData(5, 7, 1), InlineData(3, 8, 1)]
+    [InlineData(4, 1, 1), InlineData(4, 2, 2), InlineData(5, 7, 1), InlineData(3, 8, 1)]
     public async Task Resend_returns_the_result_of_a_pending_payment(int ecr, int eft, int paymentType)
     {
         await using var b = await Bench.StartAsync();

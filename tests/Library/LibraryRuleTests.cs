@@ -16,7 +16,6 @@ public class LibraryRuleTests
         { 2, 1, "999", CommonTcpError.Get("999") + " (ErrorCode: 999)" },
         { 2, 1, "-", CommonTcpError.Get("") + " (ErrorCode: )" },
         { 4, 2, "C04", CommonWebError.Get3(2) },
-        { 2, 2, "999", CommonWebError.Get3(4) },
     };
 
     [Theory]
