@@ -54,7 +54,7 @@ namespace AndroidX.AppCompat.App
 
         internal void Press(int which)
         {
-            Handlers.GetValueOrDefault(which)?.Invoke(this, new DialogClickEventArgs(which));
+            Handlers.GetValueOrDefault(which)?.Invoke(this, new DialogClickEventArgs());
             Dismiss();
         }
 
@@ -92,7 +92,7 @@ namespace AndroidX.AppCompat.App
 
 namespace Android.Content
 {
-    public class DialogClickEventArgs(int which) : EventArgs { public int Which { get; } = which; }
+    public class DialogClickEventArgs : EventArgs { }
 }
 
 namespace AndroidX.AppCompat.Widget
@@ -104,13 +104,13 @@ namespace AndroidX.AppCompat.Widget
     [Register("androidx/appcompat/widget/AppCompatButton")]
     public class AppCompatButton(Context context) : Android.Widget.Button(context);
     [Register("androidx/appcompat/widget/AppCompatCheckBox")]
-    public class AppCompatCheckBox(Context context) : Android.Widget.CheckBox(context);
+    public class AppCompatCheckBox(Context context) : Android.Widget.CompoundButton(context);
     [Register("androidx/appcompat/widget/SwitchCompat")]
     public class SwitchCompat(Context context) : Android.Widget.CompoundButton(context);
     [Register("androidx/appcompat/widget/AppCompatImageView")]
     public class AppCompatImageView(Context context) : Android.Widget.ImageView(context);
     [Register("androidx/appcompat/widget/AppCompatRadioButton")]
-    public class AppCompatRadioButton(Context context) : Android.Widget.RadioButton(context);
+    public class AppCompatRadioButton(Context context) : Android.Widget.CompoundButton(context);
 
     /// <summary>A search box (an options-menu action view): a new query text, typed (the
     /// device's `type search ...`) or set in code, raises QueryTextChange.</summary>
@@ -125,16 +125,12 @@ namespace AndroidX.AppCompat.Widget
             query ??= "";
             if (query == Query) return;
             Query = query;
-            QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(true, query));
+            QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(query));
         }
 
         public void ClearFocus() { }
 
-        public class QueryTextChangeEventArgs(bool handled, string newText) : EventArgs
-        {
-            public bool Handled { get; set; } = handled;
-            public string NewText { get; } = newText;
-        }
+        public class QueryTextChangeEventArgs(string newText) : EventArgs { public string NewText { get; } = newText; }
     }
 
     /// <summary>Show puts it on the device (StandIn.Platform.Popup); choosing an item (the device's
@@ -142,8 +138,7 @@ namespace AndroidX.AppCompat.Widget
     public class PopupMenu : Java.Lang.Object
     {
         readonly Context _context;
-        public PopupMenu(Context context, View anchor) { _context = context; Anchor = anchor; }
-        internal View Anchor { get; }
+        public PopupMenu(Context context, View anchor) { _context = context; }
         public IMenu Menu { get; } = new Android.Views.Menu();
         public MenuInflater MenuInflater => new(_context);
         /// <summary>The menu on screen: Menu, or the submenu opened from it.</summary>
@@ -161,11 +156,7 @@ namespace AndroidX.AppCompat.Widget
             MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(item));
         }
 
-        public class MenuItemClickEventArgs(IMenuItem item) : EventArgs
-        {
-            public IMenuItem Item { get; } = item;
-            public bool Handled { get; set; } = true;
-        }
+        public class MenuItemClickEventArgs(IMenuItem item) : EventArgs { public IMenuItem Item { get; } = item; }
     }
 }
 
@@ -180,7 +171,11 @@ namespace AndroidX.Core.Content
             return new Android.Graphics.Drawables.Drawable(id);
         }
 
-        public static Android.Content.Res.ColorStateList GetColorStateList(Context context, int id) => Android.Content.Res.ColorStateList.Load(id);
+        public static Android.Content.Res.ColorStateList GetColorStateList(Context context, int id)
+        {
+            Platform.Res.GetResourceEntryName(id);
+            return new Android.Content.Res.ColorStateList();
+        }
     }
 }
 
@@ -286,7 +281,6 @@ namespace AndroidX.Core.Text
     public static class HtmlCompat
     {
         /// <summary>The text without its tags (ToString of the result).</summary>
-        public const int FromHtmlModeLegacy = 0;
         public static Android.Text.ISpanned FromHtml(string source, int flags) =>
             new Android.Text.PlainText(WebUtility.HtmlDecode(Regex.Replace(source, "<[^>]*>", "")));
     }

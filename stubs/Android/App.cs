@@ -8,7 +8,7 @@ using StandIn;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
@@ -27,7 +27,6 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class IntentFilterAttribute(string[] actions) : Attribute
     {
-        public string[] Actions { get; } = actions;
         public string[] Categories { get; set; }
         public string DataScheme { get; set; }
         public string DataHost { get; set; }
@@ -52,7 +51,7 @@ namespace Android.App
         internal int RequestCode = -1;
         internal Result ResultCode = Result.Canceled;
         internal Intent ResultData;
-        internal bool Resumed, Destroyed, IsRecreated;
+        internal bool Destroyed, IsRecreated;
         bool _menuBuilt;
         /// <summary>The options menu built by OnCreateOptionsMenu, or null if it returned false.</summary>
         internal IMenu OptionsMenu { get; private set; }
@@ -81,7 +80,6 @@ namespace Android.App
 
         internal void Resume()
         {
-            Resumed = true;
             OnResume();
             if (!_menuBuilt)
             {
@@ -95,7 +93,7 @@ namespace Android.App
         internal void Destroy()
         {
             if (Destroyed) return;
-            Destroyed = true; Resumed = false;
+            Destroyed = true;
             foreach (var d in Platform.Dialogs.Where(d => d.Context == this).ToList()) d.Dismiss();
             OnDestroy();
         }
@@ -157,7 +155,7 @@ namespace Android.App
     public class Dialog : Java.Lang.Object
     {
         public Dialog(Context context) { Context = context; }
-        public Context Context { get; }
+        internal Context Context { get; }
         /// <summary>The dialog's own view (content), if any.</summary>
         internal View View { get; set; }
         public Window Window { get; } = new();
@@ -182,15 +180,14 @@ namespace Android.App
         }
     }
 
-    public enum StartCommandResult { NotSticky = 2, Sticky = 1, RedeliverIntent = 3 }
-    [Flags] public enum StartCommandFlags { None = 0, Redelivery = 1, Retry = 2 }
+    public enum StartCommandResult { Sticky = 1 }
+    [Flags] public enum StartCommandFlags { None = 0 }
 
     /// <summary>Started and stopped through Context.StartService/StopService (StandIn.Platform.Services).</summary>
     public abstract class Service : Context
     {
         public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
         public abstract OS.IBinder OnBind(Intent intent);
-        public virtual void OnCreate() { }
         public virtual void OnDestroy() { }
         public virtual void OnTaskRemoved(Intent rootIntent) { }
         public void StopSelf() => Platform.StopService(GetType());
@@ -206,27 +203,25 @@ namespace Android.App
         public override string ToString() => string.IsNullOrEmpty(Text) ? Title : Title + " — " + Text;
     }
 
-    public enum NotificationImportance { Default = 3, High = 4 }
+    public enum NotificationImportance { High = 4 }
 
+    /// <summary>How notifications sound or vibrate is not shown on the device.</summary>
     public class NotificationChannel(string id, string name, NotificationImportance importance) : Java.Lang.Object
     {
-        public string Id { get; } = id;
         public string Description { get; set; }
-        internal bool Vibration { get; private set; }
-        public void EnableVibration(bool vibration) => Vibration = vibration;
+        public void EnableVibration(bool vibration) { }
         public void SetSound(Net.Uri sound, Media.AudioAttributes audioAttributes) { }
     }
 
     public class NotificationManager : Java.Lang.Object
     {
-        internal static HashSet<string> Channels { get; } = new();
-        public void CreateNotificationChannel(NotificationChannel channel) { lock (Channels) Channels.Add(channel.Id); }
+        public void CreateNotificationChannel(NotificationChannel channel) { }
     }
 }
 
 namespace Android.Media
 {
-    public enum RingtoneType { Ringtone = 1, Notification = 2, Alarm = 4 }
+    public enum RingtoneType { Notification = 2 }
     public enum AudioContentType { Sonification = 4 }
     public enum AudioUsageKind { Notification = 5 }
 
@@ -297,17 +292,13 @@ namespace FFImageLoading
         public void Initialize() { }
         /// <summary>Nothing is cached here: a completed task (it is Wait()ed on the UI thread).</summary>
         public Task InvalidateCacheAsync(Cache.CacheType cacheType) => Task.CompletedTask;
-        public Work.TaskParameter LoadString(string data, Work.DataEncodingType encoding = Work.DataEncodingType.RAW) => new(data);
+        public Work.TaskParameter LoadString(string data, Work.DataEncodingType encoding) => new(data);
     }
 
-    /// <summary>Loading into an image view: the view keeps the SVG text and the decode size.</summary>
+    /// <summary>Loading into an image view: the view keeps the SVG text.</summary>
     public static class TaskParameterExtensions
     {
-        public static void Into(this Work.TaskParameter parameters, Android.Widget.ImageView imageView)
-        {
-            imageView.Svg = parameters.Data;
-            imageView.SvgSize = parameters.Resolver is Svg.Platform.SvgDataResolver r ? (r.Width, r.Height) : default;
-        }
+        public static void Into(this Work.TaskParameter parameters, Android.Widget.ImageView imageView) => imageView.Svg = parameters.Data;
 
         public static Task IntoAsync(this Work.TaskParameter parameters, Android.Widget.ImageView imageView)
         {
@@ -319,27 +310,22 @@ namespace FFImageLoading
 
 namespace FFImageLoading.Work
 {
-    public enum DataEncodingType { RAW = 0, Raw = 0 }
+    public enum DataEncodingType { Raw = 0 }
     public interface IDataResolver { }
 
     public class TaskParameter(string data)
     {
         internal string Data { get; } = data;
-        internal IDataResolver Resolver { get; private set; }
-        public TaskParameter WithCustomDataResolver(IDataResolver resolver) { Resolver = resolver; return this; }
+        public TaskParameter WithCustomDataResolver(IDataResolver resolver) => this;
     }
 }
 
 namespace FFImageLoading.Svg.Platform
 {
-    public class SvgDataResolver(int vectorWidth, int vectorHeight) : Work.IDataResolver
-    {
-        internal int Width { get; } = vectorWidth;
-        internal int Height { get; } = vectorHeight;
-    }
+    public class SvgDataResolver(int vectorWidth, int vectorHeight) : Work.IDataResolver;
 }
 
 namespace FFImageLoading.Cache
 {
-    public enum CacheType { Memory, Disk, All }
+    public enum CacheType { All = 2 }
 }

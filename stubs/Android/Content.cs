@@ -39,14 +39,8 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent) => Platform.StartActivity(intent, null, -1);
 
         /// <summary>Services run on the UI thread: created once, OnStartCommand for each start.</summary>
-        public ComponentName StartService(Intent service) { Platform.StartService(service); return new(service.ComponentType); }
-        public ComponentName StartForegroundService(Intent service) => StartService(service);
+        public void StartForegroundService(Intent service) => Platform.StartService(service);
         public bool StopService(Intent name) => Platform.StopService(name.ComponentType);
-    }
-
-    public sealed class ComponentName(Type type) : Java.Lang.Object
-    {
-        internal Type Type { get; } = type;
     }
 
     [Flags]
@@ -63,13 +57,13 @@ namespace Android.Content
         public Intent(Context packageContext, Type type) { ComponentType = type; }
         public Intent(string action, Net.Uri uri) { Action = action; Data = uri; }
         /// <summary>The activity class this intent starts; null for a system action.</summary>
-        public Type ComponentType { get; private set; }
-        public string Action { get; private set; }
+        internal Type ComponentType { get; }
+        internal string Action { get; private set; }
         public Net.Uri Data { get; set; }
-        public ActivityFlags Flags { get; private set; }
         public Intent SetAction(string action) { Action = action; return this; }
-        public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
-        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
+        /// <summary>How the started screen joins the tasks does not matter here.</summary>
+        public Intent SetFlags(ActivityFlags flags) => this;
+        public Intent AddFlags(ActivityFlags flags) => this;
         public Intent PutExtra(string name, string value) { _extras[name] = value; return this; }
         public Intent PutExtra(string name, int value) { _extras[name] = value; return this; }
         public Intent PutExtra(string name, double value) { _extras[name] = value; return this; }
@@ -101,7 +95,7 @@ namespace Android.Content
 
     /// <summary>One store per name, kept in {data}/shared_prefs/{name}.json. The same peer is handed
     /// out until someone disposes it (its Handle then reads zero; the data stays).</summary>
-    public sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
+    internal sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
     {
         static readonly Dictionary<string, SharedPreferences> _open = new();
         readonly Dictionary<string, object> _values;
@@ -175,16 +169,16 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+    public enum ScreenOrientation { Unspecified = -1, Portrait = 1 }
     [Flags] public enum ConfigChanges { KeyboardHidden = 0x20, Orientation = 0x80, ScreenSize = 0x400 }
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2 }
+    public enum LaunchMode { SingleTask = 2 }
     [Flags] public enum ForegroundService { TypeDataSync = 1 }
 }
 
 namespace Android.Content.Res
 {
-    public enum Orientation { Undefined = 0, Portrait = 1, Landscape = 2 }
-    [Flags] public enum UiMode { NightUndefined = 0, NightNo = 16, NightYes = 32, NightMask = 48 }
+    public enum Orientation { Portrait = 1, Landscape = 2 }
+    [Flags] public enum UiMode { NightNo = 16 }
 
     public class Configuration : Java.Lang.Object
     {
@@ -223,13 +217,12 @@ namespace Android.Content.Res
         public void UpdateConfiguration(Configuration config, Util.DisplayMetrics metrics) => Configuration = config;
 
         public string GetResourceEntryName(int id) => _byId.TryGetValue(id, out var e) ? e.name : throw new NotFoundException(id);
-        public string GetResourceTypeName(int id) => _byId.TryGetValue(id, out var e) ? e.type : throw new NotFoundException(id);
         public int GetIdentifier(string name, string defType, string defPackage) =>
             _byName.GetValueOrDefault((defType, name.ToLowerInvariant()));
 
         string Language => (Configuration.Locale ?? Java.Util.Locale.Default).Language;
 
-        public string GetString(int id)
+        internal string GetString(int id)
         {
             var name = GetResourceEntryName(id);
             return Strings(Language == "el" ? "values" : "values-" + Language).GetValueOrDefault(name)
@@ -268,14 +261,6 @@ namespace Android.Content.Res
             return sb.ToString();
         }
 
-        /// <summary>A colour given in values (colors.xml), or null if it is a file resource.</summary>
-        internal string ColorValue(int id)
-        {
-            var name = GetResourceEntryName(id);
-            var file = Path.Combine(_dir, "values", "colors.xml");
-            return File.Exists(file) ? XDocument.Load(file).Root!.Elements("color").FirstOrDefault(e => (string)e.Attribute("name") == name)?.Value.Trim() : null;
-        }
-
         /// <summary>The XML of a layout or menu resource.</summary>
         internal XElement Xml(int id)
         {
@@ -310,19 +295,17 @@ namespace Android.OS
         public bool IsIgnoringBatteryOptimizations(string packageName) => false;
     }
 
-    /// <summary>Records the last vibration (ms) for the device.</summary>
+    /// <summary>The device does not show vibrations.</summary>
     public class Vibrator : Java.Lang.Object
     {
-        internal static long Last { get; private set; }
-        public void Vibrate(VibrationEffect vibe) => Last = vibe.Milliseconds;
-        public void Vibrate(long milliseconds) => Last = milliseconds;
+        public void Vibrate(VibrationEffect vibe) { }
+        public void Vibrate(long milliseconds) { }
     }
 
     public class VibrationEffect : Java.Lang.Object
     {
-        VibrationEffect(long milliseconds) { Milliseconds = milliseconds; }
-        internal long Milliseconds { get; }
-        public static VibrationEffect CreateOneShot(long milliseconds, int amplitude) => new(milliseconds);
+        VibrationEffect() { }
+        public static VibrationEffect CreateOneShot(long milliseconds, int amplitude) => new();
     }
 }
 
@@ -333,7 +316,7 @@ namespace Android.Net
         readonly string _text;
         Uri(string text) { _text = text; }
         public static Uri Parse(string uriString) => new(uriString);
-        public string Scheme => _text.Contains(':') ? _text[.._text.IndexOf(':')] : null;
+        internal string Scheme => _text.Contains(':') ? _text[.._text.IndexOf(':')] : null;
 
         /// <summary>The decoded value of the first key=value in the query, or null.</summary>
         public string GetQueryParameter(string key)

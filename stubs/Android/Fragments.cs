@@ -25,8 +25,8 @@ namespace AndroidX.Fragment.App
         public FragmentActivity Activity { get; internal set; }
         public Android.Content.Res.Resources Resources => Platform.Res;
         public FragmentManager ChildFragmentManager => _children ??= new FragmentManager(() => Activity);
-        public View View { get; private set; }
-        public string Tag { get; internal set; }
+        internal View View { get; private set; }
+        internal string Tag { get; set; }
         public virtual bool UserVisibleHint { get; set; } = true;
         public string GetString(int resId) => Platform.Res.GetString(resId);
 
@@ -139,7 +139,7 @@ namespace AndroidX.ViewPager.Widget
             }
         }
 
-        public int CurrentItem { get; private set; }
+        internal int CurrentItem { get; private set; }
         public event EventHandler<PageSelectedEventArgs> PageSelected;
         public void AddOnPageChangeListener(IOnPageChangeListener listener) => _listeners.Add(listener);
 
@@ -185,8 +185,6 @@ namespace AndroidX.ViewPager.Widget
 
         public interface IOnPageChangeListener : IJavaObject
         {
-            void OnPageScrollStateChanged(int state);
-            void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels);
             void OnPageSelected(int position);
         }
 
@@ -218,7 +216,7 @@ namespace Google.Android.Material.Tabs
         {
             tab.Position = _tabs.Count;
             _tabs.Add(tab);
-            _strip.AddView(tab.View, new global::Android.Widget.LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent));
+            _strip.AddView(tab.View, new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.MatchParent));
             if (SelectedTabPosition < 0) Select(tab.Position);
         }
 
@@ -249,8 +247,6 @@ namespace Google.Android.Material.Tabs
 
         public class TabLayoutOnPageChangeListener(TabLayout tabLayout) : Java.Lang.Object, ViewPager.IOnPageChangeListener
         {
-            public void OnPageScrollStateChanged(int state) { }
-            public void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels) { }
             public void OnPageSelected(int position) => tabLayout.Select(position);
         }
     }

@@ -1,9 +1,7 @@
-// Stand-in for Android.Graphics (colours, paint, a canvas that keeps the texts drawn on it),
+// Stand-in for Android.Graphics (colours, paint, a canvas that draws nothing),
 // Android.Graphics.Drawables (resource, colour and state-list drawables), ColorStateList and the
 // property animator (Android.Animation.ObjectAnimator: the end value is set at once).
 using System.Globalization;
-using System.Xml.Linq;
-using StandIn;
 
 namespace Android.Graphics
 {
@@ -33,12 +31,10 @@ namespace Android.Graphics
         public static Color MediumSeaGreen => new(unchecked((int)0xFF3CB371));
         public static Color RoyalBlue => new(unchecked((int)0xFF4169E1));
         public static Color LightCoral => new(unchecked((int)0xFFF08080));
-
-        public override string ToString() => $"#{_argb:X8}";
     }
 
     [Flags]
-    public enum PaintFlags { Left = 0, AntiAlias = 1, UnderlineText = 8, StrikeThruText = 16 }
+    public enum PaintFlags { Left = 0, AntiAlias = 1, StrikeThruText = 16 }
 
     public class Paint : Java.Lang.Object
     {
@@ -48,7 +44,7 @@ namespace Android.Graphics
         public int Alpha { get; set; } = 255;
         public Align TextAlign { get; set; }
 
-        public enum Align { Left, Center, Right }
+        public enum Align { Left, Right }
     }
 
     public class Rect(int left, int top, int right, int bottom) : Java.Lang.Object
@@ -60,21 +56,14 @@ namespace Android.Graphics
         public int Bottom { get; set; } = bottom;
     }
 
-    public class RectF(float left, float top, float right, float bottom) : Java.Lang.Object
-    {
-        public float Left { get; set; } = left;
-        public float Top { get; set; } = top;
-        public float Right { get; set; } = right;
-        public float Bottom { get; set; } = bottom;
-    }
+    public class RectF(float left, float top, float right, float bottom) : Java.Lang.Object;
 
-    /// <summary>Nothing is rasterised: the canvas keeps the texts drawn on it, in order.</summary>
+    /// <summary>Nothing is rasterised (the device shows no pixels).</summary>
     public class Canvas : Java.Lang.Object
     {
-        internal List<string> Texts { get; } = new();
         public void DrawRect(RectF rect, Paint paint) { }
         public void DrawRect(Rect rect, Paint paint) { }
-        public void DrawText(string text, float x, float y, Paint paint) => Texts.Add(text);
+        public void DrawText(string text, float x, float y, Paint paint) { }
     }
 }
 
@@ -86,45 +75,27 @@ namespace Android.Graphics.Drawables
         internal Drawable(int resId) { ResId = resId; }
         protected Drawable() { }
         internal int ResId { get; }
-        internal int Alpha { get; private set; } = 255;
         public Rect Bounds { get; set; } = new();
         public void SetBounds(int left, int top, int right, int bottom) => Bounds = new Rect(left, top, right, bottom);
-        public void SetAlpha(int alpha) => Alpha = alpha;
+        public void SetAlpha(int alpha) { }
         public virtual void Draw(Canvas canvas) { }
     }
 
-    public class ColorDrawable(Color color) : Drawable
-    {
-        public Color Color { get; } = color;
-    }
+    /// <summary>Colours are not shown on the device (backgrounds show by resource name).</summary>
+    public class ColorDrawable(Color color) : Drawable;
 
     public class StateListDrawable : Drawable
     {
-        internal List<(int[] states, Drawable drawable)> States { get; } = new();
-        public void AddState(int[] stateSet, Drawable drawable) => States.Add((stateSet, drawable));
+        public void AddState(int[] stateSet, Drawable drawable) { }
     }
 }
 
 namespace Android.Content.Res
 {
-    /// <summary>A colour selector resource (res/color): its default colour is the item without a state.</summary>
+    /// <summary>A colour selector resource (res/color); text colours are not shown on the device.</summary>
     public class ColorStateList : Java.Lang.Object
     {
-        static readonly XNamespace Android = "http://schemas.android.com/apk/res/android";
-        internal ColorStateList(int defaultColor) { DefaultColor = defaultColor; }
-        public int DefaultColor { get; }
-
-        internal static ColorStateList Load(int id)
-        {
-            var value = Platform.Res.ColorValue(id);
-            if (value == null)
-            {
-                var items = Platform.Res.Xml(id).Elements("item").ToList();
-                var plain = items.LastOrDefault(i => !i.Attributes().Any(a => a.Name.LocalName.StartsWith("state_"))) ?? items.Last();
-                value = (string)plain.Attribute(Android + "color");
-            }
-            return new ColorStateList(Graphics.Color.ParseColor(value));
-        }
+        internal ColorStateList() { }
     }
 }
 

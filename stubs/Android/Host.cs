@@ -23,8 +23,6 @@ namespace StandIn
             _thread.Start();
         }
 
-        public bool IsUiThread => Thread.CurrentThread == _thread;
-
         public override void Post(SendOrPostCallback d, object state)
         {
             Interlocked.Increment(ref _pending);
@@ -33,7 +31,7 @@ namespace StandIn
 
         public override void Send(SendOrPostCallback d, object state)
         {
-            if (IsUiThread) { d(state); return; }
+            if (Thread.CurrentThread == _thread) { d(state); return; }
             Exception error = null;
             using var done = new ManualResetEventSlim();
             Post(_ => { try { d(state); } catch (Exception e) { error = e; } finally { done.Set(); } }, null);
@@ -80,10 +78,10 @@ namespace StandIn
     public static class Platform
     {
         public static UiLoop Loop { get; } = new();
-        public static Assembly App { get; private set; }
-        public static string DataDir { get; private set; }
+        internal static Assembly App { get; private set; }
+        internal static string DataDir { get; private set; }
         public static Resources Res { get; private set; }
-        public static Application Application { get; private set; }
+        internal static Application Application { get; private set; }
 
         /// <summary>The task's activities, bottom first.</summary>
         public static List<Activity> Stack { get; } = new();
@@ -95,7 +93,7 @@ namespace StandIn
         /// <summary>Running services by class.</summary>
         public static Dictionary<Type, Service> Services { get; } = new();
         /// <summary>How the phone is held (the device's rotate turns it).</summary>
-        public static Android.Content.Res.Orientation DeviceOrientation { get; private set; } = Android.Content.Res.Orientation.Portrait;
+        internal static Android.Content.Res.Orientation DeviceOrientation { get; private set; } = Android.Content.Res.Orientation.Portrait;
         /// <summary>Toasts, snackbars, screens started outside the app, in order ("toast: ...").</summary>
         public static ConcurrentQueue<string> Events { get; } = new();
         public static ConcurrentBag<Exception> Crashes { get; private set; } = new();
@@ -206,12 +204,8 @@ namespace StandIn
         }
 
         /// <summary>The orientation an activity runs in: its manifest's, else the device's.</summary>
-        internal static Android.Content.Res.Orientation OrientationFor(Activity a) => a.Manifest?.ScreenOrientation switch
-        {
-            Android.Content.PM.ScreenOrientation.Portrait => Android.Content.Res.Orientation.Portrait,
-            Android.Content.PM.ScreenOrientation.Landscape => Android.Content.Res.Orientation.Landscape,
-            _ => DeviceOrientation,
-        };
+        internal static Android.Content.Res.Orientation OrientationFor(Activity a) =>
+            a.Manifest?.ScreenOrientation == Android.Content.PM.ScreenOrientation.Portrait ? Android.Content.Res.Orientation.Portrait : DeviceOrientation;
 
         /// <summary>Turns the phone: the activity on top gets OnConfigurationChanged if it declares
         /// orientation changes, else it is created again.</summary>
@@ -241,7 +235,6 @@ namespace StandIn
                 if (!Services.TryGetValue(intent.ComponentType, out var s))
                 {
                     Services[intent.ComponentType] = s = (Service)Activator.CreateInstance(intent.ComponentType);
-                    s.OnCreate();
                 }
                 s.OnStartCommand(intent, Android.App.StartCommandFlags.None, 1);
             });

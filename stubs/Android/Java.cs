@@ -59,7 +59,7 @@ namespace Java.IO
 {
     public class File : Java.Lang.Object
     {
-        public File(string path) { AbsolutePath = System.IO.Path.GetFullPath(path); }
+        internal File(string path) { AbsolutePath = System.IO.Path.GetFullPath(path); }
         public string AbsolutePath { get; }
     }
 }
@@ -84,7 +84,7 @@ namespace Android.Runtime
 
     /// <summary>Java name of a stand-in class, e.g. "androidx/appcompat/widget/AppCompatTextView".</summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
-    public sealed class RegisterAttribute(string name) : Attribute { public string Name { get; } = name; }
+    internal sealed class RegisterAttribute(string name) : Attribute { public string Name { get; } = name; }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute { }
@@ -136,7 +136,7 @@ namespace Java.Interop
         }
 
         /// <summary>Calls Java.Interop.__TypeRegistrations.RegisterPackages() of an assembly, if it has one.</summary>
-        public static void RegisterAssembly(Assembly assembly)
+        internal static void RegisterAssembly(Assembly assembly)
         {
             assembly.GetType("Java.Interop.__TypeRegistrations")
                 ?.GetMethod("RegisterPackages", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)

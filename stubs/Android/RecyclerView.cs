@@ -18,19 +18,17 @@ namespace AndroidX.RecyclerView.Widget
         readonly List<ViewHolder> _holders = new();
         Adapter _adapter;
         ItemAnimator _itemAnimator = new DefaultItemAnimator();
-        internal LayoutManager Layout { get; private set; }
-        internal List<ItemDecoration> Decorations { get; } = new();
         internal ItemTouchHelper TouchHelper { get; set; }
 
         public RecyclerView(Context context) : base(context) { }
 
         public bool HasFixedSize { get; set; }
-        internal IReadOnlyList<ViewHolder> Holders => _holders;
 
-        public void SetLayoutManager(LayoutManager layout) => Layout = layout;
+        /// <summary>Rows are stacked whatever the layout manager (the device lists them).</summary>
+        public void SetLayoutManager(LayoutManager layout) { }
         public void SetItemAnimator(ItemAnimator animator) => _itemAnimator = animator;
         public ItemAnimator GetItemAnimator() => _itemAnimator;
-        public void AddItemDecoration(ItemDecoration decor) => Decorations.Add(decor);
+        public void AddItemDecoration(ItemDecoration decor) { }
         public void ScrollToPosition(int position) { }
 
         public void SetAdapter(Adapter adapter)
@@ -159,16 +157,13 @@ namespace AndroidX.RecyclerView.Widget
     public class LinearLayoutManager(Context context, int orientation, bool reverseLayout) : RecyclerView.LayoutManager
     {
         public const int Vertical = 1;
-        internal int Orientation { get; } = orientation;
     }
 
     /// <summary>Any span count is taken (the app's settings may give 0).</summary>
     public class GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout)
         : LinearLayoutManager(context, orientation, reverseLayout)
     {
-        internal int SpanCount { get; } = spanCount;
-        internal SpanSizeLookup Spans { get; private set; }
-        public void SetSpanSizeLookup(SpanSizeLookup spanSizeLookup) => Spans = spanSizeLookup;
+        public void SetSpanSizeLookup(SpanSizeLookup spanSizeLookup) { }
 
         public abstract class SpanSizeLookup : Java.Lang.Object
         {

@@ -12,7 +12,7 @@ namespace Android.Views
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 
     [Flags]
-    public enum GravityFlags { NoGravity = 0, Left = 3, Top = 48, Right = 5, Bottom = 80, Start = 8388611, End = 8388613, CenterHorizontal = 1, CenterVertical = 16, Center = 17 }
+    public enum GravityFlags { Top = 48, Bottom = 80, Start = 8388611, End = 8388613, Center = 17 }
 
     public interface IViewParent : Runtime.IJavaObject { }
 
@@ -29,7 +29,6 @@ namespace Android.Views
         public float ScaleX { get; set; } = 1;
         public float ScaleY { get; set; } = 1;
         public float Alpha { get; set; } = 1;
-        public float Rotation { get; set; }
         public float Elevation { get; set; }
         public Java.Lang.Object Tag { get; set; }
         public Graphics.Drawables.Drawable Background { get; set; }
@@ -42,8 +41,6 @@ namespace Android.Views
         public int Right => Left + Width;
         public int Bottom => Top + Height;
         public OS.IBinder WindowToken => Parent != null ? OS.Binder.Token : null;
-        /// <summary>The last view animation started on it (its end state is not kept, as on Android).</summary>
-        internal Animations.Animation Animation { get; private set; }
 
         public event EventHandler Click;
         public event EventHandler<LongClickEventArgs> LongClick;
@@ -62,20 +59,19 @@ namespace Android.Views
         public bool PerformLongClick()
         {
             if (LongClick == null) return false;
-            var e = new LongClickEventArgs(true);
-            LongClick(this, e);
-            return e.Handled;
+            LongClick(this, new LongClickEventArgs());
+            return true;
         }
 
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
         public virtual View FindViewById(int id) => Id == id ? this : null;
 
         public float GetY() => Top + TranslationY;
-        public void SetY(float y) => TranslationY = y - Top;
+        internal void SetY(float y) => TranslationY = y - Top;
 
         public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : new Graphics.Drawables.Drawable(resid);
         public void SetBackgroundColor(Graphics.Color color) => Background = new Graphics.Drawables.ColorDrawable(color);
-        public void StartAnimation(Animations.Animation animation) => Animation = animation;
+        public void StartAnimation(Animations.Animation animation) { }
 
         public ViewPropertyAnimator Animate() => new(this);
 
@@ -85,7 +81,7 @@ namespace Android.Views
             Visibility = attr("visibility") switch { "gone" => ViewStates.Gone, "invisible" => ViewStates.Invisible, _ => ViewStates.Visible };
         }
 
-        public class LongClickEventArgs(bool handled) : EventArgs { public bool Handled { get; set; } = handled; }
+        public class LongClickEventArgs : EventArgs { }
     }
 
     public class ViewGroup : View, IViewParent
@@ -146,8 +142,8 @@ namespace Android.Views
         }
     }
 
-    /// <summary>Applies the end values at once (the animation has run); the end action runs next
-    /// on the UI thread, whether or not Start is called.</summary>
+    /// <summary>Applies the end values the app reads back at once (the animation has run); the end
+    /// action runs next on the UI thread, whether or not Start is called.</summary>
     public sealed class ViewPropertyAnimator : Java.Lang.Object
     {
         readonly View _view;
@@ -155,7 +151,7 @@ namespace Android.Views
         public ViewPropertyAnimator TranslationX(float value) { _view.TranslationX = value; return this; }
         public ViewPropertyAnimator TranslationY(float value) { _view.TranslationY = value; return this; }
         public ViewPropertyAnimator Alpha(float value) { _view.Alpha = value; return this; }
-        public ViewPropertyAnimator Rotation(float value) { _view.Rotation = value; return this; }
+        public ViewPropertyAnimator Rotation(float value) => this;
         public ViewPropertyAnimator SetDuration(long duration) => this;
         public ViewPropertyAnimator SetInterpolator(Animation.ITimeInterpolator value) => this;
         public ViewPropertyAnimator WithEndAction(Java.Lang.IRunnable runnable) { Platform.Loop.Post(runnable.Run); return this; }
@@ -216,7 +212,7 @@ namespace Android.Views
 
     public class InflateException(string message) : Exception(message);
 
-    public enum ShowAsAction { Never = 0, IfRoom = 1, Always = 2, WithText = 4, CollapseActionView = 8 }
+    public enum ShowAsAction { IfRoom = 1 }
 
     public interface IMenuItem : Runtime.IJavaObject
     {
@@ -247,13 +243,12 @@ namespace Android.Views
         public Java.Lang.ICharSequence TitleFormatted { get; private set; } = new Text.PlainText(title);
         public bool IsVisible { get; private set; } = visible;
         public View ActionView { get; internal set; }
-        internal bool ActionViewExpanded { get; set; }
         public bool HasSubMenu => SubMenu != null;
         public IMenu SubMenu { get; internal set; }
         public IMenuItem SetTitle(Java.Lang.ICharSequence title) { TitleFormatted = title; return this; }
         public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
         public void SetShowAsAction(ShowAsAction actionEnum) { }
-        public bool CollapseActionView() { ActionViewExpanded = false; return ActionView != null; }
+        public bool CollapseActionView() => ActionView != null;
     }
 
     internal sealed class Menu : Java.Lang.Object, IMenu
@@ -304,11 +299,9 @@ namespace Android.Views
     {
         internal Window(View decorView = null) { DecorView = decorView; }
         public View DecorView { get; }
-        public GravityFlags Gravity { get; private set; }
-        /// <summary>Width and height set by SetLayout (0 = as the content wants).</summary>
-        internal (int width, int height) Layout { get; private set; }
-        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
-        public void SetLayout(int width, int height) => Layout = (width, height);
+        /// <summary>Where and how large the window is does not change what it shows here.</summary>
+        public void SetGravity(GravityFlags gravity) { }
+        public void SetLayout(int width, int height) { }
     }
 
     public interface IWindowManager : Runtime.IJavaObject
@@ -336,8 +329,7 @@ namespace Android.Views.Animations
     /// <summary>A view animation resource; it changes nothing that the app reads back.</summary>
     public class Animation : Java.Lang.Object
     {
-        internal Animation(int resId) { ResId = resId; }
-        internal int ResId { get; }
+        internal Animation() { }
     }
 
     public static class AnimationUtils
@@ -345,7 +337,7 @@ namespace Android.Views.Animations
         public static Animation LoadAnimation(Context context, int id)
         {
             Platform.Res.GetResourceEntryName(id);
-            return new Animation(id);
+            return new Animation();
         }
     }
 
@@ -355,7 +347,7 @@ namespace Android.Views.Animations
 
 namespace Android.Views.InputMethods
 {
-    [Flags] public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1, NotAlways = 2 }
+    [Flags] public enum HideSoftInputFlags { }
 
     /// <summary>There is no soft keyboard: hiding it always succeeds.</summary>
     public class InputMethodManager : Java.Lang.Object
@@ -369,7 +361,7 @@ namespace Android.Text
     public interface ISpanned : Java.Lang.ICharSequence { }
 
     [Flags]
-    public enum InputTypes { ClassText = 1, ClassNumber = 2, NumberFlagDecimal = 8192, TextFlagCapCharacters = 4096 }
+    public enum InputTypes { ClassText = 1, TextFlagCapCharacters = 4096 }
 
     /// <summary>A char sequence holding plain text.</summary>
     internal sealed class PlainText(string text) : Java.Lang.Object, ISpanned
@@ -377,13 +369,7 @@ namespace Android.Text
         public override string ToString() => text;
     }
 
-    public class TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after) : EventArgs
-    {
-        public IEnumerable<char> Text { get; } = text;
-        public int Start { get; } = start;
-        public int BeforeCount { get; } = before;
-        public int AfterCount { get; } = after;
-    }
+    public class TextChangedEventArgs : EventArgs { }
 
     public class AfterTextChangedEventArgs : EventArgs { }
 }

@@ -17,9 +17,8 @@ namespace Android.Widget
             get => _text;
             set
             {
-                var before = _text;
                 _text = value ?? "";
-                TextChanged?.Invoke(this, new Text.TextChangedEventArgs(_text, 0, before.Length, _text.Length));
+                TextChanged?.Invoke(this, new Text.TextChangedEventArgs());
                 AfterTextChanged?.Invoke(this, new Text.AfterTextChangedEventArgs());
             }
         }
@@ -30,13 +29,11 @@ namespace Android.Widget
         public float TextSize { get; set; } = 14;
         public GravityFlags Gravity { get; set; }
         public Graphics.PaintFlags PaintFlags { get; set; }
-        /// <summary>The text colour: a colour, or the default colour of a colour state list.</summary>
-        internal int TextColor { get; private set; } = unchecked((int)0xFF000000);
-        internal int Lines { get; private set; }
 
-        public void SetTextColor(Graphics.Color color) => TextColor = color;
-        public void SetTextColor(Content.Res.ColorStateList colors) => TextColor = colors.DefaultColor;
-        public void SetLines(int lines) => Lines = lines;
+        /// <summary>Colours and line counts are not shown on the device.</summary>
+        public void SetTextColor(Graphics.Color color) { }
+        public void SetTextColor(Content.Res.ColorStateList colors) { }
+        public void SetLines(int lines) { }
 
         public event EventHandler<Text.TextChangedEventArgs> TextChanged;
         public event EventHandler<Text.AfterTextChangedEventArgs> AfterTextChanged;
@@ -53,10 +50,9 @@ namespace Android.Widget
     public class EditText : TextView
     {
         public EditText(Context context) : base(context) { }
-        internal int Selection { get; private set; }
-        internal bool SelectAllOnFocus { get; private set; }
-        public void SetSelection(int index) => Selection = index <= Text.Length ? index : throw new IndexOutOfRangeException($"setSelection({index}) out of range");
-        public void SetSelectAllOnFocus(bool selectAllOnFocus) => SelectAllOnFocus = selectAllOnFocus;
+        /// <summary>There is no cursor; a position past the text throws, as on Android.</summary>
+        public void SetSelection(int index) { if (index > Text.Length) throw new IndexOutOfRangeException($"setSelection({index}) out of range"); }
+        public void SetSelectAllOnFocus(bool selectAllOnFocus) { }
     }
     public class Button : TextView
     {
@@ -76,7 +72,7 @@ namespace Android.Widget
             {
                 if (_checked == value) return;
                 _checked = value;
-                CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+                CheckedChange?.Invoke(this, new CheckedChangeEventArgs());
             }
         }
 
@@ -95,20 +91,15 @@ namespace Android.Widget
             _checked = attr("checked") == "true";
         }
 
-        public class CheckedChangeEventArgs(bool isChecked) : EventArgs { public bool IsChecked { get; } = isChecked; }
+        public class CheckedChangeEventArgs : EventArgs { }
     }
-
-    public class CheckBox : CompoundButton { public CheckBox(Context context) : base(context) { } }
-    public class RadioButton : CompoundButton { public RadioButton(Context context) : base(context) { } }
 
     public class ImageView : View
     {
         public ImageView(Context context) : base(context) { }
-        /// <summary>What it shows when loaded through ImageService: the SVG text and its decode size.</summary>
+        /// <summary>What it shows when loaded through ImageService: the SVG text.</summary>
         internal string Svg { get; set; }
-        internal (int width, int height) SvgSize { get; set; }
-        internal ScaleType Scale { get; private set; }
-        public void SetScaleType(ScaleType scaleType) => Scale = scaleType;
+        public void SetScaleType(ScaleType scaleType) { }
 
         public sealed class ScaleType : Java.Lang.Object
         {
@@ -120,7 +111,6 @@ namespace Android.Widget
     public class LinearLayout : ViewGroup
     {
         public LinearLayout(Context context) : base(context) { }
-        public new class LayoutParams(int width, int height) : MarginLayoutParams(width, height);
     }
 
     public class FrameLayout : ViewGroup
@@ -152,17 +142,13 @@ namespace Android.Widget
             if (value < MinValue || value > MaxValue) throw new ArgumentOutOfRangeException(nameof(value), $"{value} is not within {MinValue}..{MaxValue}");
             int old = Value;
             Value = value;
-            if (old != value) ValueChanged?.Invoke(this, new ValueChangeEventArgs(old, value));
+            if (old != value) ValueChanged?.Invoke(this, new ValueChangeEventArgs());
         }
 
-        public class ValueChangeEventArgs(int oldVal, int newVal) : EventArgs
-        {
-            public int OldVal { get; } = oldVal;
-            public int NewVal { get; } = newVal;
-        }
+        public class ValueChangeEventArgs : EventArgs { }
     }
 
-    public enum ToastLength { Short = 0, Long = 1 }
+    public enum ToastLength { Short = 0 }
 
     /// <summary>Shown = recorded on the device ("toast: text").</summary>
     public class Toast : Java.Lang.Object

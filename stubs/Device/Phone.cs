@@ -47,7 +47,7 @@ namespace StandIn
         public int Id(string name) => Platform.Res.GetIdentifier(name, "id", null) is int id && id != 0
             ? id : throw new DeviceException($"no id named {name}");
 
-        public string IdName(int id)
+        static string IdName(int id)
         {
             try { return id == 0 ? null : id == Android.Resource.Id.Content ? "content" : Platform.Res.GetResourceEntryName(id); }
             catch (Exception) { return null; }
