@@ -7,6 +7,7 @@ using PelvaNo.Activities_Optimized;
 using PelvaNo.Helpers;
 using StandIn;
 using Xunit;
+using static PelvaNo.Tests.App.AppSession;
 
 namespace PelvaNo.Tests.App;
 
@@ -18,17 +19,7 @@ public class PhoneCollection { }
 [Collection("Phone")]
 public class AppStartTests
 {
-    internal static string NewDataDir() => Directory.CreateTempSubdirectory("pelvano-app-").FullName;
-
     static string Subtitle(Phone phone) => ((AppCompatActivity)phone.Activity).SupportActionBar.Subtitle;
-
-    /// <summary>Parameters from the login menu: server address, then save.</summary>
-    internal static void SetServer(Phone phone, string address)
-    {
-        phone.Menu("menuParameters");
-        phone.Type("txtIpAddress", address);
-        phone.Menu("action_save");
-    }
 
     [Fact]
     public void Start_ShowsSplashVersion_WritesFirstRunDefaults_OpensLogin()

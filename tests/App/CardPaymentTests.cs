@@ -10,7 +10,7 @@ using PelvaNo.Services;
 using StandIn;
 using Stubs.EftPos;
 using Xunit;
-using static PelvaNo.Tests.App.ServerJobsTests;
+using static PelvaNo.Tests.App.AppSession;
 
 namespace PelvaNo.Tests.App;
 
@@ -21,8 +21,6 @@ namespace PelvaNo.Tests.App;
 [Collection("Phone")]
 public class CardPaymentTests
 {
-    static readonly HttpClient Http = new();
-
     /// <summary>The EFT-POS stand-in on free ports, set up as the seed's rows say (paired, API key),
     /// and a server whose rows point at it.</summary>
     static async Task<(ServerHost server, EftPosStandIn eft)> Start()
@@ -32,21 +30,17 @@ public class CardPaymentTests
         eft.SetTable("102", 17m);
         var seed = Regex.Replace(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")), "(Port\":)(509\\d)",
             m => m.Groups[1].Value + (m.Groups[2].Value switch { "5091" => eft.TerminalPort, "5092" => eft.RegisterPort, _ => eft.HttpPort }));
-        var path = Path.Combine(AppStartTests.NewDataDir(), "seed.json");
+        var path = Path.Combine(NewDataDir(), "seed.json");
         File.WriteAllText(path, seed);
         var server = await ServerHost.StartAsync(0, path);
-        (await Http.PostAsJsonAsync(new Uri(server.BaseAddress, "api/Order/"), new
-        {
-            UserID = 2, Username = "waiter", TableName = "2",
-            OrderContent = new object[] { new { InventoryItemID = 1, Name = "Τζατζίκι", Quantity = 2m, Price = 4.5m, VatValue = 13m }, new { InventoryItemID = 2, Name = "Χωριάτικη σαλάτα", Quantity = 1m, Price = 8m, VatValue = 13m } }
-        })).EnsureSuccessStatusCode();
+        await Order(server, "2", Starters);
         return (server, eft);
     }
 
     /// <summary>Long press on table 2, Card, the terminal picker (EftPosID setting 0) on the row.</summary>
     static Phone PayByCard(ServerHost server, int row)
     {
-        var phone = AppSession.Login(server, "admin", "1234", p => p.Type("txtEftPosID", "0"));
+        var phone = Login(server, "admin", "1234", p => p.Type("txtEftPosID", "0"));
         phone.Long("\"2\"");
         phone.Popup("menuCard");
         phone.Pick(row - 1);
@@ -55,9 +49,9 @@ public class CardPaymentTests
         return phone;
     }
 
-    static void Until(Phone phone, Func<bool> done)
+    static void Until(Phone phone, Func<bool> done, int ms = 5000)
     {
-        for (int i = 0; i < 100 && !done(); i++) phone.Wait(50);
+        for (int i = 0; i < ms / 50 && !done(); i++) phone.Wait(50);
         Assert.True(done());
     }
 
@@ -141,7 +135,7 @@ public class CardPaymentTests
         var (server, eft) = await Start();
         await using var _ = server;
         await using var __ = eft;
-        var phone = AppSession.Login(server, "admin", "1234");
+        var phone = Login(server, "admin", "1234");
         var other = await PushError(server, 2, true);
         phone.Wait(7500);
         Assert.False(BannerHelper.IsBannerVisible());
@@ -149,7 +143,8 @@ public class CardPaymentTests
 
         var mine = await PushError(server, 1, true);
         phone.TakeEvents();
-        phone.Wait(7500);
+        // the next poll, 7 s after the first
+        Until(phone, BannerHelper.IsBannerVisible, 7500);
         Assert.Equal("Σφάλμα τερματικού", phone.Find<Android.Widget.TextView>("errorTitle").Text);
         Assert.Equal("Το τερματικό δεν απαντά", phone.Find<Android.Widget.TextView>("errorText").Text);
         Assert.Contains("notification: Σφάλμα τερματικού — Το τερματικό δεν απαντά", phone.TakeEvents());
@@ -164,7 +159,7 @@ public class CardPaymentTests
         var (server, eft) = await Start();
         await using var _ = server;
         await using var __ = eft;
-        var phone = AppSession.Login(server, "admin", "1234");
+        var phone = Login(server, "admin", "1234");
         foreach (var (eftPosError, button, command) in new[] { (true, "closeBanner", 1), (true, "cancelButton", 2), (false, "cancelButton", 0), (true, "customSelect", 3) })
         {
             var error = await PushError(server, 1, eftPosError);

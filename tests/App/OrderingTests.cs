@@ -1,7 +1,6 @@
 using System.Net.Http.Json;
 using Android.Widget;
 using AndroidX.AppCompat.App;
-using AndroidX.RecyclerView.Widget;
 using PelvaNo.Activities;
 using PelvaNo.Activities_Optimized;
 using PelvaNo.Helpers;
@@ -9,6 +8,7 @@ using PelvaNo.Models;
 using PelvaNo.Server;
 using StandIn;
 using Xunit;
+using static PelvaNo.Tests.App.AppSession;
 
 namespace PelvaNo.Tests.App;
 
@@ -17,20 +17,13 @@ namespace PelvaNo.Tests.App;
 [Collection("Phone")]
 public class OrderingTests
 {
-    /// <summary>A text view of every row of a list, e.g. the basket's prices (null: a group row).</summary>
-    static List<string> Column(Phone phone, string recycler, string id)
-    {
-        var rv = phone.Find<RecyclerView>(recycler);
-        return [.. Enumerable.Range(0, rv.ChildCount).Select(i => rv.GetChildAt(i).FindViewById(phone.Id(id)) is TextView t ? t.Text : null)];
-    }
-
     static List<OrderContentModel> Basket(string table) =>
         DatabaseHelper.dbAsync().Table<OrderContentModel>().Where(x => x.TableName == table).ToListAsync().Result;
 
     /// <summary>admin: floor plan → a free table → category grid → a category's items.</summary>
     static Phone AdminAtCategory(ServerHost server, string table, string category)
     {
-        var phone = AppSession.Login(server, "admin", "1234");
+        var phone = Login(server, "admin", "1234");
         phone.Tap($"\"{table}\"");
         Assert.IsType<CategoryActivity>(phone.Activity);
         phone.Tap($"\"{category}\"");
@@ -59,11 +52,11 @@ public class OrderingTests
 
         // 11 + 1 (salad) + 0.50 + 0.30, twice
         Assert.IsType<InventoryActivity>(phone.Activity);
-        Assert.Equal(["12,80"], Column(phone, "recyclerViewBasket", "pOrderPrice"));
-        Assert.Equal(["Σαλάτα, Τζατζίκι, Μουστάρδα, χωρίς αλάτι"], Column(phone, "recyclerViewBasket", "pOrderExtras"));
+        Assert.Equal(["12,80"], Texts(phone, "pOrderPrice"));
+        Assert.Equal(["Σαλάτα, Τζατζίκι, Μουστάρδα, χωρίς αλάτι"], Texts(phone, "pOrderExtras"));
         phone.Back();
         Assert.IsType<CategoryActivity>(phone.Activity);
-        Assert.Equal(["25,60"], Column(phone, "recyclerViewBasket", "pOrderTotal"));
+        Assert.Equal(["25,60"], Texts(phone, "pOrderTotal"));
         Assert.Empty(phone.Crashes);
     }
 
@@ -71,28 +64,28 @@ public class OrderingTests
     public async Task ItemGrid_CategoryStrip_Search_PriceList_AddItems()
     {
         await using var server = await ServerHost.StartAsync(0);
-        var phone = AppSession.Login(server, "waiter", "1111");
+        var phone = Login(server, "waiter", "1111");
         phone.Tap("btnTablesView");
         phone.Menu("Αίθουσα");
         phone.Tap("\"2\"");
         Assert.IsType<InventoryActivity>(phone.Activity);
-        Assert.Equal(["Τζατζίκι", "Χωριάτικη σαλάτα", "Πατάτες τηγανητές"], Column(phone, "recyclerViewInventory", "txtInventoryName"));
+        Assert.Equal(["Τζατζίκι", "Χωριάτικη σαλάτα", "Πατάτες τηγανητές"], Texts(phone, "txtInventoryName"));
 
         phone.Tap("\"Ποτά\"");
-        Assert.Equal(["1,00", "5,00", "6,00", "2,50"], Column(phone, "recyclerViewInventory", "txtInventoryPrice"));
+        Assert.Equal(["1,00", "5,00", "6,00", "2,50"], Texts(phone, "txtInventoryPrice"));
         phone.Type("search", "καφ");
-        Assert.Equal(["Ελληνικός καφές"], Column(phone, "recyclerViewInventory", "txtInventoryName"));
+        Assert.Equal(["Ελληνικός καφές"], Texts(phone, "txtInventoryName"));
         phone.Type("search", "");
         phone.Menu("catalog");
         phone.Pick(1);
         phone.Button("positive");
         Assert.Equal("Βραδινός", ((AppCompatActivity)phone.Activity).SupportActionBar.Subtitle);
-        Assert.Equal(["1,00", "5,50", "6,50", "2,50"], Column(phone, "recyclerViewInventory", "txtInventoryPrice"));
+        Assert.Equal(["1,00", "5,50", "6,50", "2,50"], Texts(phone, "txtInventoryPrice"));
 
         phone.Tap("\"Μπύρα\"");
         phone.Tap("\"Νερό 1lt\"");
-        Assert.Equal(["Μπύρα", "Νερό 1lt"], Column(phone, "recyclerViewBasket", "pOrderDescription"));
-        Assert.Equal(["5,50", "1,00"], Column(phone, "recyclerViewBasket", "pOrderPrice"));
+        Assert.Equal(["Μπύρα", "Νερό 1lt"], Texts(phone, "pOrderDescription"));
+        Assert.Equal(["5,50", "1,00"], Texts(phone, "pOrderPrice"));
         Assert.Empty(phone.Crashes);
     }
 
@@ -110,7 +103,7 @@ public class OrderingTests
         phone.Tap("pOrderDescription#0");
         phone.Pick(3);
         phone.Button("positive");
-        Assert.Equal(["3", "1"], Column(phone, "recyclerViewBasket", "pOrderQuantity"));
+        Assert.Equal(["3", "1"], Texts(phone, "pOrderQuantity"));
 
         phone.Tap("pOrderDescription#0");
         phone.Button("neutral");
@@ -118,18 +111,18 @@ public class OrderingTests
         phone.Tap("\"Ρύζι\"");
         phone.Tap("\"Σαλάτα\"");
         phone.Tap("btnAddExtra");
-        Assert.Equal(["12,00", "12,00"], Column(phone, "recyclerViewBasket", "pOrderPrice"));
+        Assert.Equal(["12,00", "12,00"], Texts(phone, "pOrderPrice"));
 
         phone.Swipe("recyclerViewBasket", 1, "left");
         phone.Pick(1);
         phone.Button("positive");
-        Assert.Equal(["36,00", "0,00"], Column(phone, "recyclerViewBasket", "pOrderTotal"));
+        Assert.Equal(["36,00", "0,00"], Texts(phone, "pOrderTotal"));
         Assert.Equal(3, Basket("2").Single(x => x.Name == "Μουσακάς").Situation);
 
         phone.Drag("recyclerViewBasket", 1, 0);
-        Assert.Equal(["Μουσακάς", "Σουβλάκι μερίδα "], Column(phone, "recyclerViewBasket", "pOrderDescription"));
+        Assert.Equal(["Μουσακάς", "Σουβλάκι μερίδα "], Texts(phone, "pOrderDescription"));
         phone.Swipe("recyclerViewBasket", 1, "right");
-        Assert.Equal(["Μουσακάς"], Column(phone, "recyclerViewBasket", "pOrderDescription"));
+        Assert.Equal(["Μουσακάς"], Texts(phone, "pOrderDescription"));
         Assert.Equal("Μουσακάς", Assert.Single(Basket("2")).Name);
         Assert.Empty(phone.Crashes);
     }
@@ -146,9 +139,9 @@ public class OrderingTests
         // beer is out of stock: the server's 403 text is shown and the basket stays
         phone.Tap("\"Μπύρα\"");
         phone.Tap("btnSend");
-        Assert.Equal("Τρόπος πληρωμής για το τραπέζι 3?", ((AlertDialog)phone.Dialog).Message);
+        Assert.Equal("Τρόπος πληρωμής για το τραπέζι 3?", Message(phone));
         phone.Button("positive");
-        Assert.Equal("Δεν επαρκεί το απόθεμα:\r\nΜπύρα: ζητήθηκαν 1, υπάρχουν 0", ((AlertDialog)phone.Dialog).Message);
+        Assert.Equal("Δεν επαρκεί το απόθεμα:\r\nΜπύρα: ζητήθηκαν 1, υπάρχουν 0", Message(phone));
         phone.Button("positive");
         Assert.Single(Basket("3"));
 
@@ -161,25 +154,11 @@ public class OrderingTests
         Assert.IsType<TablesTopViewActivity>(phone.Activity);
         Assert.Contains("toast: Η παραγγελία στάλθηκε", phone.TakeEvents());
         Assert.Empty(Basket("3"));
-        Assert.Equal("2", KitchenBadge(phone));
-        var total = await new HttpClient().GetFromJsonAsync<List<TableTotalModel>>(new Uri(server.BaseAddress, "api/Table/Total?mNumber=3"));
+        Assert.Equal("circle 2", Plan(phone, "3").badges);
+        var total = await Http.GetFromJsonAsync<List<TableTotalModel>>(new Uri(server.BaseAddress, "api/Table/Total?mNumber=3"));
         Assert.Equal(2m, total![0].Total);
         Assert.Contains(server.State.Prints, p => p.Kind == "kitchen" && p.TableName == "3");
         Assert.Empty(phone.Crashes);
-    }
-
-    /// <summary>The floor plan's kitchen badge (circle) text.</summary>
-    static string KitchenBadge(Phone phone)
-    {
-        var plan = phone.Find<FrameLayout>("mainlayoutTables");
-        var badges = new List<string>();
-        void Walk(Android.Views.View v)
-        {
-            if (v is TextView t && t.Parent is FrameLayout f && f != plan) badges.Add(t.Text);
-            if (v is Android.Views.ViewGroup g) for (int i = 0; i < g.ChildCount; i++) Walk(g.GetChildAt(i));
-        }
-        Walk(plan);
-        return Assert.Single(badges);
     }
 
     [Fact]
@@ -190,12 +169,12 @@ public class OrderingTests
         phone.Tap("\"Νερό 1lt\"");
         phone.Back();
         phone.Back();
-        Assert.Equal("Διαγραφή της παραγγελίας;", ((AlertDialog)phone.Dialog).Message);
+        Assert.Equal("Διαγραφή της παραγγελίας;", Message(phone));
         phone.Button("neutral");
         Assert.IsType<TablesTopViewActivity>(phone.Activity);
 
         phone.Tap("\"4\"");
-        Assert.Equal(["Νερό 1lt"], Column(phone, "recyclerViewBasket", "pOrderDescription"));
+        Assert.Equal(["Νερό 1lt"], Texts(phone, "pOrderDescription"));
         phone.Back();
         phone.Back();
         phone.Button("positive");
@@ -215,7 +194,7 @@ public class OrderingTests
 
         phone.Back();
         phone.Tap("\"Κυρίως πιάτα\"");
-        Assert.Contains("Μουσακάς\u00A0(3)", Column(phone, "recyclerViewInventory", "txtInventoryName"));
+        Assert.Contains("Μουσακάς\u00A0(3)", Texts(phone, "txtInventoryName"));
         Assert.Empty(phone.Crashes);
     }
 }

@@ -1,8 +1,5 @@
-using System.Net.Http.Json;
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
 using Android.Widget;
-using AndroidX.AppCompat.App;
 using PelvaNo.Activities_Optimized;
 using PelvaNo.Helpers;
 using PelvaNo.Models;
@@ -10,64 +7,21 @@ using PelvaNo.Server;
 using PelvaNo.Services;
 using StandIn;
 using Xunit;
+using static PelvaNo.Tests.App.AppSession;
 
 namespace PelvaNo.Tests.App;
 
 /// <summary>Issue 4 on the device against the server stand-in: log in, numpad, floor plan, quick
-/// actions, cash payment and closed tables, receipts for all tables, exit.</summary>
+/// actions, cash payment and closed tables, receipts for all tables, exit. Another waiter's orders
+/// are the starters (17.00).</summary>
 [Collection("Phone")]
 public class ServerJobsTests
 {
-    static readonly HttpClient Http = new();
-
-    /// <summary>A server where another waiter ordered 2 tzatziki at 4.50 and a salad at 8 (17.00) on each table.</summary>
-    static async Task<ServerHost> ServerWithOrders(params string[] tables)
-    {
-        var server = await ServerHost.StartAsync(0);
-        foreach (var table in tables) await Order(server, table);
-        return server;
-    }
-
-    static async Task Order(ServerHost server, string table) =>
-        (await Http.PostAsJsonAsync(new Uri(server.BaseAddress, "api/Order/"), new
-        {
-            UserID = 2, Username = "waiter", TableName = table,
-            OrderContent = new object[]
-            {
-                new { InventoryItemID = 1, Name = "Τζατζίκι", Quantity = 2m, Price = 4.5m, VatValue = 13m },
-                new { InventoryItemID = 2, Name = "Χωριάτικη σαλάτα", Quantity = 1m, Price = 8m, VatValue = 13m },
-            }
-        })).EnsureSuccessStatusCode();
-
-    static async Task<int> Situation(ServerHost server, string table) =>
-        (int)JsonNode.Parse(await Http.GetStringAsync(new Uri(server.BaseAddress, "api/Tables/0/1")))!.AsArray()
-            .First(t => (string)t!["TableName"]! == table)!["Situation"]!;
-
-    /// <summary>A table on the floor plan: the fill of its SVG and its badges ("circle 3|green_flag ").</summary>
-    internal static (string fill, string badges) Plan(Phone phone, string table)
-    {
-        var plan = phone.Find<FrameLayout>("mainlayoutTables");
-        string fill = null;
-        var badges = new List<string>();
-        bool ours = false;
-        for (int i = 0; i < plan.ChildCount; i++)
-        {
-            var v = plan.GetChildAt(i);
-            if (v is ImageView image && (ours = image.Tag?.ToString() == table))
-                fill = Regex.Match(image.Svg, "fill='(#\\w+)'").Groups[1].Value;
-            else if (ours && v is FrameLayout f && f.GetChildAt(0) is TextView badge)
-                badges.Add($"{Platform.Res.GetResourceEntryName(badge.Background.ResId)} {badge.Text}");
-        }
-        return (fill, string.Join("|", badges));
-    }
-
-    internal static string Message(Phone phone) => ((AlertDialog)phone.Dialog).Message;
-
     [Fact]
     public async Task LogIn_WrongPasswordIsRefused_RightOneLoadsCatalogueAndRights_OpensTheUsersHome()
     {
         await using var server = await ServerHost.StartAsync(0);
-        var phone = AppSession.Login(server, "waiter", "9999");
+        var phone = Login(server, "waiter", "9999");
         Assert.IsType<LoginActivity>(phone.Activity);
         Assert.Contains("toast: Λάθος όνομα χρήστη ή κωδικός", phone.TakeEvents());
 
@@ -82,7 +36,7 @@ public class ServerJobsTests
         Assert.DoesNotContain(typeof(PollingService), Platform.Services.Keys);
 
         // admin keeps the tables always visible and has the error polling
-        phone = AppSession.Login(server, "admin", "1234");
+        phone = Login(server, "admin", "1234");
         Assert.IsType<TablesTopViewActivity>(Assert.Single(phone.Stack));
         Assert.True(SettingsManager.Get<bool>("EnablePayment", false));
         Assert.Contains(typeof(PollingService), Platform.Services.Keys);
@@ -93,7 +47,7 @@ public class ServerJobsTests
     public async Task Numpad_LetterAndDigitsOpenAnExistingTable_AnUnknownNumberIsRefused()
     {
         await using var server = await ServerHost.StartAsync(0);
-        var phone = AppSession.Login(server, "waiter", "1111");
+        var phone = Login(server, "waiter", "1111");
         phone.Tap("btn9");
         phone.Tap("btn9");
         phone.TakeEvents();
@@ -112,9 +66,9 @@ public class ServerJobsTests
     [Fact]
     public async Task FloorPlan_ColoursAndBadgesFromTheServer_RoomMenu_RefreshShowsANewOrder()
     {
-        await using var server = await ServerWithOrders("2", "3");
+        await using var server = await ServerWithOrders(Starters, "2", "3");
         await Http.PostAsync(new Uri(server.BaseAddress, "api/Table/Reprint?mNumber=3"), null);
-        var phone = AppSession.Login(server, "admin", "1234");
+        var phone = Login(server, "admin", "1234");
         Assert.Equal(("#E6E6E6", ""), Plan(phone, "1"));
         Assert.Equal(("#f08080", "circle 3"), Plan(phone, "2"));
         Assert.Equal("circle 3|green_flag ", Plan(phone, "3").badges);
@@ -124,7 +78,7 @@ public class ServerJobsTests
         Assert.Null(Plan(phone, "2").fill);
 
         phone.Menu("Αίθουσα");
-        await Order(server, "4");
+        await Order(server, "4", Starters);
         Assert.Equal("#E6E6E6", Plan(phone, "4").fill);
         phone.Pull("refreshLayoutTables");
         Assert.Equal("#f08080", Plan(phone, "4").fill);
@@ -134,15 +88,15 @@ public class ServerJobsTests
     [Fact]
     public async Task FloorPlan_ServerDown_EmptiesThePlanAndOffersRefresh_WhichReloadsOnceItIsBack()
     {
-        var server = await ServerWithOrders("2");
-        var phone = AppSession.Login(server, "admin", "1234");
+        var server = await ServerWithOrders(Starters, "2");
+        var phone = Login(server, "admin", "1234");
         await server.DisposeAsync();
         phone.Pull("refreshLayoutTables");
         Assert.Contains("toast: Σφάλμα επικοινωνίας με τον διακομιστή", phone.TakeEvents());
         Assert.Equal(0, phone.Find<FrameLayout>("mainlayoutTables").ChildCount);
 
         await using var again = await ServerHost.StartAsync(server.BaseAddress.Port);
-        await Order(again, "5");
+        await Order(again, "5", Starters);
         phone.Tap("btnRefreshTable");
         Assert.Equal(("#E6E6E6", ""), Plan(phone, "2"));
         Assert.Equal("#f08080", Plan(phone, "5").fill);
@@ -152,10 +106,10 @@ public class ServerJobsTests
     [Fact]
     public async Task QuickActions_TotalFromTheServer_BillSetsTheFlag_FiscalAfterConfirmation()
     {
-        await using var server = await ServerWithOrders("2");
-        var phone = AppSession.Login(server, "admin", "1234");
+        await using var server = await ServerWithOrders(Starters, "2");
+        var phone = Login(server, "admin", "1234");
         phone.Long("\"2\"");
-        Assert.Equal("Σύνολο: " + AppSession.Euro(17m), Platform.Popup.Menu.GetItem(0).TitleFormatted.ToString());
+        Assert.Equal(Total(17m), Platform.Popup.Menu.GetItem(0).TitleFormatted.ToString());
 
         phone.Popup("menuBill");
         Assert.Contains("green_flag ", Plan(phone, "2").badges);
@@ -166,26 +120,26 @@ public class ServerJobsTests
         Assert.Equal("Έκδοση απόδειξης;", Message(phone));
         phone.Button("positive");
         Assert.Equal("#8fbc8f", Plan(phone, "2").fill);
-        Assert.Equal(3, await Situation(server, "2"));
+        Assert.Equal(3, (int)(await TableOnServer(server, "2"))["Situation"]!);
         Assert.Empty(phone.Crashes);
     }
 
     [Fact]
     public async Task PayCash_FreesTheTable_ItIsListedClosed_AndReprintReachesTheServer()
     {
-        await using var server = await ServerWithOrders("2");
-        var phone = AppSession.Login(server, "admin", "1234");
+        await using var server = await ServerWithOrders(Starters, "2");
+        var phone = Login(server, "admin", "1234");
         phone.Long("\"2\"");
         phone.TakeEvents();
         phone.Popup("menuCash");
         Assert.Equal(["toast: Η πληρωμή ολοκληρώθηκε"], phone.TakeEvents());
         Assert.Equal(("#E6E6E6", ""), Plan(phone, "2"));
-        Assert.Equal(0, await Situation(server, "2"));
+        Assert.Equal(0, (int)(await TableOnServer(server, "2"))["Situation"]!);
 
         phone.Tap("fabMoreOptions");
         phone.Tap("fabTablesClosed");
         Assert.Equal("2", phone.Find<TextView>("txtTableName").Text);
-        Assert.Equal(AppSession.Euro(17m), phone.Find<TextView>("txtAmount").Text);
+        Assert.Equal(Euro(17m), phone.Find<TextView>("txtAmount").Text);
         phone.Tap("txtTableName");
         Assert.Equal("Επανεκτύπωση της απόδειξης;", Message(phone));
         phone.Button("Ναι");
@@ -196,13 +150,13 @@ public class ServerJobsTests
     [Fact]
     public async Task PrintReceiptsForAllOpenTables_FromTheFloatingMenu_NotForAUserWithAStar()
     {
-        await using var server = await ServerWithOrders("2", "3");
-        var phone = AppSession.Login(server, "trainee*", "2222");
+        await using var server = await ServerWithOrders(Starters, "2", "3");
+        var phone = Login(server, "trainee*", "2222");
         phone.Tap("fabMoreOptions");
         phone.Tap("fabPrintReceipts");
         Assert.Null(phone.Dialog);
 
-        phone = AppSession.Login(server, "admin", "1234");
+        phone = Login(server, "admin", "1234");
         phone.Tap("fabMoreOptions");
         phone.Tap("fabPrintReceipts");
         phone.Button("positive");
@@ -215,7 +169,7 @@ public class ServerJobsTests
     public async Task Exit_FromTheRootScreen_AsksFirst_ThenClosesTheAppAndStopsPolling()
     {
         await using var server = await ServerHost.StartAsync(0);
-        var phone = AppSession.Login(server, "admin", "1234");
+        var phone = Login(server, "admin", "1234");
         phone.Back();
         Assert.Equal("Έξοδος από την εφαρμογή;", Message(phone));
         phone.Button("negative");

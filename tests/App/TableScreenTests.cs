@@ -1,10 +1,10 @@
-using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Android.Widget;
 using PelvaNo.Activities_Optimized;
 using PelvaNo.Server;
 using StandIn;
 using Xunit;
+using static PelvaNo.Tests.App.AppSession;
 
 namespace PelvaNo.Tests.App;
 
@@ -13,63 +13,39 @@ namespace PelvaNo.Tests.App;
 [Collection("Phone")]
 public class TableScreenTests
 {
-    static readonly HttpClient Http = new();
-
-    static async Task<ServerHost> ServerWithOrder(params string[] tables)
-    {
-        var server = await ServerHost.StartAsync(0);
-        foreach (var table in tables)
-            (await Http.PostAsJsonAsync(new Uri(server.BaseAddress, "api/Order/"), new
-            {
-                UserID = 1, Username = "admin", TableName = table,
-                OrderContent = new object[]
-                {
-                    new { InventoryItemID = 2, Name = "Χωριάτικη σαλάτα", Quantity = 2m, Price = 8m },
-                    new { InventoryItemID = 8, Name = "Μπύρα", Quantity = 3m, Price = 5m },
-                    new { InventoryItemID = 6, Name = "Τσιπούρα σχάρας (κιλό)", Quantity = 0.75m, Price = 48m },
-                }
-            })).EnsureSuccessStatusCode();
-        return server;
-    }
+    static readonly object[] Dinner =
+    [
+        new { InventoryItemID = 2, Name = "Χωριάτικη σαλάτα", Quantity = 2m, Price = 8m },
+        new { InventoryItemID = 8, Name = "Μπύρα", Quantity = 3m, Price = 5m },
+        new { InventoryItemID = 6, Name = "Τσιπούρα σχάρας (κιλό)", Quantity = 0.75m, Price = 48m },
+    ];
 
     /// <summary>The table's lines on the server (a load as admin, the user who holds its lock).</summary>
     static async Task<JsonArray> Lines(ServerHost server, string table) =>
         JsonNode.Parse(await (await Http.PostAsync(new Uri(server.BaseAddress, $"api/Table/MainEvents?tablename={table}&userid=1&situation=0"), null))
             .Content.ReadAsStringAsync())!.AsArray();
 
-    static async Task<JsonNode> Table(ServerHost server, string table) =>
-        JsonNode.Parse(await Http.GetStringAsync(new Uri(server.BaseAddress, "api/Tables/0/1")))!.AsArray().First(t => (string)t!["TableName"]! == table)!;
-
-    static List<string> Texts(Phone phone, string id)
-    {
-        var list = new List<string>();
-        try { for (int i = 0; ; i++) list.Add(phone.Find<TextView>($"{id}#{i}").Text); }
-        catch (DeviceException) { return list; }
-    }
-
-    static string Total(decimal amount) => "Σύνολο: " + AppSession.Euro(amount);
-
     static string Shown(Phone phone) => phone.Find<TextView>("txtTotal").Text;
 
     [Fact]
     public async Task OpenTable_FromNumpadAndFloorPlan_ShowsTheServersLinesTotalAndKitchenList()
     {
-        await using var server = await ServerWithOrder("3");
+        await using var server = await ServerWithOrders(Dinner, "3");
 
-        var waiter = AppSession.Login(server, "waiter", "1111");
+        var waiter = Login(server, "waiter", "1111");
         waiter.Tap("btn3");
         waiter.Tap("btnEnter");
         Assert.IsType<TableActivity>(waiter.Activity);
         Assert.Equal("Τραπέζι 3", waiter.Activity.Title);
         Assert.Equal(["2", "3", "0,75"], Texts(waiter, "txtQuantity"));
         Assert.Equal(["Χωριάτικη σαλάτα", "Μπύρα", "Τσιπούρα σχάρας (κιλό)"], Texts(waiter, "txtDescription").Take(3));
-        Assert.Equal([AppSession.Euro(16m), AppSession.Euro(15m), AppSession.Euro(36m)], Texts(waiter, "txtPrice"));
+        Assert.Equal([Euro(16m), Euro(15m), Euro(36m)], Texts(waiter, "txtPrice"));
         Assert.Equal(Total(67), Shown(waiter));
         Assert.Equal(["2", "3", "0,75"], Texts(waiter, "txtKitchenQuantity"));
         waiter.Back();
         Assert.IsType<NumpadActivity>(waiter.Activity);
 
-        var admin = AppSession.Login(server, "admin", "1234");
+        var admin = Login(server, "admin", "1234");
         admin.Tap("\"3\"");
         Assert.IsType<TableActivity>(admin.Activity);
         Assert.Equal(Total(67), Shown(admin));
@@ -80,8 +56,8 @@ public class TableScreenTests
     [Fact]
     public async Task SelectedLines_CancelTreatDiscountsAndWeighedQuantity_ChangeTheServersLinesAndTotal()
     {
-        await using var server = await ServerWithOrder("3");
-        var phone = AppSession.Login(server, "admin", "1234");
+        await using var server = await ServerWithOrders(Dinner, "3");
+        var phone = Login(server, "admin", "1234");
         phone.Tap("\"3\"");
 
         // admin has QuickItemCheck: a tap selects one more of the line
@@ -108,7 +84,7 @@ public class TableScreenTests
         phone.Menu("discount");
         phone.Type("EditTextDiscount", "10");
         phone.Tap("btnDiscount");
-        Assert.Equal(AppSession.Euro(44m), phone.Find<TextView>("txtTotalDiscount").Text);
+        Assert.Equal(Euro(44m), phone.Find<TextView>("txtTotalDiscount").Text);
         phone.Button("positive");
         Assert.Equal(Total(43.99m), Shown(phone));
 
@@ -125,8 +101,8 @@ public class TableScreenTests
     [Fact]
     public async Task DisabledRights_TreatDiscountAndPayment_AreRefused()
     {
-        await using var server = await ServerWithOrder("3");
-        var phone = AppSession.Login(server, "waiter", "1111");
+        await using var server = await ServerWithOrders(Dinner, "3");
+        var phone = Login(server, "waiter", "1111");
         phone.Tap("btn3");
         phone.Tap("btnEnter");
 
@@ -148,8 +124,8 @@ public class TableScreenTests
     [Fact]
     public async Task MarkClosed_KitchenServedAndCancelled_FiscalPrintAndReprint()
     {
-        await using var server = await ServerWithOrder("3");
-        var phone = AppSession.Login(server, "admin", "1234");
+        await using var server = await ServerWithOrders(Dinner, "3");
+        var phone = Login(server, "admin", "1234");
         phone.Tap("\"3\"");
 
         phone.Long("btnFiscal");
@@ -173,21 +149,21 @@ public class TableScreenTests
         phone.Menu("reprintfiscal");
         phone.Button("positive");
         Assert.Contains(server.State.Prints, p => p.Kind == "bill" && p.TableName == "3");
-        Assert.Equal(1, (int)(await Table(server, "3"))["Bill"]!);
+        Assert.Equal(1, (int)(await TableOnServer(server, "3"))["Bill"]!);
         Assert.Contains("green_flag", phone.Screen());
     }
 
     [Fact]
     public async Task Pay_SelectedLinesThenTheRestInCashWithChange_AnotherTableByCard()
     {
-        await using var server = await ServerWithOrder("3", "5");
+        await using var server = await ServerWithOrders(Dinner, "3", "5");
         // the seed's EFT-POS row 5 has no terminal (protocols 0)
-        var phone = AppSession.Login(server, "admin", "1234", p => p.Type("txtEftPosID", "5"));
+        var phone = Login(server, "admin", "1234", p => p.Type("txtEftPosID", "5"));
 
         phone.Tap("\"3\"");
         phone.Tap("txtDescription#1");
         phone.Tap("btnFiscal");
-        Assert.Contains("Απόδειξη για " + AppSession.Euro(5m), phone.Screen());
+        Assert.Contains("Απόδειξη για " + Euro(5m), phone.Screen());
         phone.Button("positive");
         Assert.Equal(Total(62), Shown(phone));
         Assert.Contains(server.State.Prints, p => p.Text == "ΑΠΟΔΕΙΞΗ ΛΙΑΝΙΚΗΣ 5.00 τρόπος 1");
@@ -198,9 +174,9 @@ public class TableScreenTests
         phone.Type("EditTextChange", "100");
         phone.Button("positive");
         Assert.IsType<TablesTopViewActivity>(phone.Activity);
-        Assert.Contains("snackbar: Ρέστα: " + AppSession.Euro(38m), phone.TakeEvents());
+        Assert.Contains("snackbar: Ρέστα: " + Euro(38m), phone.TakeEvents());
         Assert.Contains(server.State.Prints, p => p.Text == "ΑΠΟΔΕΙΞΗ ΛΙΑΝΙΚΗΣ 62.00 τρόπος 1");
-        Assert.Equal(0, (int)(await Table(server, "3"))["Situation"]!);
+        Assert.Equal(0, (int)(await TableOnServer(server, "3"))["Situation"]!);
 
         phone.Tap("\"5\"");
         phone.Tap("btnFiscal");
@@ -213,8 +189,8 @@ public class TableScreenTests
     [Fact]
     public async Task CardInTheVivaApp_TheAnswerRecordsThePayment()
     {
-        await using var server = await ServerWithOrder("3");
-        var phone = AppSession.Login(server, "admin", "1234", p => p.Check("swNfcPayment", true));
+        await using var server = await ServerWithOrders(Dinner, "3");
+        var phone = Login(server, "admin", "1234", p => p.Check("swNfcPayment", true));
 
         phone.Tap("\"3\"");
         phone.TakeEvents();
@@ -231,8 +207,8 @@ public class TableScreenTests
     [Fact]
     public async Task Transfer_SelectedLinesThenTheWholeTable_ToATableOfAnotherRoom()
     {
-        await using var server = await ServerWithOrder("3");
-        var phone = AppSession.Login(server, "admin", "1234");
+        await using var server = await ServerWithOrders(Dinner, "3");
+        var phone = Login(server, "admin", "1234");
 
         phone.Tap("\"3\"");
         phone.Tap("txtDescription#1");
@@ -250,8 +226,8 @@ public class TableScreenTests
         phone.Button("positive");
         Assert.Empty(await Lines(server, "3"));
         Assert.Equal(4, (await Lines(server, "Δ2")).Count);
-        Assert.Equal(0, (int)(await Table(server, "3"))["Situation"]!);
-        Assert.Equal(1, (int)(await Table(server, "Δ2"))["Situation"]!);
+        Assert.Equal(0, (int)(await TableOnServer(server, "3"))["Situation"]!);
+        Assert.Equal(1, (int)(await TableOnServer(server, "Δ2"))["Situation"]!);
         phone.Menu("\"Δώμα\"");
         phone.Tap("\"Δ2\"");
         Assert.Equal(Total(67), Shown(phone));
@@ -260,8 +236,8 @@ public class TableScreenTests
     [Fact]
     public async Task RoomCharge_PickAHotelRoom_TheTableClosesAsCreditToIt()
     {
-        await using var server = await ServerWithOrder("3");
-        var phone = AppSession.Login(server, "admin", "1234");
+        await using var server = await ServerWithOrders(Dinner, "3");
+        var phone = Login(server, "admin", "1234");
         phone.Tap("\"3\"");
         phone.Tap("btnFiscal");
         phone.Button("neutral");
@@ -270,14 +246,14 @@ public class TableScreenTests
 
         Assert.IsType<TablesTopViewActivity>(phone.Activity);
         Assert.Contains(server.State.Prints, p => p.Text == "ΧΡΕΩΣΗ ΔΩΜΑΤΙΟΥ 67.00 τρόπος 3 δωμάτιο 102");
-        Assert.Equal(0, (int)(await Table(server, "3"))["Situation"]!);
+        Assert.Equal(0, (int)(await TableOnServer(server, "3"))["Situation"]!);
     }
 
     [Fact]
     public async Task AddItems_SelectedLinesGoToTheBasket_SentToTheOpenTable()
     {
-        await using var server = await ServerWithOrder("3");
-        var phone = AppSession.Login(server, "admin", "1234");
+        await using var server = await ServerWithOrders(Dinner, "3");
+        var phone = Login(server, "admin", "1234");
         phone.Tap("\"3\"");
         phone.Tap("txtDescription#0");
         phone.Tap("btnCancel");
