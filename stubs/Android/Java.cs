@@ -70,7 +70,8 @@ namespace Java.Util
     {
         public Locale(string language) { Language = language; }
         public string Language { get; }
-        public static Locale Default { get; set; } = new("el");
+        /// <summary>Set at each start (StandIn.Platform.Start).</summary>
+        public static Locale Default { get; set; }
     }
 }
 

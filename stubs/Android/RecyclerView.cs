@@ -205,7 +205,7 @@ namespace AndroidX.RecyclerView.Widget
         /// that way (the callback's flags), as when the row does not move under the finger.</summary>
         internal bool Swipe(int row, int direction)
         {
-            var vh = _recycler.FindViewHolderForAdapterPosition(row) ?? throw new ArgumentOutOfRangeException(nameof(row));
+            var vh = _recycler.FindViewHolderForAdapterPosition(row);
             int swipeFlags = callback.GetMovementFlags(_recycler, vh) >> 8 & 0xff;
             if (!callback.IsItemViewSwipeEnabled || (swipeFlags & direction) == 0) return false;
             float dX = direction == Left ? -vh.ItemView.Width : vh.ItemView.Width;
@@ -222,8 +222,7 @@ namespace AndroidX.RecyclerView.Widget
         /// release. False if the row does not drag (the callback's flags).</summary>
         internal bool Drag(int from, int to)
         {
-            var vh = _recycler.FindViewHolderForAdapterPosition(from) ?? throw new ArgumentOutOfRangeException(nameof(from));
-            if (_recycler.FindViewHolderForAdapterPosition(to) == null) throw new ArgumentOutOfRangeException(nameof(to));
+            var vh = _recycler.FindViewHolderForAdapterPosition(from);
             int dragFlags = callback.GetMovementFlags(_recycler, vh) >> 16 & 0xff;
             if (!callback.IsLongPressDragEnabled || (dragFlags & (to < from ? Up : Down)) == 0 && from != to) return false;
             callback.OnSelectedChanged(vh, ActionStateDrag);

@@ -94,14 +94,13 @@ namespace Android.Views
         internal virtual bool Shows(View child) => true;
         public View GetChildAt(int index) => index >= 0 && index < _children.Count ? _children[index] : null;
 
-        public void AddView(View child) => AddView(child, _children.Count);
         public void AddView(View child, LayoutParams @params) { child.LayoutParameters = @params; AddView(child); }
 
-        internal void AddView(View child, int index)
+        public void AddView(View child)
         {
             (child.Parent as ViewGroup)?.RemoveView(child);
             child.Parent = this;
-            _children.Insert(index, child);
+            _children.Add(child);
             if (child.LayoutParameters is MarginLayoutParams m) { child.Left = m.LeftMargin; child.Top = m.TopMargin; }
             if (child.LayoutParameters is { } lp) { child.Width = Math.Max(lp.Width, 0); child.Height = Math.Max(lp.Height, 0); }
         }

@@ -139,7 +139,6 @@ namespace Android.Widget
 
         internal void Pick(int value)
         {
-            if (value < MinValue || value > MaxValue) throw new ArgumentOutOfRangeException(nameof(value), $"{value} is not within {MinValue}..{MaxValue}");
             int old = Value;
             Value = value;
             if (old != value) ValueChanged?.Invoke(this, new ValueChangeEventArgs());

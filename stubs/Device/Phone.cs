@@ -19,7 +19,7 @@ namespace StandIn
     public sealed class Phone
     {
         int _seen;
-        Phone() { _seen = 0; }
+        Phone() { }
 
         /// <summary>Starts the app from its launcher with this data folder (preferences, files and
         /// $HOME for SQLite live there; the same folder again keeps them). Waits until idle.</summary>

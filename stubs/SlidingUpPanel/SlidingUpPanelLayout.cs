@@ -45,7 +45,7 @@ namespace SOThree.SlidingUpPanelLib
             void OnPanelStateChanged(View panel, PanelState previousState, PanelState newState);
         }
 
-        public class LayoutParams : Java.Lang.Object { }
+        public new class LayoutParams : Java.Lang.Object { }
 
         /// <summary>A Java enum: one instance per state.</summary>
         public sealed class PanelState : Java.Lang.Object
