@@ -46,7 +46,6 @@ internal class Line
 
 internal class OrderBody
 {
-	public string? PhoneID { get; set; }
 	public int UserID { get; set; }
 	public string? Username { get; set; }
 	public string? TableName { get; set; }
@@ -104,7 +103,7 @@ internal class EcrCommand
 internal class Doc
 {
 	public string TrnName = "", TableName = "", EftPosUid = "", EftPosResult = "", ProviderSignature = "", PaymentUid = "", ProviderUid = "", PmsRoomID = "";
-	public int TrnNumber, RoomID, PaymentMethod, EftPosID, UserID;
+	public int TrnNumber, PaymentMethod, EftPosID;
 	public decimal Amount, NetValue;
 }
 
@@ -179,9 +178,9 @@ public class ServerState
 		int aa = 0;
 		foreach (JsonObject item in _seed.Catalogue["PdaItemsModel"]!.AsArray().Cast<JsonObject>())
 		{
-			var category = categories.FirstOrDefault(c => (int)c!["MainGroupItemID"]! == (int)item["MainGroupItemID"]!);
-			item["MainGroupItemName"] = (string?)category?["MainGroupItemName"];
-			item["GroupAA"] = category is null ? 0 : categories.IndexOf(category) + 1;
+			var category = categories.First(c => (int)c!["MainGroupItemID"]! == (int)item["MainGroupItemID"]!)!;
+			item["MainGroupItemName"] = (string?)category["MainGroupItemName"];
+			item["GroupAA"] = categories.IndexOf(category) + 1;
 			item["AA"] = ++aa;
 			item["InventoryItemNameToUpper"] = ToUpperPlain((string)item["InventoryItemName"]!);
 		}
@@ -239,8 +238,6 @@ public class ServerState
 	internal IResult Tables(int roomID) => Ok(_tables.Values.Where(t => roomID == 0 || t.RoomID == roomID).Select(t =>
 	{
 		var o = (JsonObject)t.Design.DeepClone();
-		o.Remove("Name");
-		o.Remove("Text");
 		o["Situation"] = t.Situation;
 		o["KitchenQuantity"] = t.Lines.Sum(l => l.KitchenQuantity);
 		o["Bill"] = t.Bill;
@@ -307,8 +304,8 @@ public class ServerState
 		{
 			TrnName = c.PaymentMethod == 3 ? "ΧΡΕΩΣΗ ΔΩΜΑΤΙΟΥ" : "ΑΠΟΔΕΙΞΗ ΛΙΑΝΙΚΗΣ",
 			TrnNumber = printed ? t.FiscalNo : ++_trnNo,
-			TableName = t.Name, RoomID = t.RoomID, Amount = amount, NetValue = net,
-			PaymentMethod = c.PaymentMethod, EftPosID = c.EftPosID, UserID = c.UserID,
+			TableName = t.Name, Amount = amount, NetValue = net,
+			PaymentMethod = c.PaymentMethod, EftPosID = c.EftPosID,
 			EftPosUid = c.EftPosUid ?? "", EftPosResult = c.EftPosResult ?? "", ProviderSignature = c.ProviderSignature ?? "",
 			PaymentUid = c.PaymentUid ?? "", PmsRoomID = c.PmsRoomID2 ?? ""
 		};
@@ -452,7 +449,7 @@ public class ServerState
 				paid.ForEach(l => l.IsPaid = true);
 				Issue(t, paid, new CloseBody
 				{
-					PaymentMethod = q.I("paymentMethod"), UserID = user.UserID, EftPosID = q.I("eftposid"), EftPosUid = q.S("eftPosUid"),
+					PaymentMethod = q.I("paymentMethod"), EftPosID = q.I("eftposid"), EftPosUid = q.S("eftPosUid"),
 					EftPosResult = q.S("eftPosResult"), ProviderSignature = q.S("providerSignature"), PaymentUid = q.S("paymentUid")
 				});
 				break;
