@@ -80,36 +80,6 @@ public class AppStartTests
         Assert.Empty(phone.Crashes);
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void Login_FillsTheSavedUserAndPassword_OnlyWhenRemembered(bool remembered)
-    {
-        var data = NewDataDir();
-        Phone.Start(data);
-        // what a login saved (ApiLoginHelper.SaveLoginParameters)
-        SettingsManager.Set("Username", "maria");
-        SettingsManager.Set("Password", "1234");
-        SettingsManager.Set("PasswordCbx", remembered);
-
-        var phone = Phone.Start(data);
-        Assert.Equal(remembered ? "maria" : "", phone.Find<EditText>("txtUsername").Text);
-        Assert.Equal(remembered ? "1234" : "", phone.Find<EditText>("txtPassword").Text);
-        Assert.Equal(remembered, phone.Find<CompoundButton>("chkRememberPassword").Checked);
-    }
-
-    [Fact]
-    public void BatterySwitch_OpensSystemSettings_AndShowsTheRealStateAgain()
-    {
-        var phone = Phone.Start(NewDataDir());
-        phone.Menu("menuParameters");
-        phone.TakeEvents();
-        phone.Check("swBatterySave", false);
-
-        Assert.Contains("outside the app: android.settings.IGNORE_BATTERY_OPTIMIZATION_SETTINGS", phone.TakeEvents());
-        Assert.True(phone.Find<CompoundButton>("swBatterySave").Checked);
-    }
-
     [Fact]
     public void About_OpensFromLoginMenu_ShowsVersions_UpReturns()
     {
@@ -162,5 +132,35 @@ public class AppStartTests
             Java.Interop.TypeManager.GetJavaToManagedType("com.sothree.slidinguppanel.SlidingUpPanelLayout"));
         Assert.Equal(typeof(SOThree.SlidingUpPanelLib.SlidingUpPanelLayout.PanelState),
             Java.Interop.TypeManager.GetJavaToManagedType("com/sothree/slidinguppanel/SlidingUpPanelLayout$PanelState"));
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void Login_FillsTheSavedUserAndPassword_OnlyWhenRemembered(bool remembered)
+    {
+        var data = NewDataDir();
+        Phone.Start(data);
+        // what a login saved (ApiLoginHelper.SaveLoginParameters)
+        SettingsManager.Set("Username", "maria");
+        SettingsManager.Set("Password", "1234");
+        SettingsManager.Set("PasswordCbx", remembered);
+
+        var phone = Phone.Start(data);
+        Assert.Equal(remembered ? "maria" : "", phone.Find<EditText>("txtUsername").Text);
+        Assert.Equal(remembered ? "1234" : "", phone.Find<EditText>("txtPassword").Text);
+        Assert.Equal(remembered, phone.Find<CompoundButton>("chkRememberPassword").Checked);
+    }
+
+    [Fact]
+    public void BatterySwitch_OpensSystemSettings_AndShowsTheRealStateAgain()
+    {
+        var phone = Phone.Start(NewDataDir());
+        phone.Menu("menuParameters");
+        phone.TakeEvents();
+        phone.Check("swBatterySave", false);
+
+        Assert.Contains("outside the app: android.settings.IGNORE_BATTERY_OPTIMIZATION_SETTINGS", phone.TakeEvents());
+        Assert.True(phone.Find<CompoundButton>("swBatterySave").Checked);
     }
 }

@@ -86,24 +86,6 @@ public class ServerJobsTests
     }
 
     [Fact]
-    public async Task FloorPlan_ServerDown_EmptiesThePlanAndOffersRefresh_WhichReloadsOnceItIsBack()
-    {
-        var server = await ServerWithOrders(Starters, "2");
-        var phone = Login(server, "admin", "1234");
-        await server.DisposeAsync();
-        phone.Pull("refreshLayoutTables");
-        Assert.Contains("toast: Σφάλμα επικοινωνίας με τον διακομιστή", phone.TakeEvents());
-        Assert.Equal(0, phone.Find<FrameLayout>("mainlayoutTables").ChildCount);
-
-        await using var again = await ServerHost.StartAsync(server.BaseAddress.Port);
-        await Order(again, "5", Starters);
-        phone.Tap("btnRefreshTable");
-        Assert.Equal(("#E6E6E6", ""), Plan(phone, "2"));
-        Assert.Equal("#f08080", Plan(phone, "5").fill);
-        Assert.Empty(phone.Crashes);
-    }
-
-    [Fact]
     public async Task QuickActions_TotalFromTheServer_BillSetsTheFlag_FiscalAfterConfirmation()
     {
         await using var server = await ServerWithOrders(Starters, "2");
@@ -180,5 +162,23 @@ public class ServerJobsTests
         phone.Button("positive");
         Assert.Null(phone.Activity);
         Assert.DoesNotContain(typeof(PollingService), Platform.Services.Keys);
+    }
+
+    [Fact]
+    public async Task FloorPlan_ServerDown_EmptiesThePlanAndOffersRefresh_WhichReloadsOnceItIsBack()
+    {
+        var server = await ServerWithOrders(Starters, "2");
+        var phone = Login(server, "admin", "1234");
+        await server.DisposeAsync();
+        phone.Pull("refreshLayoutTables");
+        Assert.Contains("toast: Σφάλμα επικοινωνίας με τον διακομιστή", phone.TakeEvents());
+        Assert.Equal(0, phone.Find<FrameLayout>("mainlayoutTables").ChildCount);
+
+        await using var again = await ServerHost.StartAsync(server.BaseAddress.Port);
+        await Order(again, "5", Starters);
+        phone.Tap("btnRefreshTable");
+        Assert.Equal(("#E6E6E6", ""), Plan(phone, "2"));
+        Assert.Equal("#f08080", Plan(phone, "5").fill);
+        Assert.Empty(phone.Crashes);
     }
 }

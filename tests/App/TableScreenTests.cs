@@ -99,29 +99,6 @@ public class TableScreenTests
     }
 
     [Fact]
-    public async Task DisabledRights_TreatDiscountAndPayment_AreRefused()
-    {
-        await using var server = await ServerWithOrders(Dinner, "3");
-        var phone = Login(server, "waiter", "1111");
-        phone.Tap("btn3");
-        phone.Tap("btnEnter");
-
-        phone.Long("txtDescription#1");
-        Assert.Equal("3", phone.Find<TextView>("txtSelectedQuantity#1").Text);
-        phone.Tap("btnTreat");
-        phone.Menu("discount");
-        phone.Tap("btnFiscal");
-        phone.Long("btnFiscal");
-        Assert.Null(phone.Dialog);
-        Assert.All(await Lines(server, "3"), l => Assert.Equal(0, (int)l!["Situation"]!));
-
-        // the one right the waiter has
-        phone.Tap("btnDelete");
-        phone.Button("positive");
-        Assert.Equal(2, (await Lines(server, "3")).Count);
-    }
-
-    [Fact]
     public async Task MarkClosed_KitchenServedAndCancelled_FiscalPrintAndReprint()
     {
         await using var server = await ServerWithOrders(Dinner, "3");
@@ -187,24 +164,6 @@ public class TableScreenTests
     }
 
     [Fact]
-    public async Task CardInTheVivaApp_TheAnswerRecordsThePayment()
-    {
-        await using var server = await ServerWithOrders(Dinner, "3");
-        var phone = Login(server, "admin", "1234", p => p.Check("swNfcPayment", true));
-
-        phone.Tap("\"3\"");
-        phone.TakeEvents();
-        phone.Tap("btnFiscal");
-        phone.Button("negative");
-        Assert.Contains(phone.TakeEvents(), e => e.StartsWith("outside the app: ") && e.Contains("vivapayclient://pay/v1?") && e.Contains("amount=6700"));
-        Assert.NotEmpty(await Lines(server, "3"));
-
-        phone.Open("mycallbackscheme://result?status=success&message=OK");
-        Assert.IsType<TablesTopViewActivity>(phone.Activity);
-        Assert.Contains(server.State.Prints, p => p.Text == "ΑΠΟΔΕΙΞΗ ΛΙΑΝΙΚΗΣ 67.00 τρόπος 2");
-    }
-
-    [Fact]
     public async Task Transfer_SelectedLinesThenTheWholeTable_ToATableOfAnotherRoom()
     {
         await using var server = await ServerWithOrders(Dinner, "3");
@@ -264,5 +223,46 @@ public class TableScreenTests
         phone.Button("positive");
         Assert.IsType<TablesTopViewActivity>(phone.Activity);
         Assert.Equal(4, (await Lines(server, "3")).Count);
+    }
+
+    [Fact]
+    public async Task DisabledRights_TreatDiscountAndPayment_AreRefused()
+    {
+        await using var server = await ServerWithOrders(Dinner, "3");
+        var phone = Login(server, "waiter", "1111");
+        phone.Tap("btn3");
+        phone.Tap("btnEnter");
+
+        phone.Long("txtDescription#1");
+        Assert.Equal("3", phone.Find<TextView>("txtSelectedQuantity#1").Text);
+        phone.Tap("btnTreat");
+        phone.Menu("discount");
+        phone.Tap("btnFiscal");
+        phone.Long("btnFiscal");
+        Assert.Null(phone.Dialog);
+        Assert.All(await Lines(server, "3"), l => Assert.Equal(0, (int)l!["Situation"]!));
+
+        // the one right the waiter has
+        phone.Tap("btnDelete");
+        phone.Button("positive");
+        Assert.Equal(2, (await Lines(server, "3")).Count);
+    }
+
+    [Fact]
+    public async Task CardInTheVivaApp_TheAnswerRecordsThePayment()
+    {
+        await using var server = await ServerWithOrders(Dinner, "3");
+        var phone = Login(server, "admin", "1234", p => p.Check("swNfcPayment", true));
+
+        phone.Tap("\"3\"");
+        phone.TakeEvents();
+        phone.Tap("btnFiscal");
+        phone.Button("negative");
+        Assert.Contains(phone.TakeEvents(), e => e.StartsWith("outside the app: ") && e.Contains("vivapayclient://pay/v1?") && e.Contains("amount=6700"));
+        Assert.NotEmpty(await Lines(server, "3"));
+
+        phone.Open("mycallbackscheme://result?status=success&message=OK");
+        Assert.IsType<TablesTopViewActivity>(phone.Activity);
+        Assert.Contains(server.State.Prints, p => p.Text == "ΑΠΟΔΕΙΞΗ ΛΙΑΝΙΚΗΣ 67.00 τρόπος 2");
     }
 }
