@@ -129,7 +129,7 @@ namespace StandIn
         /// <summary>Types into an EditText, or into the search box of an options-menu item.</summary>
         public void Type(string selector, string text)
         {
-            if (Dialog == null && Activity != null && MenuItems(Activity).FirstOrDefault(i => IdName(i.ItemId) == selector)?.ActionView is SearchView sv)
+            if (Dialog == null && Activity != null && Items(Activity.OptionsMenu).FirstOrDefault(i => IdName(i.ItemId) == selector)?.ActionView is SearchView sv)
             {
                 Do(() => sv.SetQuery(text, false));
                 return;
@@ -159,6 +159,7 @@ namespace StandIn
             Do(() => popup.Choose(choice));
         }
 
+        /// <summary>The visible items of a menu (none without a menu).</summary>
         static List<IMenuItem> Items(IMenu m) => m == null ? [] : Enumerable.Range(0, m.Size()).Select(m.GetItem).Where(i => i.IsVisible).ToList();
 
         RecyclerView Rows(string recycler, params int[] rows)
@@ -231,14 +232,11 @@ namespace StandIn
                 choice = new MenuItem(Android.Resource.Id.Home, "Up", true);
             }
             else
-                choice = MenuItems(a).FirstOrDefault(i => i.IsVisible &&
-                    (i.TitleFormatted?.ToString() == item.Trim('"') || (IdName(i.ItemId) ?? i.ItemId.ToString()) == item))
+                choice = Items(a.OptionsMenu).FirstOrDefault(i =>
+                    i.TitleFormatted?.ToString() == item.Trim('"') || (IdName(i.ItemId) ?? i.ItemId.ToString()) == item)
                     ?? throw new DeviceException($"no menu item {item}");
             Do(() => a.OnOptionsItemSelected(choice));
         }
-
-        static IEnumerable<IMenuItem> MenuItems(Activity a) =>
-            a.OptionsMenu is IMenu m ? Enumerable.Range(0, m.Size()).Select(m.GetItem) : [];
 
         /// <summary>Presses a button of the open dialog: positive, negative, neutral or its "text".</summary>
         public void Button(string which)
@@ -320,7 +318,7 @@ namespace StandIn
                 sb.Append($"  [{(bar.DisplayHomeAsUp ? "< " : "")}{a.Title}{(bar.Subtitle != null ? " | " + bar.Subtitle : "")}]");
             sb.AppendLine();
             RenderViews(sb, a.ContentView);
-            var items = MenuItems(a).Where(i => i.IsVisible).Select(i => $"{i.TitleFormatted} ({IdName(i.ItemId) ?? i.ItemId.ToString()})").ToList();
+            var items = Items(a.OptionsMenu).Select(i => $"{i.TitleFormatted} ({IdName(i.ItemId) ?? i.ItemId.ToString()})").ToList();
             if (items.Count > 0 && prefix == "") sb.AppendLine("  menu: " + string.Join(" | ", items));
         }
 
