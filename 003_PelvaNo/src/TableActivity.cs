@@ -522,7 +522,7 @@ namespace PelvaNo.Activities_Optimized
                         decimal discountvalue;
                         if (mItems.Where(x => x.SelectedQuantity > 0).Count() == 0)
                         {
-                            discountvalue = mItems.Where(x => !x.IsPaid && x.Situation != (int)TableSituation.Treat).Sum(x => x.Quantity * x.Price);
+                            discountvalue = mItems.Where(x => !x.IsPaid).Sum(x => x.Quantity * x.Price);
                         }
                         else
                         {

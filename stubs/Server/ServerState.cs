@@ -458,7 +458,7 @@ public class ServerState
 				{
 					var n = Take(t, l, qty);
 					n.Situation = 3;
-					n.DiscountPrice = 0;
+					n.Price = n.DiscountPrice = 0;
 				}
 				break;
 			case 4: // PartialDiscount
