@@ -1,6 +1,6 @@
 using SQLite;
 
-namespace PelvaNo;
+namespace PelvaNo.Class;
 
 /// <summary>
 /// Holds one process-wide SQLite connection that every caller shares. The lazy check is unguarded,

@@ -1,7 +1,7 @@
 using SQLite;
 using System.Text.Json;
 
-namespace PelvaNo;
+namespace PelvaNo.Class;
 
 /// <summary>
 /// Header sent with an order. It defaults to customer 1 with address 1 and the retail customer

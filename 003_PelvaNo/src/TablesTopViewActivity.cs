@@ -25,17 +25,17 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Content.Res;
 
-namespace PelvaNo
+namespace PelvaNo.Activities
 {
     /// <summary>
     /// Orientation and size changes are handled in-process, so the activity is not recreated and
     /// OnConfigurationChanged redraws from the already loaded list without a new request.
     /// </summary>
     [Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
-    public class TablesTopViewActivity : Activities.Connection
+    public class TablesTopViewActivity : Activities_Optimized.Connection
     {
         private int RoomID = 1;
-        private List<MobileTableClass> mItems;
+        private List<TablesMobileModel> mItems;
         private List<PdaTableImagesModel> pdaTableImagesModel;
         private FrameLayout mainLayout;
         private SwipeRefreshLayout refreshLayout;
@@ -157,7 +157,7 @@ namespace PelvaNo
                 to_bottom_anim = Android.Views.Animations.AnimationUtils.LoadAnimation(this, Resource.Animation.to_bottom_anim);
 
 
-                mItems = new List<MobileTableClass>();
+                mItems = new List<TablesMobileModel>();
 
                 cts = new CancellationTokenSource();
 
@@ -170,7 +170,7 @@ namespace PelvaNo
                 wakeLock.Acquire();
 
                 var wifi = (WifiManager)GetSystemService(WifiService);
-                wifiLock = wifi.CreateWifiLock(Android.Net.WifiMode.HighPerf, "MyWifiLock");
+                wifiLock = wifi.CreateWifiLock(Android.Net.WifiMode.FullHighPerf, "MyWifiLock");
                 wifiLock.Acquire();
 
                 btnRefreshTable.Click += BtnRefreshTable_ClickAsync;
@@ -332,9 +332,9 @@ namespace PelvaNo
         {
             try
             {
-                // Uses the shared token, which is cancelled only when the screen is left; there is
-                // no timeout here.
-                mItems = await WebApiHelper.TablesAsync(MyIp, this, cts, newRoomID);
+                // Uses the shared token, which is cancelled only when the screen is left; ApiHelper
+                // adds its own 20-second timeout.
+                mItems = (await ApiHelper.Get<List<TablesMobileModel>, object>(this, "Tables", null, newRoomID + "/1", true, cts.Token)).Result;
 
                 RefreshLayout();
             }
@@ -384,7 +384,7 @@ namespace PelvaNo
 
                     // The tag carries the table text and is read back by the click handlers, which
                     // take the part before the first '|' and trim it as the table name.
-                    table.Tag = Convert.ToString(item.Text);
+                    table.Tag = Convert.ToString(item.TableName);
 
                     // ImageNumber indexes the locally cached image list directly; a value outside
                     // the cached rows throws here and aborts the whole redraw. The SVG is decoded
@@ -400,7 +400,7 @@ namespace PelvaNo
                     AppCompatTextView tableName = new AppCompatTextView(this);
 
                     tableName.SetTextColor(Android.Graphics.Color.Black);
-                    tableName.Text = item.Text;
+                    tableName.Text = item.TableName;
                     tableName.Gravity = GravityFlags.Center;
                     tableName.TextSize = 16;
 
@@ -462,7 +462,7 @@ namespace PelvaNo
 
                     table.SetScaleType(ImageView.ScaleType.FitXy);
 
-                    table.Tag = Convert.ToString(item.Text);
+                    table.Tag = Convert.ToString(item.TableName);
 
                     ImageService.Instance.LoadString(GetTableState(pdaTableImagesModel[item.ImageNumber].TableImage, item.Situation)).WithCustomDataResolver(new SvgDataResolver(item.Mobile_Horz_Width / 2, item.Mobile_Horz_Height / 2)).Into(table);
                     table.SetBackgroundResource(Resource.Drawable.Btn_tables);
@@ -474,7 +474,7 @@ namespace PelvaNo
                     AppCompatTextView tableName = new AppCompatTextView(this);
 
                     tableName.SetTextColor(Android.Graphics.Color.Black);
-                    tableName.Text = item.Text;
+                    tableName.Text = item.TableName;
                     tableName.Gravity = GravityFlags.Center;
                     tableName.TextSize = 16;
 
@@ -543,8 +543,6 @@ namespace PelvaNo
 
             var tableName = Convert.ToString(tableImage1.Tag).Split('|').FirstOrDefault().Trim();
 
-            // The lookup matches TableName, while the tag came from Text, so a table whose name
-            // and text differ gets no popup.
             if (mItems == null || mItems.Count == 0)
             {
                 return;
@@ -580,7 +578,7 @@ namespace PelvaNo
             // title.
             ctstableAmount = new CancellationTokenSource(TimeSpan.FromSeconds(5));
 
-            var response = await WebApiHelper.Get<List<TableTotalModel>, object>(MyIp, "Table/Total", null, ctstableAmount, new { tableName });
+            var response = (await ApiHelper.Get<List<TableTotalModel>, object>(this, "Table/Total", new { mNumber = tableName }, null, false, ctstableAmount.Token)).Result;
 
             if (response != null && response.Count > 0)
             {
@@ -598,14 +596,14 @@ namespace PelvaNo
             {
                 case Resource.Id.reprint:
 
-                    await WebApiHelper.ReprintAsync(ApiNewMode, MyIp, this, cts, new List<TableEventsModel>(), tableName);
+                    await ApiHelper.Post(this, "Table/Reprint", new List<TableEventsModel>(), new { mNumber = tableName });
 
                     break;
                 case Resource.Id.print:
 
                     EventHandler<Android.Content.DialogClickEventArgs> yesDel = async (s, e) =>
                     {
-                        if (await WebApiHelper.PrintFiscalAsync(ApiNewMode, MyIp, this, cts, new List<TableEventsModel>(), tableName))
+                        if ((await ApiHelper.Post(this, "Table/Fiscal", new List<TableEventsModel>(), new { tableName, roomID = RoomID })).IsSuccess)
                         {
                             // ToList forces the Select to run; without it the lazy query never
                             // sets the state. The local list is updated so the colour changes
@@ -626,7 +624,7 @@ namespace PelvaNo
                 case Resource.Id.cash:
 
                     // 1 is passed as the payment kind for cash and 2 for card in the next case.
-                    if (await WebApiHelper.PaymentAsync(ApiNewMode, MyIp, this, cts, tableName, MyUserID, MyUserName, 1, EftPosID))
+                    if (await ApiHelper.PaymentAsync(this, tableName, MyUserID, MyUserName, 1, EftPosID))
                     {
                         // After payment the table is shown as free with no kitchen or bill badges
                         // until the next full refresh confirms it.
@@ -646,7 +644,7 @@ namespace PelvaNo
                     break;
                 case Resource.Id.card:
 
-                    if (await WebApiHelper.PaymentAsync(ApiNewMode, MyIp, this, cts, tableName, MyUserID, MyUserName, 2, EftPosID))
+                    if (await ApiHelper.PaymentAsync(this, tableName, MyUserID, MyUserName, 2, EftPosID))
                     {
                         mItems.Where(x => x.TableName == tableName).Select(c =>
                         {
@@ -798,7 +796,7 @@ namespace PelvaNo
                 }
                 else
                 {
-                    StartActivityForResult(typeof(TableActivity), 1);
+                    StartActivityForResult(typeof(Activities_Optimized.TableActivity), 1);
                 }
 
                 OverridePendingTransition(Resource.Animation.fade_in, Resource.Animation.hold);
@@ -859,9 +857,9 @@ namespace PelvaNo
 
             EventHandler<Android.Content.DialogClickEventArgs> yesDel = async (s, e) =>
             {
-                // An empty table name prints for every table; on success all occupied tables are
+                // The table name "@@@" prints for every table; on success all occupied tables are
                 // marked with state 3 locally.
-                if (await WebApiHelper.PrintFiscalAsync(ApiNewMode, MyIp, this, cts, new List<TableEventsModel>(), ""))
+                if ((await ApiHelper.Post(this, "Table/Fiscal", new List<TableEventsModel>(), new { mNumber = "@@@" })).IsSuccess)
                 {
                     mItems.Where(x => x.Situation != 0).Select(c =>
                     {

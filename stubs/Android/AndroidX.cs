@@ -280,6 +280,7 @@ namespace AndroidX.Core.Text
 {
     public static class HtmlCompat
     {
+        public const int FromHtmlModeLegacy = 0;
         /// <summary>The text without its tags (ToString of the result).</summary>
         public static Android.Text.ISpanned FromHtml(string source, int flags) =>
             new Android.Text.PlainText(WebUtility.HtmlDecode(Regex.Replace(source, "<[^>]*>", "")));

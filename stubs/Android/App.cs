@@ -292,7 +292,7 @@ namespace FFImageLoading
         public void Initialize() { }
         /// <summary>Nothing is cached here: a completed task (it is Wait()ed on the UI thread).</summary>
         public Task InvalidateCacheAsync(Cache.CacheType cacheType) => Task.CompletedTask;
-        public Work.TaskParameter LoadString(string data, Work.DataEncodingType encoding) => new(data);
+        public Work.TaskParameter LoadString(string data, Work.DataEncodingType encoding = Work.DataEncodingType.Raw) => new(data);
     }
 
     /// <summary>Loading into an image view: the view keeps the SVG text.</summary>

@@ -1,6 +1,6 @@
 // Stand-in for Android.Content (Context, Intent, SharedPreferences), Android.Content.Res (the
 // compiled resources read at run time: R.txt, values[-en]/strings.xml, layout and menu XML),
-// Android.Content.PM, Android.OS, Android.Net and Android.Util.
+// Android.Content.PM, Android.OS, Android.Net, Android.Net.Wifi and Android.Util.
 using System.Text;
 using System.Text.Json;
 using System.Xml.Linq;
@@ -13,6 +13,7 @@ namespace Android.Content
     public class Context : Java.Lang.Object
     {
         public const string PowerService = "power";
+        public const string WifiService = "wifi";
         public const string VibratorService = "vibrator";
         public const string InputMethodService = "input_method";
         public const string NotificationService = "notification";
@@ -29,6 +30,7 @@ namespace Android.Content
         public object GetSystemService(string name) => name switch
         {
             PowerService => new OS.PowerManager(),
+            WifiService => new Net.Wifi.WifiManager(),
             VibratorService => new OS.Vibrator(),
             InputMethodService => new Views.InputMethods.InputMethodManager(),
             NotificationService => new App.NotificationManager(),
@@ -293,7 +295,18 @@ namespace Android.OS
     public class PowerManager : Java.Lang.Object
     {
         public bool IsIgnoringBatteryOptimizations(string packageName) => false;
+        public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag) => new();
+
+        /// <summary>The device neither sleeps nor shows the lock.</summary>
+        public class WakeLock : Java.Lang.Object
+        {
+            public void Acquire() { }
+            public void Release() { }
+        }
     }
+
+    [Flags]
+    public enum WakeLockFlags { Partial = 1 }
 
     /// <summary>The device does not show vibrations.</summary>
     public class Vibrator : Java.Lang.Object
@@ -311,6 +324,8 @@ namespace Android.OS
 
 namespace Android.Net
 {
+    public enum WifiMode { FullHighPerf = 3 }
+
     public sealed class Uri : Java.Lang.Object
     {
         readonly string _text;
@@ -332,6 +347,21 @@ namespace Android.Net
         }
 
         public override string ToString() => _text;
+    }
+}
+
+namespace Android.Net.Wifi
+{
+    /// <summary>The device's network is always on: the lock does nothing.</summary>
+    public class WifiManager : Java.Lang.Object
+    {
+        public WifiLock CreateWifiLock(WifiMode lockType, string tag) => new();
+
+        public class WifiLock : Java.Lang.Object
+        {
+            public void Acquire() { }
+            public void Release() { }
+        }
     }
 }
 

@@ -163,6 +163,7 @@ namespace AndroidX.RecyclerView.Widget
     public class GridLayoutManager(Context context, int spanCount, int orientation, bool reverseLayout)
         : LinearLayoutManager(context, orientation, reverseLayout)
     {
+        public GridLayoutManager(Context context, int spanCount) : this(context, spanCount, Vertical, false) { }
         public void SetSpanSizeLookup(SpanSizeLookup spanSizeLookup) { }
 
         public abstract class SpanSizeLookup : Java.Lang.Object
@@ -191,6 +192,7 @@ namespace AndroidX.RecyclerView.Widget
         public const int Down = 2;
         public const int Left = 4;
         public const int Right = 8;
+        public const int End = 32;
 
         RecyclerView _recycler;
 

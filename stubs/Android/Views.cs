@@ -211,7 +211,7 @@ namespace Android.Views
 
     public class InflateException(string message) : Exception(message);
 
-    public enum ShowAsAction { IfRoom = 1 }
+    public enum ShowAsAction { IfRoom = 1, Always = 2 }
 
     public interface IMenuItem : Runtime.IJavaObject
     {

@@ -3,6 +3,8 @@ using Android.Widget;
 using AndroidX.AppCompat.App;
 using PelvaNo.Activities;
 using PelvaNo.Activities_Optimized;
+using CategoryActivity = PelvaNo.Activities_Optimized.CategoryActivity;
+using TablesTopViewActivity = PelvaNo.Activities_Optimized.TablesTopViewActivity;
 using PelvaNo.Helpers;
 using PelvaNo.Models;
 using PelvaNo.Server;

@@ -14,7 +14,7 @@ using Android.Views;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
-using Com.Sothree.Slidinguppanel;
+using SOThree.SlidingUpPanelLib;
 using Google.Android.Material.FloatingActionButton;
 using PelvaNo.Activities_Optimized;
 using PelvaNo.Adapter;
@@ -22,7 +22,6 @@ using PelvaNo.Classes;
 using PelvaNo.Helpers;
 using PelvaNo.Models;
 using PelvaNo.WebApiHelpers;
-using Xamarin.Essentials;
 using static Android.Views.View;
 using Console = System.Console;
 
@@ -122,17 +121,17 @@ public class CategoryActivity : Connection
             SupportActionBar.SetDisplayHomeAsUpEnabled(true);
 
             recyclerViewBasket = FindViewById<RecyclerView>(Resource.Id.recyclerViewBasket);
-            slidingUpPanel = FindViewById<SlidingUpPanelLayout>(Resource.Id.sliding_layout);
+            slidingUpPanel = FindViewById<SlidingUpPanelLayout>(Resource.Id.slidingUpPanel);
             txtRecyclerViewEmpty = FindViewById<AppCompatTextView>(Resource.Id.txtRecyclerViewEmpty);
-            _btnCart = FindViewById<AppCompatTextView>(Resource.Id.btnCheck);
-            _btnCart2 = FindViewById<ExtendedFloatingActionButton>(Resource.Id.btnCart);
+            _btnCart = FindViewById<AppCompatTextView>(Resource.Id.btnCart);
+            _btnCart2 = FindViewById<ExtendedFloatingActionButton>(Resource.Id.btnCart2);
             var _btnSend = FindViewById<AppCompatButton>(Resource.Id.btnSend);
 
             slidingUpPanel.SetParallaxOffset(1000);
 
             // The floating cart button replaces the peeking panel: panel height 0 hides the panel
             // until the button expands it.
-            if (CartVisibility)
+            if (SettingsManager.Get<bool>("CartVisibility"))
             {
                 _btnCart2.Visibility = ViewStates.Visible;
                 slidingUpPanel.PanelHeight = 0;
@@ -319,7 +318,7 @@ public class CategoryActivity : Connection
         {
             // A long press sends without printing only when long click is enabled in settings.
             // Otherwise both gestures print.
-            var printOrder = !longClick || !EnableLongClick;
+            var printOrder = !longClick || !SettingsManager.Get<bool>("EnableLongClick");
 
             // FiscalMethod 0 and 1 send that receipt type directly. 2 lets the waiter choose per
             // order, and any other value sends nothing.
@@ -390,7 +389,7 @@ public class CategoryActivity : Connection
 
             var (statusCode, result) = await WebApiHelper.OrderAsync(MyIp, this, mItemsBasket, PhoneID, MyUserID,
                 MyUserName, MyTableName,
-                paymentMethod, CheckItemsStatus, printOrder);
+                paymentMethod, CheckItemsStatus, printOrder, SettingsManager.Get("RoomID", 0));
             if (statusCode == 401)
             {
                 ToastHelper.Show(this, GetString(Resource.String.AuthorizationFailed));

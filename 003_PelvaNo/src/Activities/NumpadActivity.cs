@@ -15,6 +15,7 @@ using AndroidX.RecyclerView.Widget;
 using System;
 using PelvaNo.Classes;
 using PelvaNo.Helpers;
+using PelvaNo.Activities_Optimized;
 using Google.Android.Material.Snackbar;
 using SQLite;
 using SQLitePCL;
@@ -134,7 +135,7 @@ namespace PelvaNo.Activities
                     recyclerView.HasFixedSize = true;
                     var layoutManager = new LinearLayoutManager(this, LinearLayoutManager.Vertical, false);
                     recyclerView.SetLayoutManager(layoutManager);
-                    var adapter = new adpMainPreview(tokens);
+                    var adapter = new adpMain(tokens);
                     recyclerView.SetAdapter(adapter);
                     recyclerView.Visibility = ViewStates.Visible;
                     adapter.ItemClick += Adapter_ItemClick;

@@ -1,3 +1,4 @@
+using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Views;
@@ -16,12 +17,12 @@ namespace PelvaNo.Adapter
     public class adpCategory : RecyclerView.Adapter
     {
         private readonly List<PdaCategoriesModel> _mItems;
-        private readonly CategoryActivity _context;
+        private readonly Context _context;
 
         private readonly int _cellsPerLine;
         private readonly int _cellHeight;
 
-        public adpCategory(List<PdaCategoriesModel> mItems, CategoryActivity context, int cellsPerLine, int cellHeight)
+        public adpCategory(List<PdaCategoriesModel> mItems, Context context, int cellsPerLine, int cellHeight)
         {
             _mItems = mItems;
             _context = context;

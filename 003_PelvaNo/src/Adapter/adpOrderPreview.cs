@@ -7,6 +7,7 @@ using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
 using Java.Lang;
 using PelvaNo.Classes;
+using PelvaNo.Models;
 
 
 namespace PelvaNo.Adapter
@@ -18,13 +19,13 @@ namespace PelvaNo.Adapter
     /// </summary>
     public class adpOrderPreview : RecyclerView.Adapter
     {
-        List<OrderClass> mItemsBasket;
+        List<OrderContentModel> mItemsBasket;
         Context context;
 
         public event System.EventHandler<adpOrderPreviewClickEventArgs> ItemClick;
         public event System.EventHandler<adpOrderPreviewClickEventArgs> ItemLongClick;
         
-        public adpOrderPreview(List<OrderClass> mItemsBasket, Context context)
+        public adpOrderPreview(List<OrderContentModel> mItemsBasket, Context context)
         {
             // The list is kept by reference, so updateOrderItems empties the same list the caller
             // passed in.
@@ -32,7 +33,7 @@ namespace PelvaNo.Adapter
             this.context = context;
         }
 
-        public void updateOrderItems(List<OrderClass> newItems)
+        public void updateOrderItems(List<OrderContentModel> newItems)
         {
             // Clear comes before AddRange, so passing this adapter's own list here would empty it
             // before it is copied back.
@@ -57,7 +58,7 @@ namespace PelvaNo.Adapter
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder viewHolder, int position)
         {
-            OrderClass item = mItemsBasket[position];
+            OrderContentModel item = mItemsBasket[position];
             var myHolder = (adpOrderPreviewViewHolder) viewHolder;
             myHolder.txtDescription.Text = item.Name;
             myHolder.txtExtras.Text = item.Extras;

@@ -1,6 +1,6 @@
 using Android.Content;
 using AndroidX.AppCompat.Widget;
-using Com.Sothree.Slidinguppanel;
+using SOThree.SlidingUpPanelLib;
 using PelvaNo.Activities;
 using PelvaNo.Adapter;
 using PelvaNo.Helpers;

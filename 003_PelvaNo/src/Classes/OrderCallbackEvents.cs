@@ -7,6 +7,7 @@ using PelvaNo.Activities;
 using PelvaNo.Activities_Optimized;
 using PelvaNo.Adapter;
 using PelvaNo.Helpers;
+using CategoryActivity = PelvaNo.Activities_Optimized.CategoryActivity;
 
 namespace PelvaNo.Classes;
 

@@ -8,6 +8,9 @@ using PelvaNo.Adapter;
 using PelvaNo.Helpers;
 using PelvaNo.Models;
 using PelvaNo.WebApiHelpers;
+using CategoryActivity = PelvaNo.Activities_Optimized.CategoryActivity;
+using NumpadActivity = PelvaNo.Activities_Optimized.NumpadActivity;
+using TablesTopViewActivity = PelvaNo.Activities_Optimized.TablesTopViewActivity;
 
 namespace PelvaNo.Classes
 {

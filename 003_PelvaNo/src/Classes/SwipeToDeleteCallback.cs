@@ -2,7 +2,7 @@ using Android.Content;
 using Android.Graphics;
 using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
-using Com.Sothree.Slidinguppanel;
+using SOThree.SlidingUpPanelLib;
 using PelvaNo.Activities;
 using PelvaNo.Helpers;
 
@@ -56,7 +56,7 @@ namespace PelvaNo.Classes
             // treated as CategoryActivity.
             if(_context is InventoryActivity)
             {
-                (_context as InventoryActivity).OnItemDismiss(p0.BindingAdapterPosition);
+                (_context as InventoryActivity).adpOrder_OnItemDismiss(p0.BindingAdapterPosition);
             }
             else
             {

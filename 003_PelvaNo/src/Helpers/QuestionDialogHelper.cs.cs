@@ -15,6 +15,7 @@ using FFImageLoading;
 using Android.Views.InputMethods;
 using Android.Telephony;
 using PelvaNo.Activities_Optimized;
+using CategoryActivity = PelvaNo.Activities_Optimized.CategoryActivity;
 using static Android.Renderscripts.ScriptGroup;
 
 namespace PelvaNo.Helpers
