@@ -12,11 +12,13 @@ namespace EftPosDataAccess
         /// </summary>
         public async Task<EftPosFinalModel> TerminalFinder(EftPosFinalModel item, HttpClient httpClient)
         {
-            // Either handler can be null when its protocol number has no case, so a call on it
-            // would throw NullReferenceException.
+            // Either handler is null when its protocol number has no case (0: none), and that side
+            // is skipped.
             var handler = GetHandler(item);
-            await handler.ecrHandler.IdFinderRequest(item);
-            await handler.eftPosHandler.IdFinderRequest(item, httpClient);
+            if (handler.ecrHandler != null)
+                await handler.ecrHandler.IdFinderRequest(item);
+            if (handler.eftPosHandler != null)
+                await handler.eftPosHandler.IdFinderRequest(item, httpClient);
             // Return data
             return item;
         }
@@ -27,10 +29,12 @@ namespace EftPosDataAccess
         public async Task<EftPosFinalModel> Pair(EftPosFinalModel item, HttpClient httpClient, bool ecrPairing = true)
         {
             var handler = GetHandler(item);
-            await handler.eftPosHandler.InitRequest(item, httpClient);
-            if (ecrPairing)
+            if (handler.eftPosHandler != null)
+                await handler.eftPosHandler.InitRequest(item, httpClient);
+            if (ecrPairing && handler.ecrHandler != null)
                 await handler.ecrHandler.PairRequest(item);
-            await handler.eftPosHandler.PairRequest(item, httpClient);
+            if (handler.eftPosHandler != null)
+                await handler.eftPosHandler.PairRequest(item, httpClient);
 
             return item;
         }

@@ -35,8 +35,8 @@ internal sealed class Bench : IAsyncDisposable
     {
         var item = Row(ecr, eft);
         item.PaymentType = paymentType;
-        if (eft == 0) return item;
         await Helper.TerminalFinder(item, Http);
+
         await Helper.Pair(item, Http);
         return item;
     }

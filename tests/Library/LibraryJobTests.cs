@@ -21,9 +21,11 @@ public class LibraryJobTests
         if (eft != 1) Assert.Equal(b.S.Tid, item.EftPosUniqueID);
     }
 
+    // 0: a row without a terminal pairs its register alone.
     [Theory]
-    [InlineData(1), InlineData(2), InlineData(7), InlineData(8)]
+    [InlineData(1), InlineData(2), InlineData(7), InlineData(8), InlineData(0)]
     public async Task Pair_takes_the_registers_session_key_to_the_terminal(int eft)
+
     {
         await using var b = await Bench.StartAsync();
 

@@ -1,7 +1,10 @@
 using Xunit;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using EftPosDataAccess.EftPos;
 using EftPosDataAccess.Errors;
+using EftPosDataAccess.General;
 
 namespace PelvaNo.Tests.Library;
 
@@ -132,4 +135,49 @@ public class LibraryRuleTests
 
         Assert.Equal(expected, ex.Message);
     }
+
+    [Theory]
+    [InlineData(2), InlineData(4), InlineData(5)]
+    public async Task A_refused_cancellation_reaches_the_caller(int ecr)
+    {
+        await using var b = await Bench.StartAsync();
+        var item = await b.Paired(ecr, 1);
+        await b.Sale(item);
+        await b.Helper.CancelSignature(item, b.Http);
+
+        // the register no longer holds the payment; the provider never issued this signature
+        if (ecr == 5) item.ProviderSignature = "0000";
+        await Assert.ThrowsAnyAsync<Exception>(() => b.Helper.CancelSignature(item, b.Http));
+    }
+
+    [Fact]
+    public async Task Resend_passes_over_a_short_frame_in_the_terminals_list()
+    {
+        var terminal = new TcpListener(IPAddress.Loopback, 0);
+        terminal.Start();
+        var serve = Task.Run(async () =>
+        {
+            using var client = await terminal.AcceptTcpClientAsync();
+            var stream = client.GetStream();
+            var buffer = new byte[1024];
+            await stream.ReadAsync(buffer);
+            foreach
+ (var frame in new[] { "EFT0310L/RERP00000999/D20261213/M0/T1", "EFT0310R/SAAA111/D20261213/Muid-1/T1/C00/1:2:3:1240/TXN42", "EFT0310L/RERP00000999/C33" })
+            {
+                await stream.WriteAsync(Encoding.UTF8.GetBytes(frame));
+                // each frame of a transaction waits for its acknowledgement
+                if (frame.Contains("/C00/")) await stream.ReadAsync(buffer);
+                await Task.Delay(100);
+            }
+        });
+        var item = new EftPosFinalModel { EcrProtocol = 4, EftPosIP = "127.0.0.1", EftPosPort = ((IPEndPoint)terminal.LocalEndpoint).Port };
+        var pending = new List<EftPosResendModel> { new("uid-1") };
+
+        await new CommonTcp().ResendRequest(item, null, pending);
+        await serve;
+        terminal.Stop();
+
+        Assert.Equal("TXN42", pending[0].EftPosResult);
+    }
 }
+

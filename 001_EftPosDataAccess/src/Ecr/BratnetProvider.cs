@@ -12,20 +12,17 @@ namespace EftPosDataAccess.Ecr
     {
         public async Task CancelSignature(EftPosFinalModel item, HttpClient httpClient)
         {
-            try
-            {
-                var url = ProviderUrl(item);
+            var url = ProviderUrl(item);
 
-                var model = new { hsignature = item.ProviderSignature, message = item.CanecllationMessage };
+            var model = new { hsignature = item.ProviderSignature, message = item.CanecllationMessage };
 
-                // Payment type 2 with a provider UID cancels a full signature; every other case
-                // cancels a simple signature.
-                var controller = item.PaymentType == 2 && !string.IsNullOrWhiteSpace(item.ProviderUid) ? "/cancelSign" : "/cancelSimSign";
+            // Payment type 2 with a provider UID cancels a full signature; every other case
+            // cancels a simple signature. A refusal or a failed call reaches the caller.
+            var controller = item.PaymentType == 2 && !string.IsNullOrWhiteSpace(item.ProviderUid) ? "/cancelSign" : "/cancelSimSign";
 
-                await HttpRequest(httpClient, HttpMethod.Post, url + controller, item.EftPosTimeOut, item.VatNumber, item.ProviderToken, JsonSerializer.Serialize(model));
-            }
-            catch { }
+            await HttpRequest(httpClient, HttpMethod.Post, url + controller, item.EftPosTimeOut, item.VatNumber, item.ProviderToken, JsonSerializer.Serialize(model));
         }
+
 
         public async Task SaleRequest(EftPosFinalModel item, HttpClient httpClient)
         {

@@ -50,12 +50,9 @@ namespace EftPosDataAccess.Ecr
 
         public async Task CancelSignature(EftPosFinalModel item, HttpClient httpClient)
         {
-            try
-            {
-                await Request(item, "C/" + item.EftPosUid);
-            }
-            catch { }
+            await Request(item, "C/" + item.EftPosUid);
         }
+
 
         private async Task<string[]> Request(EftPosFinalModel item, string message)
         {

@@ -62,12 +62,9 @@ namespace EftPosDataAccess.Ecr
 
         public async Task CancelSignature(EftPosFinalModel item, HttpClient httpClient)
         {
-            try
-            {
-                await Request(item, "&/VOID/" + item.EftPosUid);
-            }
-            catch { }
+            await Request(item, "&/VOID/" + item.EftPosUid);
         }
+
 
         private async Task<string> Request(EftPosFinalModel item, string message)
         {

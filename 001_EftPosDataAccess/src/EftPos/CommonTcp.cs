@@ -183,9 +183,9 @@ public class CommonTcp : IEftPosHandler
 
             response.Add(result);
 
-            // Only frames with more than four fields are acknowledged; the amount comes from the
+            // Only frames that reach the seventh field are acknowledged; the amount comes from the
             // fourth colon part here, not the fifth as in a sale.
-            if (splitResult.Length > 4)
+            if (splitResult.Length > 6)
             {
                 var resultStr = $"{resendProtocol}/{splitResult[1]}/{splitResult[2]}/F{splitResult[6].Split(':')[3]}/{splitResult[3]}";
                 logFile.Add("Pos: " + result);
@@ -295,8 +295,8 @@ public class CommonTcp : IEftPosHandler
             var signature = $"X{(item.EftPosIP.Contains("fintechiq")? item.ProviderSignatureBase64 : item.ProviderSignature)}";
             var id = $"{item.ProviderId ?? ""}";
 
-            // For this provider code the UID is sent as "M0" and the "/Q" field is left out of the
-            // message.
+            // For this provider code the UID is sent as "M0" and the "/Q" field after it is left
+            // out of the message.
             if (item.EftPosNspCode == 138)
             {
                 uid = "M0";
@@ -304,7 +304,8 @@ public class CommonTcp : IEftPosHandler
 
             var message = $"ERP0310{paymentType}/{tid}/{amount}/{timestamp}/{ecrId}/H1/TALP00001/{uid}/Q/V{data}/W0:0:0:0:0:0:0/{signature}:{id}";
             if (item.EftPosNspCode == 138)
-                message = message.Replace("/Q", "");
+                message = message.Remove(message.IndexOf("/M0/Q/") + 3, 2);
+
             return message;
         }
     }

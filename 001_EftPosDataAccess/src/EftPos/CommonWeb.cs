@@ -99,8 +99,10 @@ public class CommonWeb : IEftPosHandler
         request.PreloadExpiration = 1440; // 24 Hours
         request.Amount = (int)(item.Amount * 100);
         request.TipAmount = (int)(item.Tips * 100);
-        // One second longer than the HTTP timeout given to the call below.
-        request.Timeout = item.EftPosTimeOut + 1;
+        // One second shorter than the HTTP timeout given to the call below, so the terminal's
+        // answer arrives before the call is cancelled.
+        request.Timeout = item.EftPosTimeOut - 1;
+
         request.CustomerReference = item.EftPosUid;
 
         CommonWebResponseModel response;

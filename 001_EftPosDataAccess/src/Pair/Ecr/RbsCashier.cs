@@ -24,7 +24,7 @@ namespace EftPosDataAccess.Pair.Ecr
             {
                 using var cts2 = new CancellationTokenSource(TimeSpan.FromSeconds(10));
 
-                await httpClient.PostAsync("http://" + item.IpAddress + "/api/Ecr/State", null, cts2.Token);
+                using var state = await httpClient.PostAsync("http://" + item.IpAddress + "/api/Ecr/State", null, cts2.Token);
             }
 
             // "@" is treated like an empty table name, so no register check is made.
@@ -50,8 +50,14 @@ namespace EftPosDataAccess.Pair.Ecr
                 CheckForErrors(result);
 
                 // The sixth '/'-separated field of the reply is read as the register total with
-                // invariant culture, so a decimal point is expected.
+                // invariant culture, so a decimal point is expected; a shorter reply (or none) is
+                // no answer.
+                if (result.Split('/').Length < 6)
+                {
+                    throw new Exception("Η ταμειακή μηχανή δεν ανταποκρίθηκε!");
+                }
                 var total = Convert.ToDecimal(result.Split('/')[5], CultureInfo.InvariantCulture);
+
                 // The register total may exceed the table amount but not fall short, and a zero
                 // register total always fails.
                 if (total == 0 || total < item.TableAmount)
