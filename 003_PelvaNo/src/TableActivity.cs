@@ -63,6 +63,7 @@ namespace PelvaNo.Activities_Optimized
         adpKitchen kitchenAdapter;
         SlidingUpPanelLayout slidingUpPanel;
         bool parialPayment = false;
+        string nfcTransactionId;
         int RoomID => SettingsManager.Get("RoomID", 0);
 
         protected override void OnDestroy()
@@ -120,8 +121,10 @@ namespace PelvaNo.Activities_Optimized
             var uri = intent.Data;
             string status = uri.GetQueryParameter("status");
             string message = uri.GetQueryParameter("message");
-            if (status == "success")
+            // Only the answer to the sale this screen sent to the payment app, once, records a payment.
+            if (status == "success" && nfcTransactionId != null && uri.GetQueryParameter("clientTransactionId") == nfcTransactionId)
             {
+                nfcTransactionId = null;
                 if (parialPayment)
                 {
                     await PartialCardPaymentAsync();
@@ -648,7 +651,8 @@ namespace PelvaNo.Activities_Optimized
         private void NfcRequestAsync(decimal amount)
         {
             string mAmmount = amount.ToString("n2").Replace(",", "");
-            Intent appIntent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("vivapayclient://pay/v1?appId=gr.torvevan.lanrinix2&action=sale&clientTransactionId=" + Guid.NewGuid().ToString() + "&amount=" + mAmmount + "&tipAmount=0&show_receipt=true&show_transaction_result=true&show_rating=true&callback=mycallbackscheme://result"));
+            nfcTransactionId = Guid.NewGuid().ToString();
+            Intent appIntent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("vivapayclient://pay/v1?appId=gr.torvevan.lanrinix2&action=sale&clientTransactionId=" + nfcTransactionId + "&amount=" + mAmmount + "&tipAmount=0&show_receipt=true&show_transaction_result=true&show_rating=true&callback=mycallbackscheme://result"));
             appIntent.SetFlags(ActivityFlags.NewTask);
             appIntent.AddFlags(ActivityFlags.ExcludeFromRecents);
             StartActivity(appIntent);

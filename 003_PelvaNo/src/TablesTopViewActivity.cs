@@ -313,7 +313,11 @@ namespace PelvaNo.Activities
 
                 await GetTablesAsync(RoomID);
 
-                refreshLayout.Refreshing = false;
+                // The screen may have been closed (and its views released) while loading.
+                if (refreshLayout != null)
+                {
+                    refreshLayout.Refreshing = false;
+                }
 
                 // Reset only after the await returns; GetTablesAsync catches its own exceptions,
                 // so the flag cannot stay false after a failed load.

@@ -93,6 +93,8 @@ namespace AndroidX.Fragment.App
 
     public abstract class FragmentPagerAdapter(FragmentManager fm, int behavior) : PagerAdapter
     {
+        public const int BehaviorSetUserVisibleHint = 0;
+
         public abstract Fragment GetItem(int position);
 
         /// <summary>The page's fragment: the one registered under the pager's tag, else a new one

@@ -34,7 +34,7 @@ namespace Android.Graphics
     }
 
     [Flags]
-    public enum PaintFlags { Left = 0, AntiAlias = 1, StrikeThruText = 16 }
+    public enum PaintFlags { AntiAlias = 1, StrikeThruText = 16 }
 
     public class Paint : Java.Lang.Object
     {

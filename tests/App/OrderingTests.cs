@@ -106,6 +106,10 @@ public class OrderingTests
         phone.Pick(3);
         phone.Button("positive");
         Assert.Equal(["3", "1"], Texts(phone, "pOrderQuantity"));
+        // confirmed as it opens, the quantity stays
+        phone.Tap("pOrderDescription#0");
+        phone.Button("positive");
+        Assert.Equal(["3", "1"], Texts(phone, "pOrderQuantity"));
 
         phone.Tap("pOrderDescription#0");
         phone.Button("neutral");
@@ -120,6 +124,15 @@ public class OrderingTests
         phone.Button("positive");
         Assert.Equal(["36,00", "0,00"], Texts(phone, "pOrderTotal"));
         Assert.Equal(3, Basket("2").Single(x => x.Name == "Μουσακάς").Situation);
+        // the state it opens on stays when confirmed; "no charge" is situation 4 at no price
+        phone.Swipe("recyclerViewBasket", 1, "left");
+        phone.Button("positive");
+        Assert.Equal(3, Basket("2").Single(x => x.Name == "Μουσακάς").Situation);
+        phone.Swipe("recyclerViewBasket", 1, "left");
+        phone.Pick(2);
+        phone.Button("positive");
+        Assert.Equal(["36,00", "0,00"], Texts(phone, "pOrderTotal"));
+        Assert.Equal(4, Basket("2").Single(x => x.Name == "Μουσακάς").Situation);
 
         phone.Drag("recyclerViewBasket", 1, 0);
         Assert.Equal(["Μουσακάς", "Σουβλάκι μερίδα "], Texts(phone, "pOrderDescription"));

@@ -33,6 +33,8 @@ public class ServerJobsTests
         Assert.Equal(10, await DatabaseHelper.dbAsync().Table<PdaTableDesignerModel>().CountAsync());
         Assert.Equal(2, SettingsManager.Get<int>("DefaultRoomID", 0));
         Assert.Equal("Δ", SettingsManager.Get<string>("TableCharacters", ""));
+        // the password is kept only when the user asks to be remembered
+        Assert.Equal("", SettingsManager.Get<string>("Password", ""));
         Assert.DoesNotContain(typeof(PollingService), Platform.Services.Keys);
 
         // admin keeps the tables always visible and has the error polling
@@ -40,6 +42,21 @@ public class ServerJobsTests
         Assert.IsType<TablesTopViewActivity>(Assert.Single(phone.Stack));
         Assert.True(SettingsManager.Get<bool>("EnablePayment", false));
         Assert.Contains(typeof(PollingService), Platform.Services.Keys);
+        Assert.Empty(phone.Crashes);
+    }
+
+    [Fact]
+    public async Task LogIn_AUserWithoutRooms_LogsIn()
+    {
+        var seed = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")))!;
+        seed["Rooms"] = new JsonArray();
+        var path = Path.Combine(NewDataDir(), "seed.json");
+        File.WriteAllText(path, seed.ToJsonString());
+        await using var server = await ServerHost.StartAsync(0, path);
+
+        var phone = Login(server, "waiter", "1111");
+
+        Assert.IsType<NumpadActivity>(Assert.Single(phone.Stack));
         Assert.Empty(phone.Crashes);
     }
 

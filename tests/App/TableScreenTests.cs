@@ -1,6 +1,7 @@
 using System.Text.Json.Nodes;
 using Android.Widget;
 using PelvaNo.Activities_Optimized;
+using PelvaNo.Helpers;
 using PelvaNo.Server;
 using StandIn;
 using Xunit;
@@ -95,6 +96,23 @@ public class TableScreenTests
         var fish = (await Lines(server, "3")).Last()!;
         Assert.Equal(1.25m, (decimal)fish["Quantity"]!);
         Assert.Equal(Total(6.52m + 2 * 4.07m + 1.25m * 39.11m), Shown(phone));
+        Assert.Empty(phone.Crashes);
+    }
+
+    [Fact]
+    public async Task Discount_InEurosOfATreatedTable_IsNoPercentage()
+    {
+        await using var server = await ServerWithOrders([new { InventoryItemID = 8, Name = "Μπύρα", Quantity = 1m, Price = 5m }], "3");
+        var phone = Login(server, "admin", "1234");
+        phone.Tap("\"3\"");
+        phone.Tap("txtDescription#0");
+        phone.Tap("btnTreat");
+        phone.Button("positive");
+
+        phone.Menu("discount");
+        phone.Tap("btnDiscount");
+        phone.Type("EditTextDiscount", "1");
+        Assert.Equal(0m, QuestionDialogHelper.MainValue);
         Assert.Empty(phone.Crashes);
     }
 
@@ -258,10 +276,11 @@ public class TableScreenTests
         phone.TakeEvents();
         phone.Tap("btnFiscal");
         phone.Button("negative");
-        Assert.Contains(phone.TakeEvents(), e => e.StartsWith("outside the app: ") && e.Contains("vivapayclient://pay/v1?") && e.Contains("amount=6700"));
+        var sale = Assert.Single(phone.TakeEvents(), e => e.StartsWith("outside the app: ") && e.Contains("vivapayclient://pay/v1?") && e.Contains("amount=6700"));
         Assert.NotEmpty(await Lines(server, "3"));
 
-        phone.Open("mycallbackscheme://result?status=success&message=OK");
+        // the payment app answers with the sale's clientTransactionId
+        phone.Open("mycallbackscheme://result?status=success&message=OK&clientTransactionId=" + System.Text.RegularExpressions.Regex.Match(sale, "clientTransactionId=([^&]+)").Groups[1].Value);
         Assert.IsType<TablesTopViewActivity>(phone.Activity);
         Assert.Contains(server.State.Prints, p => p.Text == "ΑΠΟΔΕΙΞΗ ΛΙΑΝΙΚΗΣ 67.00 τρόπος 2");
     }

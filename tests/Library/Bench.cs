@@ -36,7 +36,6 @@ internal sealed class Bench : IAsyncDisposable
         var item = Row(ecr, eft);
         item.PaymentType = paymentType;
         await Helper.TerminalFinder(item, Http);
-
         await Helper.Pair(item, Http);
         return item;
     }

@@ -25,7 +25,6 @@ public class LibraryJobTests
     [Theory]
     [InlineData(1), InlineData(2), InlineData(7), InlineData(8), InlineData(0)]
     public async Task Pair_takes_the_registers_session_key_to_the_terminal(int eft)
-
     {
         await using var b = await Bench.StartAsync();
 

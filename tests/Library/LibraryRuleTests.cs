@@ -180,4 +180,3 @@ public class LibraryRuleTests
         Assert.Equal("TXN42", pending[0].EftPosResult);
     }
 }
-

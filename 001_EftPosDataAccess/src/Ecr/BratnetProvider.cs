@@ -23,7 +23,6 @@ namespace EftPosDataAccess.Ecr
             await HttpRequest(httpClient, HttpMethod.Post, url + controller, item.EftPosTimeOut, item.VatNumber, item.ProviderToken, JsonSerializer.Serialize(model));
         }
 
-
         public async Task SaleRequest(EftPosFinalModel item, HttpClient httpClient)
         {
             var url = ProviderUrl(item);

@@ -53,7 +53,6 @@ namespace EftPosDataAccess.Ecr
             await Request(item, "C/" + item.EftPosUid);
         }
 
-
         private async Task<string[]> Request(EftPosFinalModel item, string message)
         {
             var result = (await EcrTcp.Request(item, message)).Split('/');

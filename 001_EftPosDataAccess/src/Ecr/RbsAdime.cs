@@ -65,7 +65,6 @@ namespace EftPosDataAccess.Ecr
             await Request(item, "&/VOID/" + item.EftPosUid);
         }
 
-
         private async Task<string> Request(EftPosFinalModel item, string message)
         {
             var result = await EcrTcp.Request(item, message);

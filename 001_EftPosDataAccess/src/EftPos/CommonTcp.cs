@@ -305,7 +305,6 @@ public class CommonTcp : IEftPosHandler
             var message = $"ERP0310{paymentType}/{tid}/{amount}/{timestamp}/{ecrId}/H1/TALP00001/{uid}/Q/V{data}/W0:0:0:0:0:0:0/{signature}:{id}";
             if (item.EftPosNspCode == 138)
                 message = message.Remove(message.IndexOf("/M0/Q/") + 3, 2);
-
             return message;
         }
     }

@@ -102,7 +102,6 @@ public class CommonWeb : IEftPosHandler
         // One second shorter than the HTTP timeout given to the call below, so the terminal's
         // answer arrives before the call is cancelled.
         request.Timeout = item.EftPosTimeOut - 1;
-
         request.CustomerReference = item.EftPosUid;
 
         CommonWebResponseModel response;

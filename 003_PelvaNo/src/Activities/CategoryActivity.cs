@@ -301,10 +301,10 @@ public class CategoryActivity : Connection
         });
 
         // The save button and its handler are passed only when SaveOrder is set, so without it the
-        // only ways out are cancel or discard.
+        // only ways out are discard (exit) or cancel.
         QuestionDialogHelper.Show(this, GetString(Resource.String.WarningTitle),
-            GetString(Resource.String.ExitMessage), GetString(Resource.String.Cancel),
-            GetString(Resource.String.Exit), SaveOrder ? GetString(Resource.String.Save) : null,
+            GetString(Resource.String.ExitMessage), GetString(Resource.String.Exit),
+            GetString(Resource.String.Cancel), SaveOrder ? GetString(Resource.String.Save) : null,
             dialog_NoEvent, null, SaveOrder ? dialog_YesEvent : null);
     }
 

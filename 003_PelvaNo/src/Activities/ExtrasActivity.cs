@@ -225,7 +225,7 @@ namespace PelvaNo.Activities
 
                 var currentOrientation = Resources.Configuration.UiMode;
 
-                var _extrasCellsPerLine = SettingsManager.Get<int>("ExtrasCellsPerLine", 0);
+                var _extrasCellsPerLine = SettingsManager.Get<int>("ExtrasCellsPerLine", 1);
                 var _extrasCellHeight = SettingsManager.Get<int>("ExtrasCellHeight", 0);
                 var _extrasShowPrice = SettingsManager.Get<bool>("ExtrasShowPrice", false);
 
@@ -238,8 +238,8 @@ namespace PelvaNo.Activities
                 }
 
                 _recyclerViewExtras.HasFixedSize = true;
-                // The span count comes straight from the ExtrasCellsPerLine setting.
-                // GridLayoutManager needs a value of at least 1.
+                // The span count comes straight from the ExtrasCellsPerLine setting (one cell a
+                // line until a login sets it); GridLayoutManager needs a value of at least 1.
                 var _layoutManager = new GridLayoutManager(this, _extrasCellsPerLine, LinearLayoutManager.Vertical, false);
 
                 _adapter = new adpExtras(_mItems, _mItems2, this, _extrasCellsPerLine, _extrasCellHeight, _extrasShowPrice);
@@ -626,6 +626,8 @@ namespace PelvaNo.Activities
             _recyclerViewExtras.SetItemAnimator(null);
             var _position = e.Position;
             var _item = _mItems[_position];
+            // The state before the group rules run decides the toggle (they may preset Checked).
+            bool wasChecked = _item.Checked > 0;
             if (_item.Stock <= 0 || !InitSpecialParameters(_position, _item))
             {
                 _adapter.NotifyItemChanged(_position);
@@ -636,7 +638,7 @@ namespace PelvaNo.Activities
             _item.ExtrasName = _item.ExtrasRealName;
             _item.Quantity = 1;
             _item.ExtrasPrice = _item.ExtrasRealPrice;
-            _item.Checked = _item.Checked > 0 ? 0 : 1;
+            _item.Checked = wasChecked ? 0 : 1;
 
             _adapter.NotifyItemChanged(_position);
             SupportActionBar.Subtitle = string.Join(", ", _mItems.Where(x => x.Checked > 0).Select(x => x.ExtrasName));

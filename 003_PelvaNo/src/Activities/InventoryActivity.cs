@@ -233,8 +233,7 @@ public class InventoryActivity : Connection
         QuestionDialogHelper.Show(this, GetString(Resource.String.lbl_catalog), "", GetString(Resource.String.lwQuestionYes), GetString(Resource.String.lwCancel), null,
             okEvent: (s, e) =>
             {
-                // MainValue stays null when the wheel was not moved.
-                var catalog = catalogs[QuestionDialogHelper.MainValue == null ? selected : Convert.ToInt32(QuestionDialogHelper.MainValue)];
+                var catalog = catalogs[Convert.ToInt32(QuestionDialogHelper.MainValue)];
 
                 CatalogID = catalog.CatalogID;
                 CatalogName = catalog.CatalogName;

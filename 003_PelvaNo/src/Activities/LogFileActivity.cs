@@ -78,7 +78,8 @@ namespace PelvaNo.Activities
                 if (File.Exists(memoryNewFile))
                 {
                     var Data = await File.ReadAllTextAsync(memoryNewFile);
-                    txtLogFile.Text = Data;
+                    // Shown only if this log is still the chosen one and was not cleared meanwhile.
+                    if (memoryLog && File.Exists(memoryNewFile)) txtLogFile.Text = Data;
                 }
             }
             catch (System.Exception ex)
@@ -100,7 +101,7 @@ namespace PelvaNo.Activities
                 if (File.Exists(logNewFile))
                 {
                     var logData = await File.ReadAllTextAsync(logNewFile);
-                    txtLogFile.Text = logData;
+                    if (!memoryLog && File.Exists(logNewFile)) txtLogFile.Text = logData;
                 }
             }
             catch (System.Exception ex)

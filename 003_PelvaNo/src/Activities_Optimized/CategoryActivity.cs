@@ -331,8 +331,8 @@ public class CategoryActivity : Connection
             VibrationHelper.Vibrate();
         }
 
-        // ChildCount counts the row views attached to the list, not the items held by the adapter.
-        if (_recyclerViewBasket.ChildCount > 0)
+        // The adapter's items, not the row views attached to the list (none while it is hidden).
+        if (_adpOrder.ItemCount > 0)
         {
             // Printing is skipped only for a long press while EnableLongClick is on. In every
             // other case it is true.

@@ -327,9 +327,8 @@ namespace PelvaNo.Activities_Optimized
                 }
 
                 await GetTablesAsync(_roomID);
-                _refreshLayout.Refreshing = false;
-                // The flag is only reset on the path without an exception; if GetTablesAsync
-                // throws, later refreshes return early until the activity is recreated.
+                // The screen may have been closed (and its views released) while loading.
+                _refreshLayout?.Refreshing = false;
                 _refreshIsComplete = true;
 
                 if (SettingsManager.Get<bool>("KeepRoomID", false))
@@ -339,6 +338,9 @@ namespace PelvaNo.Activities_Optimized
             }
             catch (System.Exception ex)
             {
+                // A failed reload ends too, so the next refresh runs.
+                _refreshIsComplete = true;
+                _refreshLayout?.Refreshing = false;
                 ToastHelper.Show(this, ex.Message, "");
                 CatchException.LogFile(Class.SimpleName, ex);
             }
@@ -543,13 +545,10 @@ namespace PelvaNo.Activities_Optimized
         {
             if (sender is not AppCompatImageView view || string.IsNullOrWhiteSpace(System.Convert.ToString(view.Tag))) return;
 
-            // The tag is the table name, cut at the first '|' and trimmed before being matched
-            // against the list.
-            string tableName = System.Convert.ToString(view.Tag).Split('|').FirstOrDefault().Trim();
+            // The tag is the table name as the server lists it, matched against the list as is.
+            string tableName = System.Convert.ToString(view.Tag);
             TablesMobileModel item = _mItems?.Where(x => x.TableName == tableName)?.FirstOrDefault();
 
-            // item is null when the table name is not in the current list, and the dereference
-            // here then throws.
             SaveTableName(tableName, item.EcrTableName ?? "", _roomID, item.Situation);
         }
 
@@ -563,7 +562,7 @@ namespace PelvaNo.Activities_Optimized
         {
             if (sender is not AppCompatImageView view || string.IsNullOrWhiteSpace(System.Convert.ToString(view.Tag))) return;
 
-            string tableName = System.Convert.ToString(view.Tag).Split('|').FirstOrDefault().Trim();
+            string tableName = System.Convert.ToString(view.Tag);
 
             if (_mItems is null || _mItems.Count == 0) return;
             TablesMobileModel item = _mItems?.Where(x => x.TableName == tableName)?.FirstOrDefault();

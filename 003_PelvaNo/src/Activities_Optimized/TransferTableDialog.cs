@@ -114,7 +114,7 @@ public class TransferTableDialog : AppCompatDialogFragment
     
     
     private class MyPagerAdapter(FragmentManager fm, int tabCount, TransferTableDialog transferTableDialog, List<TablesMobileModel> mAllTables, List<PdaTableImagesModel> tableImages, List<int> roomIDs)
-        : FragmentPagerAdapter(fm, tabCount)
+        : FragmentPagerAdapter(fm, BehaviorSetUserVisibleHint)
     {
         public override int Count => tabCount;
 

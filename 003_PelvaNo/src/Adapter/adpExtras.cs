@@ -151,12 +151,12 @@ namespace PelvaNo.Adapter
                 holder.rbExtras.Visibility = ViewStates.Gone;
             }
 
-            // Stock of zero or below strikes out both name and price. Assigning the flags replaces
-            // any others set on the text views.
+            // Stock of zero or below strikes out both name and price. Only the strike-through flag
+            // is set or cleared; the text views' other flags stay.
             if (item.Stock <= 0)
-                holder.txtExtrasName.PaintFlags = holder.txtExtrasPrice.PaintFlags = PaintFlags.StrikeThruText;
+                holder.txtExtrasName.PaintFlags = holder.txtExtrasPrice.PaintFlags |= PaintFlags.StrikeThruText;
             else
-                holder.txtExtrasName.PaintFlags = holder.txtExtrasPrice.PaintFlags = PaintFlags.Left;
+                holder.txtExtrasName.PaintFlags = holder.txtExtrasPrice.PaintFlags &= ~PaintFlags.StrikeThruText;
         }
 
         /// <summary>

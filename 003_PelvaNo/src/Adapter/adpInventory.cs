@@ -105,10 +105,11 @@ namespace PelvaNo.Adapter
                 h.txtInventoryName.Text = itemName;
                 h.txtInventoryPrice.Text = $"{itemInventory.InventoryItemPrice:n2}";
 
+                // Only the strike-through flag is set or cleared; the text's other paint flags stay.
                 if (itemInventory.Stock <= 0)
-                    h.txtInventoryName.PaintFlags = h.txtInventoryPrice.PaintFlags = PaintFlags.StrikeThruText;
+                    h.txtInventoryName.PaintFlags = h.txtInventoryPrice.PaintFlags |= PaintFlags.StrikeThruText;
                 else
-                    h.txtInventoryName.PaintFlags = h.txtInventoryPrice.PaintFlags = PaintFlags.Left;
+                    h.txtInventoryName.PaintFlags = h.txtInventoryPrice.PaintFlags &= ~PaintFlags.StrikeThruText;
             }
         }
 
@@ -153,9 +154,7 @@ namespace PelvaNo.Adapter
 
             inventoryLayout.Click += (sender, e) => clickListener(new adpInventoryPreviewClickEventArgs { View = itemView, Position = BindingAdapterPosition, Item = _currentItem });
             inventoryLayout.LongClick+= (sender, e) => longClickListener(new adpInventoryPreviewClickEventArgs { View = itemView, Position = BindingAdapterPosition, Item = _currentItem });
-            // The extras button raises the long-click listener, not the extras one, so it reaches
-            // ItemLongClick and ItemExtrasClick is never raised.
-            ExtraBtn.Click+= (sender, e) => longClickListener(new adpInventoryPreviewClickEventArgs { View = itemView, Position = BindingAdapterPosition, Item = _currentItem });
+            ExtraBtn.Click+= (sender, e) => extasClickListener(new adpInventoryPreviewClickEventArgs { View = itemView, Position = BindingAdapterPosition, Item = _currentItem });
         }
 
         public void BindData(PdaItemsModel item)

@@ -31,9 +31,8 @@ public class CatchException
             // 5.9 MB is logged as 5.
             long usedMemory = (Java.Lang.Runtime.GetRuntime().TotalMemory() - Java.Lang.Runtime.GetRuntime().FreeMemory()) / 1048576L;
 
-            // The label is part of the format string, so letters in it that are date format
-            // specifiers get replaced by date parts.
-            sw.Write(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss - " + getActivity));
+            // The label follows the date as written, outside the format string.
+            sw.Write(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss - ") + getActivity);
             sw.WriteLine("UsedMemory: " + usedMemory + "Mb");
             sw.WriteLine("=======================");
         }

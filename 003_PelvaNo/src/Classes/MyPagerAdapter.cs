@@ -11,7 +11,8 @@ public class MyPagerAdapter : FragmentPagerAdapter
     private readonly int _tabCount;
     private readonly InventoryActivity _inventoryPreviewMain;
 
-    public MyPagerAdapter(FragmentManager fm, int tabCount, InventoryActivity inventoryPreviewMain) : base(fm, tabCount)
+    // The pages load when they become visible to the user (InventoryFragment.UserVisibleHint).
+    public MyPagerAdapter(FragmentManager fm, int tabCount, InventoryActivity inventoryPreviewMain) : base(fm, BehaviorSetUserVisibleHint)
     {
         _tabCount = tabCount;
         _inventoryPreviewMain = inventoryPreviewMain;

@@ -168,9 +168,8 @@ namespace PelvaNo.Classes
                 context.GetString(Resource.String.confirm), context.GetString(Resource.String.iptal), null, new EventHandler<DialogClickEventArgs>(
                     delegate
                     {
-                        // Only options 0, 1 and 3 change the item; option 2 falls to default and
-                        // leaves it untouched, though the row is still refreshed.
-                        switch (Convert.ToDecimal(QuestionDialogHelper.MainValue))
+                        var option = Convert.ToDecimal(QuestionDialogHelper.MainValue);
+                        switch (option)
                         {
                             case 0:
                                 item.Situation = 0;
@@ -185,9 +184,10 @@ namespace PelvaNo.Classes
                                 DatabaseHelper.db().Update(item);
                                 break;
                             case 1:
-                                // Situation 3 zeroes both prices so the line adds nothing to the
-                                // basket total.
-                                item.Situation = 3;
+                            case 2:
+                                // Situation 3 (option 1) and 4 (option 2) zero both prices so the
+                                // line adds nothing to the basket total.
+                                item.Situation = option == 1 ? 3 : 4;
                                 item.Price = 0;
                                 item.DiscountPrice = 0;
                                 item.DiscountValue = 0;

@@ -157,8 +157,6 @@ namespace PelvaNo.Classes
                 {
                     decimal mValue = Convert.ToDecimal(QuestionDialogHelper.MainValue);
 
-                    // Index 2 (do not charge) has no case, so choosing it saves nothing and only
-                    // refreshes the row and totals.
                     switch (mValue)
                     {
                         case 0:
@@ -177,10 +175,11 @@ namespace PelvaNo.Classes
                         }
 
                         case 1:
+                        case 2:
                         {
-                            // Situation 3 charges nothing: every price field goes to zero but the
-                            // row stays in the order.
-                            mItem.Situation = 3;
+                            // Situation 3 (treat) and 4 (no charge) charge nothing: every price
+                            // field goes to zero but the row stays in the order.
+                            mItem.Situation = mValue == 1 ? 3 : 4;
                             mItem.Price = 0;
                             mItem.DiscountPrice = 0;
                             mItem.DiscountValue = 0;

@@ -56,6 +56,7 @@ namespace PelvaNo.Helpers
                 situation,
                 discountvalue,
                 inventorytranstempid,
+                inventoryitemid,
                 paymentMethod,
                 quantity,
                 newtablename,
@@ -371,9 +372,9 @@ namespace PelvaNo.Helpers
                         }
                         else
                         {
-                            // Other values use ToString without URL encoding, so a value
-                            // containing '&', '=' or spaces is sent as is.
-                            headers.Append($"{property.Name}={propertyValue}&");
+                            // Other values are URL-encoded, so a value containing '&', '=', '+'
+                            // or spaces reaches the server as it was.
+                            headers.Append($"{property.Name}={Uri.EscapeDataString(propertyValue.ToString())}&");
                         }
                     }
                 }

@@ -69,9 +69,12 @@ namespace PelvaNo.Helpers
             catch(Exception ex)
             {
                 // eftPos is still null if the exception came before the model was built, for
-                // example during the database lookup.
-                eftPos.CanecllationMessage = ex.Message;
-                new EftPosHelper().CancelSignature(eftPos, ApiHelper.Request());
+                // example during the database lookup; then there is no signature to cancel.
+                if (eftPos != null)
+                {
+                    eftPos.CanecllationMessage = ex.Message;
+                    new EftPosHelper().CancelSignature(eftPos, ApiHelper.Request());
+                }
                 LoadingDialogHelper.Hide();
 
                 if(showError) QuestionDialogHelper.Show(context, context.GetString(Resource.String.Error), ex.Message, context.GetString(Resource.String.Ok),  null, null, null, null, null, DialogFlag.Empty, decimal.Zero, null);

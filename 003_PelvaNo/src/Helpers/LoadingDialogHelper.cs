@@ -29,9 +29,9 @@ namespace PelvaNo.Helpers
 
         public static void Hide()
         {
-            // An overlay that exists but is no longer showing is kept, so later Show calls do
-            // nothing until it is shown again.
-            if (_dialog is not null && _dialog.IsShowing)
+            // An overlay that is no longer showing (its screen was closed) is released too, so the
+            // next Show builds a new one.
+            if (_dialog is not null)
             {
                 _dialog.Dismiss();
                 _dialog.Dispose();

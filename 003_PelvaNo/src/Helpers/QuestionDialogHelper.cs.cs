@@ -70,8 +70,8 @@ namespace PelvaNo.Helpers
                 {
                     case DialogFlag.Discount:
                         {
-                            txtValue = view.FindViewById<AppCompatEditText>(2131230739);
-                            var txtTotal = view.FindViewById<AppCompatTextView>(2131231398);
+                            txtValue = view.FindViewById<AppCompatEditText>(Resource.Id.EditTextDiscount);
+                            var txtTotal = view.FindViewById<AppCompatTextView>(Resource.Id.txtTotalDiscount);
                             var btnDiscount = view.FindViewById<AppCompatButton>(Resource.Id.btnDiscount);
 
                             txtTotal.Text = $"{value:c2}";
@@ -174,10 +174,10 @@ namespace PelvaNo.Helpers
                             // decimals are rounded by Convert.ToInt32.
                             pickerValue.Value = Convert.ToInt32(value);
                             pickerValue.WrapSelectorWheel = false;
+                            // Confirming without moving the wheel gives the starting value.
+                            MainValue = pickerValue.Value;
                             pickerValue.ValueChanged += (object sender, NumberPicker.ValueChangeEventArgs e) =>
                             {
-                                // MainValue stays null until the wheel moves, so confirming
-                                // without scrolling leaves it null, not the starting value.
                                 MainValue = pickerValue.Value;
                             };
 
@@ -192,6 +192,7 @@ namespace PelvaNo.Helpers
                             pickerValue.MaxValue = array.Length - 1;
                             pickerValue.Value = Convert.ToInt32(value);
                             pickerValue.WrapSelectorWheel = false;
+                            MainValue = pickerValue.Value;
                             pickerValue.ValueChanged += (object sender, NumberPicker.ValueChangeEventArgs e) =>
                             {
                                 MainValue = pickerValue.Value;
@@ -201,8 +202,8 @@ namespace PelvaNo.Helpers
                         }
                     case DialogFlag.Change:
                         {
-                            txtValue = view.FindViewById<AppCompatEditText>(2131230738);
-                            var txtTotal = view.FindViewById<AppCompatTextView>(2131231397);
+                            txtValue = view.FindViewById<AppCompatEditText>(Resource.Id.EditTextChange);
+                            var txtTotal = view.FindViewById<AppCompatTextView>(Resource.Id.txtTotalChange);
 
                             txtTotal.Text = $"{0:c2}";
 
@@ -312,9 +313,9 @@ namespace PelvaNo.Helpers
                 else
                 {
                     newPrice = originalPrice - discountValue;
-                    // Converting to a percentage divides by originalPrice, so a price of zero
-                    // throws DivideByZeroException.
-                    MainValue = discountValue * 100 / originalPrice;
+                    // Converting to a percentage divides by originalPrice; of a zero price there
+                    // is no percentage to take (0).
+                    MainValue = originalPrice == 0 ? 0m : discountValue * 100 / originalPrice;
                 }
 
                 txtTotal.Text = $"{newPrice:c2}";

@@ -47,10 +47,8 @@ namespace PelvaNo.WebApiHelpers
         {
             LoadingDialogHelper.Show(login);
 
-            await CreateDeleteTables();
-
             ApiResponseModel<PdaLoginModel> pdaLoginResponde;
-            pdaLoginResponde = await ApiHelper.Get<PdaLoginModel, object>(login, "PdaLogin", null, id: username + "/" + password);
+            pdaLoginResponde = await ApiHelper.Get<PdaLoginModel, object>(login, "PdaLogin", null, id: Uri.EscapeDataString(username) + "/" + Uri.EscapeDataString(password));
 
             if (pdaLoginResponde.StatusCode == 401)
             {
@@ -64,6 +62,9 @@ namespace PelvaNo.WebApiHelpers
 
                 return 2;
             }
+
+            // The stored catalogue is replaced only once the server has accepted the login.
+            await CreateDeleteTables();
 
             List<string> tableNames = new List<string>();
             string roomTables = "";
@@ -117,14 +118,15 @@ namespace PelvaNo.WebApiHelpers
 
             roomTables = roomTables.Replace(",", "|");
 
-            int minTimes = Convert.ToInt32(roomTables.Split('|').FirstOrDefault());
+            // A user without rooms has an empty list, and no first room (0).
+            int.TryParse(roomTables.Split('|').FirstOrDefault(), out int minTimes);
 
             using (var prefes = Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private))
             using (var prefsEditor = prefes.Edit())
             {
                 prefsEditor.PutInt("UserID", userID);
                 prefsEditor.PutString("Username", username);
-                prefsEditor.PutString("Password", password);
+                prefsEditor.PutString("Password", passwordChecked ? password : "");
                 prefsEditor.PutBoolean("PasswordCbx", passwordChecked);
                 prefsEditor.PutString("TableCharacters", allTableNames);
                 prefsEditor.PutString("RoomTables", roomTables);

@@ -47,8 +47,9 @@ public class WebApiLoginHelper
         if (tablesStartWith.Length > 0) tablesStartWith = tablesStartWith.Remove(tablesStartWith.Length - 1).Trim();
 
         roomTables = roomTables.Replace(",", "|");
-        var roomID = userRights.TablesNewMode
-            ? Convert.ToInt32(roomTables.Split('|').FirstOrDefault())
+        // A user without rooms has an empty list and keeps room 1.
+        var roomID = userRights.TablesNewMode && int.TryParse(roomTables.Split('|').FirstOrDefault(), out var firstRoomID)
+            ? firstRoomID
             : 1;
 
         using (var preferences = Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private))
@@ -57,7 +58,7 @@ public class WebApiLoginHelper
             {
                 editor.PutInt("UserID", userID);
                 editor.PutString("Username", username);
-                editor.PutString("Password", password);
+                editor.PutString("Password", passwordChecked ? password : "");
                 editor.PutBoolean("PasswordCbx", passwordChecked);
 
                 editor.PutString("TableCharacters", tablesStartWith);
@@ -134,7 +135,7 @@ public class WebApiLoginHelper
             var userCredentials = new PdaLoginModel();
 
             using (var httpRequestMessage =
-                   new HttpRequestMessage(HttpMethod.Get, serverIp + username + "/" + password))
+                   new HttpRequestMessage(HttpMethod.Get, serverIp + Uri.EscapeDataString(username) + "/" + Uri.EscapeDataString(password)))
             {
                 using (var httpResponseMessage =
                        await HttpClientHelper.Request().SendAsync(httpRequestMessage))
@@ -205,7 +206,7 @@ public class WebApiLoginHelper
             var roomTables = "";
             var userCredentials = new PdaUserCredentialsModel();
             using (var httpRequestMessage = new HttpRequestMessage(HttpMethod.Get,
-                       serverIp + "CheckUsernamePassword/" + username + "/" + password))
+                       serverIp + "CheckUsernamePassword/" + Uri.EscapeDataString(username) + "/" + Uri.EscapeDataString(password)))
             {
                 using (var httpResponseMessage = await HttpClientHelper.Request().SendAsync(httpRequestMessage))
                 {

@@ -57,7 +57,6 @@ namespace EftPosDataAccess.Pair.Ecr
                     throw new Exception("Η ταμειακή μηχανή δεν ανταποκρίθηκε!");
                 }
                 var total = Convert.ToDecimal(result.Split('/')[5], CultureInfo.InvariantCulture);
-
                 // The register total may exceed the table amount but not fall short, and a zero
                 // register total always fails.
                 if (total == 0 || total < item.TableAmount)
