@@ -331,8 +331,9 @@ public class CategoryActivity : Connection
             VibrationHelper.Vibrate();
         }
 
-        // The adapter's items, not the row views attached to the list (none while it is hidden).
-        if (_adpOrder.ItemCount > 0)
+        // The adapter's items (none before the basket has loaded), not the row views attached to
+        // the list (none while it is hidden).
+        if (_adpOrder?.ItemCount > 0)
         {
             // Printing is skipped only for a long press while EnableLongClick is on. In every
             // other case it is true.
