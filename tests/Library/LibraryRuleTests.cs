@@ -161,8 +161,7 @@ public class LibraryRuleTests
             var stream = client.GetStream();
             var buffer = new byte[1024];
             await stream.ReadAsync(buffer);
-            foreach
- (var frame in new[] { "EFT0310L/RERP00000999/D20261213/M0/T1", "EFT0310R/SAAA111/D20261213/Muid-1/T1/C00/1:2:3:1240/TXN42", "EFT0310L/RERP00000999/C33" })
+            foreach (var frame in new[] { "EFT0310L/RERP00000999/D20261213/M0/T1", "EFT0310R/SAAA111/D20261213/Muid-1/T1/C00/1:2:3:1240/TXN42", "EFT0310L/RERP00000999/C33" })
             {
                 await stream.WriteAsync(Encoding.UTF8.GetBytes(frame));
                 // each frame of a transaction waits for its acknowledgement

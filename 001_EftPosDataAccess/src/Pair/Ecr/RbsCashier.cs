@@ -52,11 +52,12 @@ namespace EftPosDataAccess.Pair.Ecr
                 // The sixth '/'-separated field of the reply is read as the register total with
                 // invariant culture, so a decimal point is expected; a shorter reply (or none) is
                 // no answer.
-                if (result.Split('/').Length < 6)
+                var fields = result.Split('/');
+                if (fields.Length < 6)
                 {
                     throw new Exception("Η ταμειακή μηχανή δεν ανταποκρίθηκε!");
                 }
-                var total = Convert.ToDecimal(result.Split('/')[5], CultureInfo.InvariantCulture);
+                var total = Convert.ToDecimal(fields[5], CultureInfo.InvariantCulture);
                 // The register total may exceed the table amount but not fall short, and a zero
                 // register total always fails.
                 if (total == 0 || total < item.TableAmount)
