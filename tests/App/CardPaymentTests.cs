@@ -114,9 +114,9 @@ public class CardPaymentTests
 
         // the provider's document closed the table; its card sale is declined
         Assert.Contains("toast: Η πληρωμή ολοκληρώθηκε", phone.TakeEvents());
-        Assert.Equal(CommonWebError.Get3(2), Message(phone));
+        Assert.Equal(CommonWebError.Get(2), Message(phone));
         phone.Button("Ξανά");
-        Assert.Equal(CommonWebError.Get3(2), Message(phone));
+        Assert.Equal(CommonWebError.Get(2), Message(phone));
         phone.Button("Άκυρο");
         Assert.Null(phone.Dialog);
         var print = server.State.Prints.Last();

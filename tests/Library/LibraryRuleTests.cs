@@ -14,11 +14,11 @@ public class LibraryRuleTests
 {
     public static TheoryData<int, int, string, string> Declines => new()
     {
-        { 2, 1, "C04", CommonTcpError.Get2("04") + " (ErrorCode: 04)" },
-        { 5, 1, "C09", CommonTcpError.Get2("09") + " (ErrorCode: 09)" },
+        { 2, 1, "C04", CommonTcpError.GetResult("04") + " (ErrorCode: 04)" },
+        { 5, 1, "C09", CommonTcpError.GetResult("09") + " (ErrorCode: 09)" },
         { 2, 1, "999", CommonTcpError.Get("999") + " (ErrorCode: 999)" },
         { 2, 1, "-", CommonTcpError.Get("") + " (ErrorCode: )" },
-        { 4, 2, "C04", CommonWebError.Get3(2) },
+        { 4, 2, "C04", CommonWebError.Get(2) },
     };
 
     [Theory]

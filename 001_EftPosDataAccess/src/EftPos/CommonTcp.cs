@@ -122,7 +122,7 @@ public class CommonTcp : IEftPosHandler
             if (errorCode != "C00")
             {
                 errorCode = errorCode.Replace("C", "");
-                throw new Exception(CommonTcpError.Get2(errorCode) + $" (ErrorCode: {errorCode})");
+                throw new Exception(CommonTcpError.GetResult(errorCode) + $" (ErrorCode: {errorCode})");
             }
 
             if (ecrTransaction)

@@ -139,7 +139,7 @@ public class CommonWeb : IEftPosHandler
                 return;
             }
 
-            var error = CommonWebError.Get3(response.Result);
+            var error = CommonWebError.Get(response.Result);
             throw new Exception(error);
         }
 

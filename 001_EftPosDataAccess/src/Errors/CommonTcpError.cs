@@ -47,7 +47,7 @@ namespace EftPosDataAccess.Errors
         /// Two-digit result codes; anything unlisted, including null, falls back to the generic
         /// message.
         /// </summary>
-        public static string Get2(string error)
+        public static string GetResult(string error)
         {
             switch (error)
             {

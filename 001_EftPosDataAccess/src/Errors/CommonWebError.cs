@@ -6,7 +6,7 @@ namespace EftPosDataAccess.Errors
         /// Maps CommonWebResponseModel.Result codes; 0, 1, 5 and any other number give the generic
         /// error.
         /// </summary>
-        public static string Get3(int error)
+        public static string Get(int error)
         {
             switch (error)
             {

@@ -78,7 +78,7 @@ namespace EftPosDataAccess.Models
         public string Id { get; set; }
         public int Status { get; set; }
         /// <summary>
-        /// Result is the code that CommonWebError.Get3 turns into a message.
+        /// Result is the code that CommonWebError.Get turns into a message.
         /// </summary>
         public int Result { get; set; }
         public int TxnType { get; set; }
