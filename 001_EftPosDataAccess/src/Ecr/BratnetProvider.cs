@@ -137,9 +137,9 @@ namespace EftPosDataAccess.Ecr
 
             // Only entries whose signature is longer than 5 characters are queued, and only the
             // part before the first '|' is kept.
-            foreach (var item2 in responseResult!.Where(x => x.ProviderSignature.Length > 5))
+            foreach (var receipt in responseResult!.Where(x => x.ProviderSignature.Length > 5))
             {
-                pendingTokens.Add(new EftPosResendModel(item2.EftPosUid, item2.ProviderUid, item2.ProviderSignature.Split('|').FirstOrDefault()));
+                pendingTokens.Add(new EftPosResendModel(receipt.EftPosUid, receipt.ProviderUid, receipt.ProviderSignature.Split('|').FirstOrDefault()));
             }
         }
 
@@ -151,9 +151,9 @@ namespace EftPosDataAccess.Ecr
 
             var url = ProviderUrl(item);
 
-            foreach (var item2 in pendingTokens)
+            foreach (var token in pendingTokens)
             {
-                var model = new BratnetResendRequestModel(item2.ProviderUid, item2.EftPosResult, item2.ProviderSignature, 0);
+                var model = new BratnetResendRequestModel(token.ProviderUid, token.EftPosResult, token.ProviderSignature, 0);
 
                 // Each update ignores HTTP errors, so one failed entry does not stop the rest.
                 await HttpRequest(httpClient, HttpMethod.Post, url + "/updatePayments", item.EftPosTimeOut, item.VatNumber, item.ProviderToken, JsonSerializer.Serialize(model), true);

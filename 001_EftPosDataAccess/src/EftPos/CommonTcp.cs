@@ -248,10 +248,9 @@ public class CommonTcp : IEftPosHandler
         }
 
         // A single read; a reply split across TCP segments comes back only partly.
-        var myBytes = await stream.ReadAsync(buffer, 0, buffer.Length, token);
-        var result = Encoding.UTF8.GetString(buffer, 0, myBytes);
+        var bytesRead = await stream.ReadAsync(buffer, 0, buffer.Length, token);
 
-        return result;
+        return Encoding.UTF8.GetString(buffer, 0, bytesRead);
     }
 
     public async Task ConnectAsync(TcpClient client, string ipAddress, int port)

@@ -30,12 +30,12 @@ public class CommonWeb : IEftPosHandler
         // Redeeming the web ECR code returns the API key that is sent as X-Api-Key on later calls.
         item.EftPosApiKey = response["Id"].ToString();
 
-        var response2 = await HttpRequest(httpClient, HttpMethod.Get, url + "/terminal/", bearerToken, item.EftPosTimeOut, item.EftPosApiKey, "");
+        var terminalsResponse = await HttpRequest(httpClient, HttpMethod.Get, url + "/terminal/", bearerToken, item.EftPosTimeOut, item.EftPosApiKey, "");
         var jsonOptions = new JsonSerializerOptions
         {
             PropertyNameCaseInsensitive = true
         };
-        var jsonObj = JsonSerializer.Deserialize<CommonWebAllTerminalModel>(response2, jsonOptions);
+        var jsonObj = JsonSerializer.Deserialize<CommonWebAllTerminalModel>(terminalsResponse, jsonOptions);
         var terminals = jsonObj.results;
 
         var eftPosTerminals = new List<EftPosTerminalModel>();

@@ -163,13 +163,13 @@ namespace EftPosDataAccess.EftPos
                 // ToDictionary throws if two pending entries share an EftPosUid.
                 var tokenDict = pendingTokens.ToDictionary(x => x.EftPosUid);
 
-                foreach (var item2 in response.Where(x => !string.IsNullOrWhiteSpace(x.aadeResultCommand)))
+                foreach (var session in response.Where(x => !string.IsNullOrWhiteSpace(x.aadeResultCommand)))
                 {
                     // Matched entries are updated in place, and later days overwrite earlier ones
                     // for the same session.
-                    if (tokenDict.TryGetValue(item2.sessionId, out var token))
+                    if (tokenDict.TryGetValue(session.sessionId, out var token))
                     {
-                        token.EftPosResult = item2.aadeResultCommand;
+                        token.EftPosResult = session.aadeResultCommand;
                     }
                 }
             }
@@ -190,9 +190,7 @@ namespace EftPosDataAccess.EftPos
             var responseString = await HttpRequest(httpClient, HttpMethod.Post, "https://demo-accounts.vivapayments.com/connect/token", "", item.EftPosTimeOut, model, item.EftPosUsername, item.EftPosPassword);
 
             var response = JsonNode.Parse(responseString);
-            var tokenString = response!["access_token"]!.ToString();
-
-            return tokenString;
+            return response!["access_token"]!.ToString();
         }
 
         private async Task<string> HttpRequest(HttpClient httpClient, HttpMethod httpMethod, string url, string bearerToken, int timeOut, string model, string clientID = "", string clientSecret = "")

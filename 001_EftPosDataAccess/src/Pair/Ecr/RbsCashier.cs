@@ -38,7 +38,7 @@ namespace EftPosDataAccess.Pair.Ecr
 
                 using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(item.EcrTimeOut));
 
-                var res = new byte[client.ReceiveBufferSize];
+                var buffer = new byte[client.ReceiveBufferSize];
 
                 // A zero table amount is rejected only after a connection has been made.
                 if (item.TableAmount == 0)
@@ -46,7 +46,7 @@ namespace EftPosDataAccess.Pair.Ecr
                     throw new Exception("Δεν μπορείτε να κλείσετε το τραπέζι με μηδενικό ποσό");
                 }
 
-                var result = await SendAndReceiveAsync(stream, "&/13/" + item.TableName + "//////////////", res, cts.Token, true);
+                var result = await SendAndReceiveAsync(stream, "&/13/" + item.TableName + "//////////////", buffer, cts.Token, true);
                 CheckForErrors(result);
 
                 // The sixth '/'-separated field of the reply is read as the register total with
