@@ -56,7 +56,7 @@ namespace EftPosDataAccess
             // Register protocol 0 (no register, terminal only) has no ECR handler.
             if (handler.ecrHandler != null)
                 await handler.ecrHandler.SaleRequest(item, httpClient);
-            if (item.EftPosProtocol != 0 && !String.IsNullOrWhiteSpace(item.EftPosUid))
+            if (item.EftPosProtocol != EftPosProtocolEnum.NONE && !String.IsNullOrWhiteSpace(item.EftPosUid))
                 await handler.eftPosHandler.SaleRequest(item, httpClient);
 
             return new EftPosResponseModel
@@ -64,7 +64,7 @@ namespace EftPosDataAccess
                 Status = true,
                 EftPosUid = item.EftPosUid,
                 EftPosResult = item.EftPosResult,
-                ProviderFlag = (item.EcrProtocol == 3 && item.EftPosUid == "") || (item.EcrProtocol == 5 && item.EftPosUid == ""),
+                ProviderFlag = (item.EcrProtocol == EcrProtocol.BANKING_SYSTEM_3 && item.EftPosUid == "") || (item.EcrProtocol == 5 && item.EftPosUid == ""),
                 ProviderSignature = item.ProviderSignature + "|" + item.ProviderDateTime
             };
         }
@@ -77,7 +77,7 @@ namespace EftPosDataAccess
             var handler = GetHandler(item);
             List<EftPosResendModel> pendingTokens = new List<EftPosResendModel>();
             await handler.ecrHandler.ResendRequest(item, httpClient, pendingTokens);
-            if (item.EftPosProtocol != 0)
+            if (item.EftPosProtocol != EftPosProtocolEnum.NONE)
                 await handler.eftPosHandler.ResendRequest(item, httpClient, pendingTokens);
             await handler.ecrHandler.CloseTokensRequest(item, httpClient, pendingTokens);
 
