@@ -14,7 +14,7 @@ namespace EftPosDataAccess.Ecr
         {
             var url = ProviderUrl(item);
 
-            var model = new { hsignature = item.ProviderSignature, message = item.CanecllationMessage };
+            var model = new { hsignature = item.ProviderSignature, message = item.CancellationMessage };
 
             // Payment type 2 with a provider UID cancels a full signature; every other case
             // cancels a simple signature. A refusal or a failed call reaches the caller.

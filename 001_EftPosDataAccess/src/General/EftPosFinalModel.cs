@@ -55,7 +55,7 @@ namespace EftPosDataAccess.General
         /// Defaults to 1 when not set.
         /// </summary>
         public int PaymentType { get; set; } = 1;
-        public string CanecllationMessage { get; set; }
+        public string CancellationMessage { get; set; }
 
         /// <summary>
         /// Each new instance gets a fresh GUID, so a caller who needs to repeat an earlier payment

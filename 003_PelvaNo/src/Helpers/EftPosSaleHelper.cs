@@ -72,7 +72,7 @@ namespace PelvaNo.Helpers
                 // example during the database lookup; then there is no signature to cancel.
                 if (eftPos != null)
                 {
-                    eftPos.CanecllationMessage = ex.Message;
+                    eftPos.CancellationMessage = ex.Message;
                     new EftPosHelper().CancelSignature(eftPos, ApiHelper.Request());
                 }
                 LoadingDialogHelper.Hide();
