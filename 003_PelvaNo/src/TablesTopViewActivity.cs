@@ -18,6 +18,7 @@ using Google.Android.Material.Snackbar;
 using System.Threading;
 using System.Threading.Tasks;
 using PelvaNo.Classes;
+using PelvaNo.Enums;
 using PelvaNo.Helpers;
 using PelvaNo.Models;
 using PelvaNo.WebApiHelpers;
@@ -125,7 +126,7 @@ namespace PelvaNo.Activities
 
                     if (mChange > 0)
                     {
-                        Snackbar.Make(FindViewById(Android.Resource.Id.Content), GetString(Resource.String.ChangeToGive) + " " + string.Format("{0:c2}", mChange), 0).Show();
+                        Snackbar.Make(FindViewById(Android.Resource.Id.Content), GetString(Resource.String.ChangeToGive) + " " + string.Format("{0:c2}", mChange), Snackbar.LengthLong).Show();
                     }
                 }
 
@@ -627,8 +628,7 @@ namespace PelvaNo.Activities
                     break;
                 case Resource.Id.cash:
 
-                    // 1 is passed as the payment kind for cash and 2 for card in the next case.
-                    if (await ApiHelper.PaymentAsync(this, tableName, MyUserID, MyUserName, 1, EftPosID))
+                    if (await ApiHelper.PaymentAsync(this, tableName, MyUserID, MyUserName, (int)PaymentMethodEnum.Cash, EftPosID))
                     {
                         // After payment the table is shown as free with no kitchen or bill badges
                         // until the next full refresh confirms it.
@@ -648,7 +648,7 @@ namespace PelvaNo.Activities
                     break;
                 case Resource.Id.card:
 
-                    if (await ApiHelper.PaymentAsync(this, tableName, MyUserID, MyUserName, 2, EftPosID))
+                    if (await ApiHelper.PaymentAsync(this, tableName, MyUserID, MyUserName, (int)PaymentMethodEnum.Card, EftPosID))
                     {
                         mItems.Where(x => x.TableName == tableName).Select(c =>
                         {

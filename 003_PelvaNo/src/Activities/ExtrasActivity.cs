@@ -281,9 +281,8 @@ namespace PelvaNo.Activities
         #region back button on actionbar
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            // 16908332 is android.R.id.home, the action bar up arrow. It behaves like the back
-            // button.
-            if (item.ItemId == 16908332)  //0x102002C
+            // The action bar up arrow behaves like the back button.
+            if (item.ItemId == Android.Resource.Id.Home)
             {
                 OnBackPressed();
                 return true;

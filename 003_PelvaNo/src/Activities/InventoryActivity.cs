@@ -168,7 +168,7 @@ public class InventoryActivity : Connection
         {
             var recyclerViewCategory = FindViewById<RecyclerView>(Resource.Id.recyclerViewCategory);
             recyclerViewCategory.Visibility = ViewStates.Visible;
-            recyclerViewCategory.SetLayoutManager(new GridLayoutManager(this, InventoryCategoryCells, 1, false));
+            recyclerViewCategory.SetLayoutManager(new GridLayoutManager(this, InventoryCategoryCells, GridLayoutManager.Vertical, false));
 
             inventoryCategoryPreview = new adpInventoryCategory(listData);
             recyclerViewCategory.SetAdapter(inventoryCategoryPreview);

@@ -89,7 +89,7 @@ namespace PelvaNo.Activities
                 // A change of zero or less shows nothing, so an exact payment gives no message.
                 if (mChange > 0)
                 {
-                    Snackbar.Make(FindViewById(Android.Resource.Id.Content), GetString(Resource.String.dialog_change) + " " + $"{mChange:c2}", 0).Show();
+                    Snackbar.Make(FindViewById(Android.Resource.Id.Content), GetString(Resource.String.dialog_change) + " " + $"{mChange:c2}", Snackbar.LengthLong).Show();
                 }
             }
         }

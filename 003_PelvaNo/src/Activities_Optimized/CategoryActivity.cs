@@ -172,7 +172,7 @@ public class CategoryActivity : Connection
         }
 
         mRecyclerView.HasFixedSize = true;
-        GridLayoutManager gridLayoutManager = new GridLayoutManager(this, size, 1, false);
+        GridLayoutManager gridLayoutManager = new GridLayoutManager(this, size, GridLayoutManager.Vertical, false);
         mRecyclerView.SetLayoutManager(gridLayoutManager);
 
 

@@ -52,7 +52,7 @@ namespace PelvaNo.Activities_Optimized
                 // message.
                 if (change > 0.00m)
                 {
-                    Snackbar.Make(FindViewById(Android.Resource.Id.Content), GetString(Resource.String.text_change) + " " + change.ToString("c2"), 0).Show();
+                    Snackbar.Make(FindViewById(Android.Resource.Id.Content), GetString(Resource.String.text_change) + " " + change.ToString("c2"), Snackbar.LengthLong).Show();
                 }
             }
         }

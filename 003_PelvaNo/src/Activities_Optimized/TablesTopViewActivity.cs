@@ -26,6 +26,7 @@ using PelvaNo.Activities;
 using PelvaNo.Activities_Optimized;
 using PelvaNo.Adapter;
 using PelvaNo.Classes;
+using PelvaNo.Enums;
 using PelvaNo.Helpers;
 using PelvaNo.Models;
 using PelvaNo.Services;
@@ -586,7 +587,7 @@ namespace PelvaNo.Activities_Optimized
             // Item index 3 is tied to the menu resource order; reordering QuickTableActionsShow
             // changes which entry is hidden.
             popup.Menu.GetItem(3).SetVisible(SettingsManager.Get<bool>("EnablePayment", false));
-            popup.Menu.GetItem(0).SetTitle(HtmlCompat.FromHtml($"<b>{GetString(Resource.String.totalAmount)}</b>", 0)); // Default Title
+            popup.Menu.GetItem(0).SetTitle(HtmlCompat.FromHtml($"<b>{GetString(Resource.String.totalAmount)}</b>", HtmlCompat.FromHtmlModeLegacy)); // Default Title
 
             popup.Show();
 
@@ -603,7 +604,7 @@ namespace PelvaNo.Activities_Optimized
                 // The resource text contains "-" as the placeholder replaced by the total
                 // formatted as currency.
                 string mText = GetString(Resource.String.totalAmount).Replace("-", response.Result[0].Total.ToString("c2"));
-                popup.Menu.GetItem(0).SetTitle(HtmlCompat.FromHtml($"<b>{mText}</b>", 0));
+                popup.Menu.GetItem(0).SetTitle(HtmlCompat.FromHtml($"<b>{mText}</b>", HtmlCompat.FromHtmlModeLegacy));
 
                 // These assignments update the captured variables read by the menu handler, so the
                 // popup's cash and card actions pay the fetched total rather than zero.
@@ -661,7 +662,7 @@ namespace PelvaNo.Activities_Optimized
                 case Resource.Id.menuCash:
 
                     // Cash
-                    await TotalPaymentAsync(1, amount, tableName);
+                    await TotalPaymentAsync((int)PaymentMethodEnum.Cash, amount, tableName);
                     break;
 
                 case Resource.Id.menuCard:
@@ -673,7 +674,7 @@ namespace PelvaNo.Activities_Optimized
                     }
                     else
                     {
-                        await TotalPaymentAsync(2, amount, tableName, 0, ecrTableName, tableAmount, "", netValue); // with EcrTableName
+                        await TotalPaymentAsync((int)PaymentMethodEnum.Card, amount, tableName, 0, ecrTableName, tableAmount, "", netValue); // with EcrTableName
                     }
 
                     break;
@@ -838,7 +839,7 @@ namespace PelvaNo.Activities_Optimized
                                                 int index = System.Convert.ToInt32(QuestionDialogHelper.MainValue);
                                                 int eftPosID = eftPos[index].EftPosID;
 
-                                                await TotalPaymentAsync(2, amount, tableName, eftPosID, ecrTablaName, tableAmount, providerUid, netValue);
+                                                await TotalPaymentAsync((int)PaymentMethodEnum.Card, amount, tableName, eftPosID, ecrTablaName, tableAmount, providerUid, netValue);
                                             },
                                             null,
                                             null,

@@ -6,6 +6,7 @@ using Java.Util;
 using System.Net.Http.Json;
 using System.Text;
 using PelvaNo.Classes;
+using PelvaNo.Enums;
 using PelvaNo.Models;
 
 namespace PelvaNo.Helpers
@@ -14,7 +15,7 @@ namespace PelvaNo.Helpers
     {
 
         /// <summary>
-        /// A terminal is driven only for payment method 2 with a stored config that has an ECR or
+        /// A terminal is driven only for card payments with a stored config that has an ECR or
         /// EFT protocol set; any other case returns a default response immediately.
         /// </summary>
         public static async Task<EftPosResponseModel> Execute(Context context, int paymentMethod, int eftPosID, decimal amount,
@@ -26,7 +27,7 @@ namespace PelvaNo.Helpers
             {
                 var eftPosConfig = await DatabaseHelper.dbAsync().Table<PdaEftPosModel>().FirstOrDefaultAsync(x => x.EftPosID == eftPosID);
 
-                if (paymentMethod == 2 && eftPosConfig != null)
+                if (paymentMethod == (int)PaymentMethodEnum.Card && eftPosConfig != null)
                 {
                     if (eftPosConfig.EcrProtocol != EcrProtocol.NONE || eftPosConfig.EftPosProtocol != EftPosProtocolEnum.NONE)
                     {
@@ -119,7 +120,7 @@ namespace PelvaNo.Helpers
 
                 // Document code "11.1" with an empty table name is used for provider payments, and
                 // errors are not shown inside Execute because this method shows its own dialog.
-                EftPosResponseModel eftPosResponseModel = await Execute(context, 2, providerPaymynetInfo.EftPosID, providerPaymynetInfo.Amount, "11.1", 0, "", providerPaymynetInfo.ProviderUid,false,"",providerPaymynetInfo.NetValue);
+                EftPosResponseModel eftPosResponseModel = await Execute(context, (int)PaymentMethodEnum.Card, providerPaymynetInfo.EftPosID, providerPaymynetInfo.Amount, "11.1", 0, "", providerPaymynetInfo.ProviderUid,false,"",providerPaymynetInfo.NetValue);
                 
                 if (!eftPosResponseModel.Status)
                 {

@@ -21,7 +21,7 @@ namespace PelvaNo.Helpers
             // HTML.
             if (color != "")
             {
-                _toast = Toast.MakeText(context, HtmlCompat.FromHtml($"<font color={color}><b>{message}</b></font>", 0),
+                _toast = Toast.MakeText(context, HtmlCompat.FromHtml($"<font color={color}><b>{message}</b></font>", HtmlCompat.FromHtmlModeLegacy),
                                         ToastLength.Short);
             }
             else

@@ -14,7 +14,7 @@ namespace PelvaNo.Helpers
         {
             Vibrator vibrator = (Vibrator)Application.Context.GetSystemService(Context.VibratorService);
 
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 vibrator.Vibrate(VibrationEffect.CreateOneShot(10, -1));
             }
