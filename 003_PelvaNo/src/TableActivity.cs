@@ -547,7 +547,7 @@ namespace PelvaNo.Activities_Optimized
                                 }
                             }
                         };
-                        QuestionDialogHelper.Show(this, GetString(Resource.String.discount), "", GetString(Resource.String.saveCaption), GetString(Resource.String.cancelCaption), null, mHandler, null, null, DialogFlag.Discount, Convert.ToDecimal(discountvalue));
+                        QuestionDialogHelper.Show(this, GetString(Resource.String.discount), "", GetString(Resource.String.saveCaption), GetString(Resource.String.cancelCaption), null, mHandler, null, null, DialogFlag.Discount, discountvalue);
                     }
                     return true;
                 case Resource.Id.printfiscal:

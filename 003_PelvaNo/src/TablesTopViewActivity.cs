@@ -389,7 +389,7 @@ namespace PelvaNo.Activities
 
                     // The tag carries the table text and is read back by the click handlers, which
                     // take the part before the first '|' and trim it as the table name.
-                    table.Tag = Convert.ToString(item.TableName);
+                    table.Tag = item.TableName;
 
                     // ImageNumber indexes the locally cached image list directly; a value outside
                     // the cached rows throws here and aborts the whole redraw. The SVG is decoded
@@ -467,7 +467,7 @@ namespace PelvaNo.Activities
 
                     table.SetScaleType(ImageView.ScaleType.FitXy);
 
-                    table.Tag = Convert.ToString(item.TableName);
+                    table.Tag = item.TableName;
 
                     ImageService.Instance.LoadString(GetTableState(pdaTableImagesModel[item.ImageNumber].TableImage, item.Situation)).WithCustomDataResolver(new SvgDataResolver(item.Mobile_Horz_Width / 2, item.Mobile_Horz_Height / 2)).Into(table);
                     table.SetBackgroundResource(Resource.Drawable.Btn_tables);

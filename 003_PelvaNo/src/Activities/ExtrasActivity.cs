@@ -444,7 +444,7 @@ namespace PelvaNo.Activities
             {
                 // In edit mode the existing order row is found by mID and overwritten with the new
                 // values.
-                int id = Convert.ToInt32(Intent.GetIntExtra("mID", 0));
+                int id = Intent.GetIntExtra("mID", 0);
                 var tempOrderContent = DatabaseHelper.db().Table<OrderContentModel>().Where(x => x.id == id).FirstOrDefault();
 
                 tempOrderContent.IsExtra = true;

@@ -83,7 +83,7 @@ namespace PelvaNo.Activities
 
             // Only a successful return that carries "mChange" shows the change snackbar; a
             // cancelled result or a result without the extra is ignored.
-            if ((int)resultCode == (int)Result.Ok && data.HasExtra("mChange"))
+            if (resultCode == Result.Ok && data.HasExtra("mChange"))
             {
                 var mChange = Convert.ToDecimal(data.GetDoubleExtra("mChange", 0));
                 // A change of zero or less shows nothing, so an exact payment gives no message.

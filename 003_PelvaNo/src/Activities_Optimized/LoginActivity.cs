@@ -60,7 +60,7 @@ public class LoginActivity : AppCompatActivity
         }
         catch (Exception ex)
         {
-            CatchException.LogFile($"{this.Class.SimpleName}", ex);
+            CatchException.LogFile(this.Class.SimpleName, ex);
         }
     }
 
@@ -94,8 +94,8 @@ public class LoginActivity : AppCompatActivity
         }
         catch (Exception ex)
         {
-            CatchException.LogFile($"{this.Class.SimpleName}", ex);
-            ToastHelper.Show(this, $"{ex.Message}", "");
+            CatchException.LogFile(this.Class.SimpleName, ex);
+            ToastHelper.Show(this, ex.Message, "");
         }
     }
 

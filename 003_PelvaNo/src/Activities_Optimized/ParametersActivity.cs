@@ -86,7 +86,7 @@ public class ParametersActivity : AppCompatActivity
         }
         catch (Exception ex)
         {
-            CatchException.LogFile($"{this.Class.SimpleName}", ex);
+            CatchException.LogFile(this.Class.SimpleName, ex);
         }
     }
 

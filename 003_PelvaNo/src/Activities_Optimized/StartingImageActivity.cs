@@ -73,8 +73,8 @@ namespace PelvaNo.Activities_Optimized
             }
             catch (Exception ex)
             {
-                CatchException.LogFile($"{this.Class.SimpleName}", ex);
-                Helpers.ToastHelper.Show(this, $"{ex.Message}", "");
+                CatchException.LogFile(this.Class.SimpleName, ex);
+                Helpers.ToastHelper.Show(this, ex.Message, "");
             }
 
         }

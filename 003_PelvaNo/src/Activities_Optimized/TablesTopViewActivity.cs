@@ -160,7 +160,7 @@ namespace PelvaNo.Activities_Optimized
         {
             base.OnActivityResult(requestCode, resultCode, data);
 
-            if ((int)resultCode == (int)Result.Ok)
+            if (resultCode == Result.Ok)
             {
                 if (data.HasExtra("mChange"))
                 {
@@ -177,16 +177,16 @@ namespace PelvaNo.Activities_Optimized
                 // payment UID is returned.
                 if (data.HasExtra("mPaymentUid"))
                 {
-                    string mPaymentUid = System.Convert.ToString(data.GetStringExtra("mPaymentUid"));
-                    int mEftPosID = System.Convert.ToInt32(data.GetIntExtra("mEftPosID", 0));
+                    string mPaymentUid = data.GetStringExtra("mPaymentUid");
+                    int mEftPosID = data.GetIntExtra("mEftPosID", 0);
 
                     RefreshTables(mPaymentUid, mEftPosID);
                 }
                 else if (data.HasExtra("mReceipt") || data.HasExtra("mBill"))
                 {
                     string tableName = SettingsManager.Get<string>("TableNumber", "");
-                    bool mReceipt = System.Convert.ToBoolean(data.GetBooleanExtra("mReceipt", false));
-                    bool mBill = System.Convert.ToBoolean(data.GetBooleanExtra("mBill", false));
+                    bool mReceipt = data.GetBooleanExtra("mReceipt", false);
+                    bool mBill = data.GetBooleanExtra("mBill", false);
 
                     if (mReceipt)
                     {
@@ -413,7 +413,7 @@ namespace PelvaNo.Activities_Optimized
 
                     AppCompatImageView view2 = new AppCompatImageView(this)
                     {
-                        Tag = System.Convert.ToString(item.TableName)
+                        Tag = item.TableName
                     };
 
                     view2.SetScaleType(ImageView.ScaleType.FitXy);
@@ -483,7 +483,7 @@ namespace PelvaNo.Activities_Optimized
 
                     AppCompatImageView view2 = new AppCompatImageView(this)
                     {
-                        Tag = System.Convert.ToString(item.TableName)
+                        Tag = item.TableName
                     };
 
                     view2.SetScaleType(ImageView.ScaleType.FitXy);

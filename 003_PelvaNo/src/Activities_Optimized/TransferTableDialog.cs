@@ -95,11 +95,11 @@ public class TransferTableDialog : AppCompatDialogFragment
         // Landscape uses two thirds of the width instead.
         if (Resources!.Configuration!.Orientation == Android.Content.Res.Orientation.Portrait)
         {
-            Dialog!.Window!.SetLayout((int)ViewGroup.LayoutParams.MatchParent, Convert.ToInt32((Resources.DisplayMetrics!.HeightPixels / 1.5)));
+            Dialog!.Window!.SetLayout(ViewGroup.LayoutParams.MatchParent, Convert.ToInt32((Resources.DisplayMetrics!.HeightPixels / 1.5)));
         }
         else
         {
-            Dialog!.Window!.SetLayout(Convert.ToInt32((Resources.DisplayMetrics!.WidthPixels / 1.5)), (int)ViewGroup.LayoutParams.MatchParent);
+            Dialog!.Window!.SetLayout(Convert.ToInt32((Resources.DisplayMetrics!.WidthPixels / 1.5)), ViewGroup.LayoutParams.MatchParent);
         }
     }
 

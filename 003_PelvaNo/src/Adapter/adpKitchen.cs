@@ -67,7 +67,7 @@ namespace PelvaNo.Adapter
                 // The quantity is shown with up to three decimals and no trailing zeros. For
                 // example, 1.5 gives "1.5" and 2 gives "2".
                 h.txtKitchenQuantity.Text = $"{itemInventory.KitchenQuantity:0.###}";
-                h.txtKitchenTime.Text = Convert.ToString(itemInventory.KitchenTime);
+                h.txtKitchenTime.Text = itemInventory.KitchenTime;
             }
         }
 

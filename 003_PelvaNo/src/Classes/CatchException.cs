@@ -15,7 +15,7 @@ public class CatchException
             using var sw = new StreamWriter(Path.Combine(Application.Context.GetExternalFilesDir(null)!.AbsolutePath, "Log.txt"), true);
             sw.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"));
             sw.Write(getActivity + ": ");
-            sw.WriteLine(Convert.ToString(ex.Message));
+            sw.WriteLine(ex.Message);
             sw.WriteLine("=======================");
         }
         catch { }

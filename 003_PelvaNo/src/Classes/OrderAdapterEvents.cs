@@ -85,7 +85,7 @@ namespace PelvaNo.Classes
                             var intent = new Intent(context, typeof(ExtrasActivity));
                             // mID lets ExtrasActivity update this existing row instead of adding a
                             // new one.
-                            intent.PutExtra("mInventoryItemID", Convert.ToInt32(item.InventoryItemID));
+                            intent.PutExtra("mInventoryItemID", item.InventoryItemID);
                             intent.PutExtra("mInventoryItemName", item.Name);
                             // Decimals are passed as double because intent extras have no decimal
                             // type.
@@ -102,7 +102,7 @@ namespace PelvaNo.Classes
 
                             if (context is InventoryActivity)
                             {
-                                Android.App.Activity act = (Android.App.Activity)(context as InventoryActivity);
+                                Android.App.Activity act = context as InventoryActivity;
                                 // Request code 1 lets the host match the result from the extras
                                 // screen.
                                 act.StartActivityForResult(intent, 1);
@@ -110,7 +110,7 @@ namespace PelvaNo.Classes
                             }
                             else
                             {
-                                Android.App.Activity act = (Android.App.Activity)(context as CategoryActivity);
+                                Android.App.Activity act = context as CategoryActivity;
                                 act.StartActivityForResult(intent, 1);
                                 act.OverridePendingTransition(Resource.Animation.slide_in_right, Resource.Animation.stay);
                             }

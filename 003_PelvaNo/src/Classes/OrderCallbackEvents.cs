@@ -308,8 +308,8 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
         float swipeRatio = Math.Min(Math.Abs(dX) / recyclerView.Width, 1f);
 
         // Dynamic background color based on swipe
-        int normalColor = (int)Color.ParseColor("#c75b5b");
-        int deleteColor = (int)Color.ParseColor("#D32F2F");
+        int normalColor = Color.ParseColor("#c75b5b");
+        int deleteColor = Color.ParseColor("#D32F2F");
 
         int bgColor = BlendColors(normalColor, deleteColor, swipeRatio);
 
@@ -364,6 +364,6 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
         int r = (int)(Color.GetRedComponent(color1) * inverseRatio + Color.GetRedComponent(color2) * ratio);
         int g = (int)(Color.GetGreenComponent(color1) * inverseRatio + Color.GetGreenComponent(color2) * ratio);
         int b = (int)(Color.GetBlueComponent(color1) * inverseRatio + Color.GetBlueComponent(color2) * ratio);
-        return (int)Color.Rgb(r, g, b);
+        return Color.Rgb(r, g, b);
     }
 }

@@ -35,7 +35,7 @@ namespace PelvaNo.Classes
 
                     // These extras let ExtrasActivity edit the existing basket row (mExtraUpdate
                     // with mID) rather than add a new one.
-                    mIntent.PutExtra("mInventoryItemID", Convert.ToInt32(item.InventoryItemID));
+                    mIntent.PutExtra("mInventoryItemID", item.InventoryItemID);
                     mIntent.PutExtra("mInventoryItemName", item.Name);
                     mIntent.PutExtra("mRetailPrice", (double)item.RealPrice);
                     mIntent.PutExtra("mMainGroupItemID", item.MainGroupItemID);

@@ -103,7 +103,7 @@ namespace PelvaNo.Helpers
 
                             txtValue.AfterTextChanged += (object sender, AfterTextChangedEventArgs e) =>
                             {
-                                MainValue = (string)txtValue.Text;
+                                MainValue = txtValue.Text;
                             };
 
                             break;
@@ -118,7 +118,7 @@ namespace PelvaNo.Helpers
                                 // below reports null for empty.
                                 if (txtValue.Text.Length == 0)
                                 {
-                                    MainValue = Convert.ToDecimal(0);
+                                    MainValue = decimal.Zero;
                                 }
                                 else if (txtValue.Text.Length == 1 && txtValue.Text == ".")
                                 {
@@ -211,7 +211,7 @@ namespace PelvaNo.Helpers
                             {
                                 if (txtValue.Text.Length == 0)
                                 {
-                                    MainValue = Convert.ToDecimal(0);
+                                    MainValue = decimal.Zero;
                                     txtTotal.Text = $"{0:c2}";
                                 }
                                 else if (txtValue.Text.Length == 1 && txtValue.Text == ".")
@@ -289,7 +289,7 @@ namespace PelvaNo.Helpers
         {
             if (txtValue.Text.Length == 0)
             {
-                MainValue = Convert.ToDecimal(0);
+                MainValue = decimal.Zero;
                 txtTotal.Text = $"{value:c2}";
                 return;
             }
@@ -307,7 +307,7 @@ namespace PelvaNo.Helpers
 
                 if (btnDiscount.Text == "%")
                 {
-                    newPrice = originalPrice - (originalPrice * ((decimal)0.01 * discountValue));
+                    newPrice = originalPrice - (originalPrice * (0.01m * discountValue));
                     MainValue = discountValue;
                 }
                 else

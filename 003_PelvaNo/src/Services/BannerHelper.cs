@@ -73,7 +73,7 @@ public static class BannerHelper
 			closeBanner.Text = activity.GetString(Resource.String.close)!;
 			// The same button means cancel for a terminal error and do-not-cancel otherwise, and
 			// its command value follows that meaning in the click handler.
-			cancelButton.Text = model.EftPosError == true ? @activity.GetString(Resource.String.cancel) : activity.GetString(Resource.String.do_not_cancel);
+			cancelButton.Text = model.EftPosError == true ? activity.GetString(Resource.String.cancel) : activity.GetString(Resource.String.do_not_cancel);
 			customSelection.Text = activity.GetString(Resource.String.different_device);
 			okButton.Text = activity.GetString(Resource.String.ok)!;
 
