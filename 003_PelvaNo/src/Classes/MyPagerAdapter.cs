@@ -26,7 +26,6 @@ public class MyPagerAdapter : FragmentPagerAdapter
     /// </summary>
     public override Fragment? GetItem(int position)
     {
-        var iFrag = new InventoryFragment(_inventoryPreviewMain, position);
-        return iFrag;
+        return new InventoryFragment(_inventoryPreviewMain, position);
     }
 }

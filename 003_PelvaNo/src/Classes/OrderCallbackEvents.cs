@@ -313,9 +313,7 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
 
         int bgColor = BlendColors(normalColor, deleteColor, swipeRatio);
 
-        var paint = new Paint { Color = new Color(bgColor) };
-
-        using var bgPaint = paint;
+        using var bgPaint = new Paint { Color = new Color(bgColor) };
 
         var rect = new RectF(itemView.Left, itemView.Top, dX, itemView.Bottom);
 
@@ -338,7 +336,7 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
         drawable.Draw(c);
 
         // Text setup
-        Paint textPaint = new Paint();
+        using Paint textPaint = new Paint();
 
         textPaint.Color = Color.White;
         textPaint.TextSize = 40f;
@@ -346,12 +344,10 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
         textPaint.TextAlign = Paint.Align.Left;
         textPaint.Alpha = (int)(255 * swipeRatio);
 
-        using var txtPaint = textPaint;
-
         float textX = right + iconMargin / 2f;
-        float textY = top + iconSize / 2f + txtPaint.TextSize / 3f;
+        float textY = top + iconSize / 2f + textPaint.TextSize / 3f;
 
-        c.DrawText(context.GetString(Resource.String.ID_DELETE)!, textX, textY, txtPaint);
+        c.DrawText(context.GetString(Resource.String.ID_DELETE)!, textX, textY, textPaint);
     }
 
     /// <summary>

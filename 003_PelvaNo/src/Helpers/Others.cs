@@ -22,8 +22,7 @@ public class HttpClientHelper
     public static async Task<HttpResponseMessage> SendAsync(HttpRequestMessage httpRequestMessage,
         CancellationToken cancellationToken)
     {
-        var result = await Request().SendAsync(httpRequestMessage, cancellationToken);
-        return result;
+        return await Request().SendAsync(httpRequestMessage, cancellationToken);
     }
 }
 
@@ -69,8 +68,7 @@ public class SharedPreferencesHelper
     {
         using (var preferences = Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private))
         {
-            string storedUsername = preferences.GetString(key, defaultValue);
-            return storedUsername;
+            return preferences.GetString(key, defaultValue);
         }
     }
 
@@ -78,8 +76,7 @@ public class SharedPreferencesHelper
     {
         using (var preferences = Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private))
         {
-            bool roomRecallLoads = preferences.GetBoolean(key, defaultValue);
-            return roomRecallLoads;
+            return preferences.GetBoolean(key, defaultValue);
         }
     }
 
@@ -87,8 +84,7 @@ public class SharedPreferencesHelper
     {
         using (var preferences = Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private))
         {
-            int storedRoomItemsRetention = preferences.GetInt(key, defaultValue);
-            return storedRoomItemsRetention;
+            return preferences.GetInt(key, defaultValue);
         }
     }
 }

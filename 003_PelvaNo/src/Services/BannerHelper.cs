@@ -223,9 +223,7 @@ public static class BannerHelper
 		if (activity == null)
 			return;
 
-		var eftPosModel = await DatabaseHelper.dbAsync().Table<PdaEftPosModel>().ToListAsync();
-
-		List<PdaEftPosModel> eftPos = eftPosModel;
+		var eftPos = await DatabaseHelper.dbAsync().Table<PdaEftPosModel>().ToListAsync();
 
 		// With no terminals stored there is nothing to pick, so the waiter gets a toast and no
 		// command is sent.
@@ -240,11 +238,9 @@ public static class BannerHelper
 		{
 			// The dialog's value is used as an index into the list in the order it was shown, so
 			// the descriptions and this list must stay in the same order.
-			int MainValue = Convert.ToInt32(QuestionDialogHelper.MainValue);
+			int selectedIndex = Convert.ToInt32(QuestionDialogHelper.MainValue);
 
-			int EftPosID = eftPos[MainValue].EftPosID;
-
-			ecrCommand.EftPosID = EftPosID;
+			ecrCommand.EftPosID = eftPos[selectedIndex].EftPosID;
 
 			SendRequest(ecrCommand, ipAddress, activity);
 

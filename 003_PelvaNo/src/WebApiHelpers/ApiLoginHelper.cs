@@ -47,16 +47,15 @@ namespace PelvaNo.WebApiHelpers
         {
             LoadingDialogHelper.Show(login);
 
-            ApiResponseModel<PdaLoginModel> pdaLoginResponde;
-            pdaLoginResponde = await ApiHelper.Get<PdaLoginModel, object>(login, "PdaLogin", null, id: Uri.EscapeDataString(username) + "/" + Uri.EscapeDataString(password));
+            ApiResponseModel<PdaLoginModel> pdaLoginResponse = await ApiHelper.Get<PdaLoginModel, object>(login, "PdaLogin", null, id: Uri.EscapeDataString(username) + "/" + Uri.EscapeDataString(password));
 
-            if (pdaLoginResponde.StatusCode == 401)
+            if (pdaLoginResponse.StatusCode == 401)
             {
                 LoadingDialogHelper.Hide();
 
                 return 1;
             }
-            else if (!pdaLoginResponde.IsSuccess)
+            else if (!pdaLoginResponse.IsSuccess)
             {
                 LoadingDialogHelper.Hide();
 
@@ -69,7 +68,7 @@ namespace PelvaNo.WebApiHelpers
             List<string> tableNames = new List<string>();
             string roomTables = "";
 
-            PdaLoginModel pdaLogin = pdaLoginResponde.Result;
+            PdaLoginModel pdaLogin = pdaLoginResponse.Result;
 
             await DatabaseHelper.dbAsync().InsertAllAsync(pdaLogin.PdaCategoriesModel, true);
             await DatabaseHelper.dbAsync().InsertAllAsync(pdaLogin.PdaItemsModel, true);
