@@ -610,8 +610,6 @@ namespace PelvaNo.Activities_Optimized
         {
             EventHandler<DialogClickEventArgs> mHandler = async (s, e) =>
             {
-                string documentNumber = PhoneID + "-" + AA.ToString();
-
                 var tableResult = await WebApiHelper.OrderAsync(MyIp, this, new List<OrderContentModel>(), PhoneID, MyUserID, MyUserName, MyTableName, paymentMethod, CheckItemsStatus, false, RoomID);
                 if (tableResult.Item1 == 401)
                 {

@@ -223,8 +223,6 @@ namespace PelvaNo.Activities
                     SupportActionBar.Subtitle = string.Join(", ", _mItems.Where(x => x.Checked > 0).Select(x => x.ExtrasName));
                 }
 
-                var currentOrientation = Resources.Configuration.UiMode;
-
                 var _extrasCellsPerLine = SettingsManager.Get<int>("ExtrasCellsPerLine", 1);
                 var _extrasCellHeight = SettingsManager.Get<int>("ExtrasCellHeight", 0);
                 var _extrasShowPrice = SettingsManager.Get<bool>("ExtrasShowPrice", false);
