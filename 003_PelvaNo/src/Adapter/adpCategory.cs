@@ -90,13 +90,13 @@ namespace PelvaNo.Adapter
         {
             using var stateListDrawable = new StateListDrawable();
 
-            using var redDrawable = new ColorDrawable(new Color(color));
+            using var colorDrawable = new ColorDrawable(new Color(color));
 
             // The pressed state must be added before the empty default state, because
             // StateListDrawable uses the first state that matches and the empty set matches every
             // state.
             stateListDrawable.AddState(new int[] { Android.Resource.Attribute.StatePressed }, ContextCompat.GetDrawable(_context, Resource.Color.OrangeBright));
-            stateListDrawable.AddState(new int[] { /*default state*/ }, redDrawable);
+            stateListDrawable.AddState(new int[] { /*default state*/ }, colorDrawable);
 
             layout.Background = stateListDrawable;
         }

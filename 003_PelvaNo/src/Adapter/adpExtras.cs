@@ -61,7 +61,7 @@ namespace PelvaNo.Adapter
         /// reference, so the caller's list sees the change too. Passing that same list as newItems
         /// would clear it first and leave it empty.
         /// </summary>
-        public void updateExrasItems(List<PdaExtrasModel> newItems)
+        public void updateExtrasItems(List<PdaExtrasModel> newItems)
         {
             _mItems.Clear();
             _mItems.AddRange(newItems);
@@ -133,10 +133,10 @@ namespace PelvaNo.Adapter
             // A row counts as ticked for any positive Checked value, or when Checked is 0 and the
             // extra is included; checkbox and radio are kept in step so that whichever is visible
             // is correct.
-            var inventoryButtonBackColor = item.Checked > 0 || (item.Checked == 0 && item.IsIncluded == true);
+            var isChecked = item.Checked > 0 || (item.Checked == 0 && item.IsIncluded == true);
 
-            holder.chxExtras.Checked = inventoryButtonBackColor;
-            holder.rbExtras.Checked = inventoryButtonBackColor;
+            holder.chxExtras.Checked = isChecked;
+            holder.rbExtras.Checked = isChecked;
 
             // Single-choice groups show a radio button and multi-choice groups show a checkbox;
             // exactly one of the two is visible.
@@ -215,10 +215,10 @@ namespace PelvaNo.Adapter
         {
             using (StateListDrawable stateDrawable = new StateListDrawable())
             {
-                using (ColorDrawable priedictedColor = new ColorDrawable(new Color(color)))
+                using (ColorDrawable colorDrawable = new ColorDrawable(new Color(color)))
                 {
                     stateDrawable.AddState(new[] { Android.Resource.Attribute.StatePressed }, ContextCompat.GetDrawable(_context, Resource.Color.inverted_text_color));
-                    stateDrawable.AddState(Array.Empty<int>(), priedictedColor);
+                    stateDrawable.AddState(Array.Empty<int>(), colorDrawable);
 
                     layout.Background = stateDrawable;
                 }

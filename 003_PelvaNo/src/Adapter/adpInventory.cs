@@ -117,10 +117,10 @@ namespace PelvaNo.Adapter
         {
             using (StateListDrawable stateDrawable = new StateListDrawable())
             {
-                using (ColorDrawable priedictedColor = new ColorDrawable(new Color(color)))
+                using (ColorDrawable colorDrawable = new ColorDrawable(new Color(color)))
                 {
                     stateDrawable.AddState(new[] { Android.Resource.Attribute.StatePressed }, ContextCompat.GetDrawable(_inventoryPreviewMain, Resource.Color.inverted_text_color));
-                    stateDrawable.AddState(Array.Empty<int>(), priedictedColor);
+                    stateDrawable.AddState(Array.Empty<int>(), colorDrawable);
 
                     layout.Background = stateDrawable;
                 }
@@ -144,7 +144,7 @@ namespace PelvaNo.Adapter
 
         PdaItemsModel _currentItem { get; set; }
 
-        public adpInventoryPreviewViewHolder(View itemView,Action<adpInventoryPreviewClickEventArgs> clickListener,Action<adpInventoryPreviewClickEventArgs> longClickListener, Action<adpInventoryPreviewClickEventArgs> extasClickListener) : base(itemView)
+        public adpInventoryPreviewViewHolder(View itemView,Action<adpInventoryPreviewClickEventArgs> clickListener,Action<adpInventoryPreviewClickEventArgs> longClickListener, Action<adpInventoryPreviewClickEventArgs> extrasClickListener) : base(itemView)
         {
             txtInventoryName = itemView.FindViewById<AppCompatTextView>(Resource.Id.txtInventoryName);
             txtInventoryPrice = itemView.FindViewById<AppCompatTextView>(Resource.Id.txtInventoryPrice);
@@ -154,7 +154,7 @@ namespace PelvaNo.Adapter
 
             inventoryLayout.Click += (sender, e) => clickListener(new adpInventoryPreviewClickEventArgs { View = itemView, Position = BindingAdapterPosition, Item = _currentItem });
             inventoryLayout.LongClick+= (sender, e) => longClickListener(new adpInventoryPreviewClickEventArgs { View = itemView, Position = BindingAdapterPosition, Item = _currentItem });
-            ExtraBtn.Click+= (sender, e) => extasClickListener(new adpInventoryPreviewClickEventArgs { View = itemView, Position = BindingAdapterPosition, Item = _currentItem });
+            ExtraBtn.Click+= (sender, e) => extrasClickListener(new adpInventoryPreviewClickEventArgs { View = itemView, Position = BindingAdapterPosition, Item = _currentItem });
         }
 
         public void BindData(PdaItemsModel item)

@@ -8,20 +8,20 @@ public class CatchException
     /// Appends the time, the caller label and the exception message to Log.txt in the app's
     /// external files folder.
     /// </summary>
-    public static void LogFile(string getActivity, Exception ex)
+    public static void LogFile(string activityName, Exception ex)
     {
         try
         {
             using var sw = new StreamWriter(Path.Combine(Application.Context.GetExternalFilesDir(null)!.AbsolutePath, "Log.txt"), true);
             sw.WriteLine(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"));
-            sw.Write(getActivity + ": ");
+            sw.Write(activityName + ": ");
             sw.WriteLine(ex.Message);
             sw.WriteLine("=======================");
         }
         catch { }
     }
   
-    public static void UsedMemory(string getActivity)
+    public static void UsedMemory(string activityName)
     {
         try
         {
@@ -32,7 +32,7 @@ public class CatchException
             long usedMemory = (Java.Lang.Runtime.GetRuntime().TotalMemory() - Java.Lang.Runtime.GetRuntime().FreeMemory()) / 1048576L;
 
             // The label follows the date as written, outside the format string.
-            sw.Write(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss - ") + getActivity);
+            sw.Write(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss - ") + activityName);
             sw.WriteLine("UsedMemory: " + usedMemory + "Mb");
             sw.WriteLine("=======================");
         }

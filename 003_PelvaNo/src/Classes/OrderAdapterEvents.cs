@@ -143,23 +143,23 @@ namespace PelvaNo.Classes
 
             // Maps the stored state to the preselected option index: Situation 3 selects 1,
             // Situation 4 selects 2, a paid line selects 3, anything else selects 0.
-            int txtValue = 0;
+            int selectedIndex = 0;
             switch (item.Situation)
             {
                 case 3:
-                    txtValue = 1;
+                    selectedIndex = 1;
                     break;
                 case 4:
-                    txtValue = 2;
+                    selectedIndex = 2;
                     break;
                 default:
                     if (item.IsPaid)
                     {
-                        txtValue = 3;
+                        selectedIndex = 3;
                     }
                     else
                     {
-                        txtValue = 0;
+                        selectedIndex = 0;
                     }
                     break;
             }
@@ -221,7 +221,7 @@ namespace PelvaNo.Classes
                             (context as CategoryActivity).BasketSummary();
                         }
                     }
-                ), null, null, DialogFlag.SelectSituation, txtValue, values, true);
+                ), null, null, DialogFlag.SelectSituation, selectedIndex, values, true);
         }
 
         /// <summary>

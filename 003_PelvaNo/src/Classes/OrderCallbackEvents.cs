@@ -141,11 +141,9 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
                 _vibrate = false;
             }
 
-            // The method names are reversed: right swipes draw the delete look through
-            // ApplyLeftSwipe.
             if (dX > 0) // Right Swipe
             {
-                ApplyLeftSwipe(c, recyclerView, viewHolder, dX, dY, actionState, isCurrentlyActive);
+                ApplyDeleteSwipe(c, recyclerView, viewHolder, dX, dY, actionState, isCurrentlyActive);
             }
             else // Left Swipe
             {
@@ -153,7 +151,7 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
                 // capped, the background is still drawn with the full dX.
                 swipeX = Math.Max(dX, -400f);
 
-                ApplyRightSwipe(c, recyclerView, viewHolder, dX, dY, actionState, isCurrentlyActive);
+                ApplySendSwipe(c, recyclerView, viewHolder, dX, dY, actionState, isCurrentlyActive);
             }
         }
 
@@ -179,7 +177,7 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
         }
     }
 
-    public void ApplyLeftSwipe(
+    public void ApplyDeleteSwipe(
         Android.Graphics.Canvas c,
         RecyclerView? recyclerView,
         RecyclerView.ViewHolder? viewHolder,
@@ -195,7 +193,7 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
         // The icon is half the row height and the margin a quarter, so a 120 px row gets a 60 px
         // icon inset 30 px.
         int itemHeight = itemView.Bottom - itemView.Top;
-        int rightMargin = itemHeight / 4;
+        int iconMargin = itemHeight / 4;
 
         var bgPaint = new Paint
         {
@@ -210,7 +208,7 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
         var drawable = ContextCompat.GetDrawable(context, Resource.Drawable.icons8_delete_utility)!;
         int iconSize = itemHeight / 2;
 
-        int left = itemView.Left + rightMargin;
+        int left = itemView.Left + iconMargin;
         int top = itemView.Top + (itemHeight - iconSize) / 2;
         int right = left + iconSize;
         int bottom = top + iconSize;
@@ -227,7 +225,7 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
 
             // The label starts half a margin past the icon. Adding a third of the text size to the
             // icon centre roughly centres the text vertically.
-            float textX = right + (rightMargin / 2);
+            float textX = right + (iconMargin / 2);
             float textY = top + iconSize / 2 + textPaint.TextSize / 3;
 
             c.DrawText(context.GetString(Resource.String.ID_DELETE)!, textX, textY, textPaint);
@@ -237,7 +235,7 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
         bgPaint.Dispose();
     }
 
-    public void ApplyRightSwipe(
+    public void ApplySendSwipe(
         Android.Graphics.Canvas c,
         RecyclerView? recyclerView,
         RecyclerView.ViewHolder? viewHolder,
@@ -250,7 +248,7 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
         var itemView = viewHolder!.ItemView;
 
         int itemHeight = itemView.Bottom - itemView.Top;
-        int rightMargin = itemHeight / 4;
+        int iconMargin = itemHeight / 4;
 
         using var bgPaint = new Paint
         {
@@ -265,7 +263,6 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
         using var drawable = ContextCompat.GetDrawable(context, Resource.Drawable.icons8_share)!;
 
         int iconSize = itemHeight / 2;
-        int iconMargin = rightMargin;
 
         int right = itemView.Right - iconMargin;
         int left = right - iconSize;
@@ -283,7 +280,7 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
         textPaint.TextAlign = Paint.Align.Right; // text shows to the left of icon
 
         // The text is right-aligned and ends half a margin left of the icon.
-        float textX = left - (rightMargin / 2);
+        float textX = left - (iconMargin / 2);
         float textY = top + iconSize / 2 + textPaint.TextSize / 3;
 
         c.DrawText(context.GetString(Resource.String.ID_SEND)!, textX, textY, textPaint);
@@ -302,7 +299,7 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
         var itemView = viewHolder!.ItemView;
 
         int itemHeight = itemView.Bottom - itemView.Top;
-        int rightMargin = itemHeight / 4;
+        int iconMargin = itemHeight / 4;
 
         // Calculate swipe ratio (1 = fully swiped)
         float swipeRatio = Math.Min(Math.Abs(dX) / recyclerView.Width, 1f);
@@ -323,7 +320,6 @@ public class OrderCallbackEvents : ItemTouchHelper.Callback
 
         // Icon zoom based on swipe distance
         int iconSize = (int)(itemHeight / 2 * (0.5f + 0.5f * swipeRatio)); // scales 50%-100%
-        int iconMargin = rightMargin;
 
         int left = itemView.Left + iconMargin;
         int top = itemView.Top + (itemHeight - iconSize) / 2;

@@ -355,9 +355,9 @@ namespace PelvaNo.Classes
                     if (mCatalogName.EndsWith('*'))
                     {
                         decimal mWholePizza = mInventoryItemsUI.Where(x => x.CatalogName.EndsWith('*') && new string[] { "1000", "1001" }.Contains(x.Code)).Sum(x => x.Quantity);
-                        decimal mPizzaLeak = mInventoryItemsUI.Where(x => x.CatalogName.EndsWith('*') && !new string[] { "1000", "1001" }.Contains(x.Code)).Sum(x => x.Quantity);
+                        decimal mPizzaPortions = mInventoryItemsUI.Where(x => x.CatalogName.EndsWith('*') && !new string[] { "1000", "1001" }.Contains(x.Code)).Sum(x => x.Quantity);
 
-                        if (mWholePizza < mPizzaLeak)
+                        if (mWholePizza < mPizzaPortions)
                         {
                             LoadingDialogHelper.Hide();
                             QuestionDialogHelper.Show(context, context.GetString(Resource.String.lwError), context.GetString(Resource.String.lwErrorPizza), context.GetString(Resource.String.lwQuestionYes), null, null, null, null, null, DialogFlag.Empty);
@@ -369,10 +369,10 @@ namespace PelvaNo.Classes
                     // the whole items. It uses the same error message as the pizza check.
                     if (mCatalogName.EndsWith('.'))
                     {
-                        decimal mWholeDesert = mInventoryItemsUI.Where(x => x.CatalogName.EndsWith('.') && new string[] { "1002", "1003" }.Contains(x.Code)).Sum(x => x.Quantity);
-                        decimal mDesertLeak = mInventoryItemsUI.Where(x => x.CatalogName.EndsWith('.') && !new string[] { "1002", "1003" }.Contains(x.Code)).Sum(x => x.Quantity);
+                        decimal mWholeDessert = mInventoryItemsUI.Where(x => x.CatalogName.EndsWith('.') && new string[] { "1002", "1003" }.Contains(x.Code)).Sum(x => x.Quantity);
+                        decimal mDessertPortions = mInventoryItemsUI.Where(x => x.CatalogName.EndsWith('.') && !new string[] { "1002", "1003" }.Contains(x.Code)).Sum(x => x.Quantity);
 
-                        if (mWholeDesert < mDesertLeak)
+                        if (mWholeDessert < mDessertPortions)
                         {
                             LoadingDialogHelper.Hide();
                             QuestionDialogHelper.Show(context, context.GetString(Resource.String.lwError), context.GetString(Resource.String.lwErrorPizza), context.GetString(Resource.String.lwQuestionYes), null, null, null, null, null, DialogFlag.Empty);
