@@ -62,7 +62,7 @@ namespace PelvaNo.Activities_Optimized
         adpTableItems adapter;
         adpKitchen kitchenAdapter;
         SlidingUpPanelLayout slidingUpPanel;
-        bool parialPayment = false;
+        bool partialPayment = false;
         string nfcTransactionId;
         int RoomID => SettingsManager.Get("RoomID", 0);
 
@@ -125,7 +125,7 @@ namespace PelvaNo.Activities_Optimized
             if (status == "success" && nfcTransactionId != null && uri.GetQueryParameter("clientTransactionId") == nfcTransactionId)
             {
                 nfcTransactionId = null;
-                if (parialPayment)
+                if (partialPayment)
                 {
                     await PartialCardPaymentAsync();
                 }
@@ -287,8 +287,8 @@ namespace PelvaNo.Activities_Optimized
                 List<PdaItemsModel> inventory = DatabaseHelper.db().Table<PdaItemsModel>().Where(x => ids.Contains(x.InventoryItemID)).ToList();
                 foreach (var item in lines)
                 {
-                    var items = inventory.Where(x => x.InventoryItemID == item.InventoryItemID).FirstOrDefault();
-                    if (items != null)
+                    var inventoryItem = inventory.Where(x => x.InventoryItemID == item.InventoryItemID).FirstOrDefault();
+                    if (inventoryItem != null)
                     {
                         mTableItems.Add(new OrderContentModel
                         {
@@ -296,23 +296,23 @@ namespace PelvaNo.Activities_Optimized
                             Code = "",
                             Name = item.Name,
                             Extras = item.Extras,
-                            MainGroupItemID = items.MainGroupItemID,
+                            MainGroupItemID = inventoryItem.MainGroupItemID,
                             MainGroupItemCode = "",
-                            MainGroupItemName = items.MainGroupItemName,
+                            MainGroupItemName = inventoryItem.MainGroupItemName,
                             Quantity = item.SelectedQuantity,
                             Price = item.Price,
                             ExtrasPrice = item.ExtrasPrice,
                             RealPrice = item.RealPrice,
                             DiscountPrice = item.Price,
                             DiscountValue = Decimal.Zero,
-                            VatValue = items.VatValue,
-                            VatCodeID = items.VatCodeID,
+                            VatValue = inventoryItem.VatValue,
+                            VatCodeID = inventoryItem.VatCodeID,
                             Comments = item.Comments,
-                            FiscalMainGroupItemID = items.FiscalMainGroupItemID,
-                            FiscalMainGroupItemCode = items.FiscalMainGroupItemCode,
+                            FiscalMainGroupItemID = inventoryItem.FiscalMainGroupItemID,
+                            FiscalMainGroupItemCode = inventoryItem.FiscalMainGroupItemCode,
                             TableName = MyTableName,
                             ExtraItemsNames = item.ExtraItemsNames,
-                            Post = items.Post,
+                            Post = inventoryItem.Post,
                             LotNumber = "",
                             IsPaid = false,
                             Situation = 0,
@@ -401,7 +401,7 @@ namespace PelvaNo.Activities_Optimized
             if (mItems.Count > 0)
             {
                 int count = mItems.Where(x => x.SelectedQuantity > 0).Count();
-                var quantityNum = mItems.Sum(item => item.SelectedQuantity * item.DiscountPrice);
+                var selectedAmount = mItems.Sum(item => item.SelectedQuantity * item.DiscountPrice);
                 if (count == 0)
                 {
                     EventHandler<DialogClickEventArgs> mHandler = async (s, e) =>
@@ -424,11 +424,11 @@ namespace PelvaNo.Activities_Optimized
 
                     EventHandler<DialogClickEventArgs> mHandler2 = async (s, e) =>
                     {
-                        parialPayment = false;
+                        partialPayment = false;
                         if (NfcPayment)
                         {
                             decimal totalAmount = mItems.Where(x => !x.IsPaid).Sum(x => x.Quantity * x.DiscountPrice);
-                            NfcRequestAsync(totalAmount);
+                            NfcRequest(totalAmount);
                         }
                         else
                             await TotalCardPaymentAsync();
@@ -444,15 +444,15 @@ namespace PelvaNo.Activities_Optimized
 
                     EventHandler<DialogClickEventArgs> mHandler2 = async (s, e) =>
                     {
-                        parialPayment = true;
+                        partialPayment = true;
                         if (NfcPayment)
                         {
-                            NfcRequestAsync(quantityNum);
+                            NfcRequest(selectedAmount);
                         }
                         else
                             await PartialCardPaymentAsync();
                     };
-                    QuestionDialogHelper.Show(this, GetString(Resource.String.questionTitle), GetString(Resource.String.printFiscalOn) + " " + quantityNum.ToString("c2"), GetString(Resource.String.cashCaption), GetString(Resource.String.cardCaption), null, mHandler, mHandler2);
+                    QuestionDialogHelper.Show(this, GetString(Resource.String.questionTitle), GetString(Resource.String.printFiscalOn) + " " + selectedAmount.ToString("c2"), GetString(Resource.String.cashCaption), GetString(Resource.String.cardCaption), null, mHandler, mHandler2);
                 }
             }
         }
@@ -646,11 +646,11 @@ namespace PelvaNo.Activities_Optimized
             };
             QuestionDialogHelper.Show(this, GetString(Resource.String.questionTitle), GetString(Resource.String.textOrder), GetString(Resource.String.deleteCaption), GetString(Resource.String.textCancel), null, mHandler);
         }
-        private void NfcRequestAsync(decimal amount)
+        private void NfcRequest(decimal amount)
         {
-            string mAmmount = amount.ToString("n2").Replace(",", "");
+            string mAmount = amount.ToString("n2").Replace(",", "");
             nfcTransactionId = Guid.NewGuid().ToString();
-            Intent appIntent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("vivapayclient://pay/v1?appId=gr.torvevan.lanrinix2&action=sale&clientTransactionId=" + nfcTransactionId + "&amount=" + mAmmount + "&tipAmount=0&show_receipt=true&show_transaction_result=true&show_rating=true&callback=mycallbackscheme://result"));
+            Intent appIntent = new Intent(Intent.ActionView, Android.Net.Uri.Parse("vivapayclient://pay/v1?appId=gr.torvevan.lanrinix2&action=sale&clientTransactionId=" + nfcTransactionId + "&amount=" + mAmount + "&tipAmount=0&show_receipt=true&show_transaction_result=true&show_rating=true&callback=mycallbackscheme://result"));
             appIntent.SetFlags(ActivityFlags.NewTask);
             appIntent.AddFlags(ActivityFlags.ExcludeFromRecents);
             StartActivity(appIntent);
@@ -668,8 +668,8 @@ namespace PelvaNo.Activities_Optimized
         }
         private async Task TotalCashPaymentAsync(bool change = false, double value = 0)
         {
-            var eftposResult = await ApiHelper.PaymentAsync(this, MyTableName, MyUserID, MyUserName, (int)PaymentMethodEnum.Cash, EftPosID, paymentUid: Guid.NewGuid().ToString(), roomID: RoomID);
-            if (eftposResult)
+            var paid = await ApiHelper.PaymentAsync(this, MyTableName, MyUserID, MyUserName, (int)PaymentMethodEnum.Cash, EftPosID, paymentUid: Guid.NewGuid().ToString(), roomID: RoomID);
+            if (paid)
             {
                 if (change)
                 {
@@ -692,8 +692,8 @@ namespace PelvaNo.Activities_Optimized
             decimal amount = mItems.Where(x => !x.IsPaid).Sum(x => x.Quantity * x.DiscountPrice);
             var eftPos = NfcPayment ? new EftPosResponseModel() : await EftPosSaleHelper.Execute(this, (int)PaymentMethodEnum.Card, EftPosID, amount, "231", amount, SettingsManager.Get("EcrTableName", ""));
             if (!eftPos.Status) return;
-            var eftposResult = await ApiHelper.PaymentAsync(this, MyTableName, MyUserID, MyUserName, (int)PaymentMethodEnum.Card, EftPosID, eftPos.EftPosUid, eftPos.EftPosResult, "", paymentUid, eftPos.ProviderFlag, RoomID, eftPos.ProviderSignature);
-            if (eftposResult)
+            var paid = await ApiHelper.PaymentAsync(this, MyTableName, MyUserID, MyUserName, (int)PaymentMethodEnum.Card, EftPosID, eftPos.EftPosUid, eftPos.EftPosResult, "", paymentUid, eftPos.ProviderFlag, RoomID, eftPos.ProviderSignature);
+            if (paid)
             {
                 Intent intent = new Intent();
                 if (eftPos.ProviderFlag)
@@ -913,10 +913,10 @@ namespace PelvaNo.Activities_Optimized
         private async void btnRefreshAnimation()
         {
             await Task.Delay(50);
-            var height = btnRefreshTable.GetY();
+            var startY = btnRefreshTable.GetY();
             btnRefreshTable.Visibility = ViewStates.Visible;
 
-            using (ObjectAnimator animator = ObjectAnimator.OfFloat(btnRefreshTable, "y", height + 50, height))
+            using (ObjectAnimator animator = ObjectAnimator.OfFloat(btnRefreshTable, "y", startY + 50, startY))
             {
                 animator.SetAutoCancel(true);
                 animator.SetDuration(2500);
@@ -982,13 +982,13 @@ namespace PelvaNo.Activities_Optimized
         }
         private class addPanelSlideListener : Java.Lang.Object, SlidingUpPanelLayout.IPanelSlideListener
         {
-            TableActivity tableItemsMain;
+            TableActivity tableActivity;
             AndroidX.AppCompat.Widget.AppCompatTextView total;
             List<TableItemsMobileModel> mItems;
             string myTableName;
-            public addPanelSlideListener(TableActivity tableItemsMain, AndroidX.AppCompat.Widget.AppCompatTextView total, List<TableItemsMobileModel> mItems, string myTableName)
+            public addPanelSlideListener(TableActivity tableActivity, AndroidX.AppCompat.Widget.AppCompatTextView total, List<TableItemsMobileModel> mItems, string myTableName)
             {
-                this.tableItemsMain = tableItemsMain;
+                this.tableActivity = tableActivity;
                 this.total = total;
                 this.mItems = mItems;
                 this.myTableName = myTableName;
@@ -1003,17 +1003,17 @@ namespace PelvaNo.Activities_Optimized
             {
                 if (p2 == SlidingUpPanelLayout.PanelState.Expanded)
                 {
-                    total.Text = tableItemsMain.GetString(Resource.String.menuCommentsKitchen);
+                    total.Text = tableActivity.GetString(Resource.String.menuCommentsKitchen);
                 }
                 else if (p2 == SlidingUpPanelLayout.PanelState.Collapsed)
                 {
-                    if (tableItemsMain.mItems.Count > 0)
+                    if (tableActivity.mItems.Count > 0)
                     {
-                        total.Text = tableItemsMain.GetString(Resource.String.totalTable) + " " + tableItemsMain.mItems.Where(x => !x.IsPaid).Sum(x => x.Quantity * x.DiscountPrice).ToString("c2");
+                        total.Text = tableActivity.GetString(Resource.String.totalTable) + " " + tableActivity.mItems.Where(x => !x.IsPaid).Sum(x => x.Quantity * x.DiscountPrice).ToString("c2");
                     }
                     else
                     {
-                        total.Text = tableItemsMain.GetString(Resource.String.totalTable) + " -";
+                        total.Text = tableActivity.GetString(Resource.String.totalTable) + " -";
                     }
                 }
             }

@@ -415,23 +415,23 @@ namespace PelvaNo.Activities
 
                     if (KitchenQntNotification && item.KitchenQuantity > 0)
                     {
-                        FrameLayout kitchenQutantityLayout = new FrameLayout(this);
+                        FrameLayout kitchenQuantityLayout = new FrameLayout(this);
 
                         // Badge is a fixed 50x50 pixels pinned to the top-right of the table slot,
                         // independent of the table's size.
-                        FrameLayout.LayoutParams kitchenQutanityLayoutParams = new FrameLayout.LayoutParams(50, 50, GravityFlags.End);
+                        FrameLayout.LayoutParams kitchenQuantityLayoutParams = new FrameLayout.LayoutParams(50, 50, GravityFlags.End);
 
-                        AppCompatTextView kitchenQutantity = new AppCompatTextView(this);
+                        AppCompatTextView kitchenQuantity = new AppCompatTextView(this);
 
-                        kitchenQutantity.SetBackgroundResource(Resource.Drawable.circle);
-                        kitchenQutantity.Gravity = GravityFlags.Center;
-                        kitchenQutantity.SetTextColor(Android.Graphics.Color.White);
-                        kitchenQutantity.TextSize = 12;
+                        kitchenQuantity.SetBackgroundResource(Resource.Drawable.circle);
+                        kitchenQuantity.Gravity = GravityFlags.Center;
+                        kitchenQuantity.SetTextColor(Android.Graphics.Color.White);
+                        kitchenQuantity.TextSize = 12;
                         // Format drops trailing zeros, so 2 shows "2" and 1.5 shows "1.5".
-                        kitchenQutantity.Text = $"{item.KitchenQuantity:0.##}";
+                        kitchenQuantity.Text = $"{item.KitchenQuantity:0.##}";
 
-                        kitchenQutantityLayout.AddView(kitchenQutantity, kitchenQutanityLayoutParams);
-                        mainLayout.AddView(kitchenQutantityLayout, layoutParams);
+                        kitchenQuantityLayout.AddView(kitchenQuantity, kitchenQuantityLayoutParams);
+                        mainLayout.AddView(kitchenQuantityLayout, layoutParams);
                     }
 
                     if (item.Bill > 0)
@@ -487,20 +487,20 @@ namespace PelvaNo.Activities
 
                     if (KitchenQntNotification && item.KitchenQuantity > 0)
                     {
-                        FrameLayout kitchenQutantityLayout = new FrameLayout(this);
+                        FrameLayout kitchenQuantityLayout = new FrameLayout(this);
 
-                        FrameLayout.LayoutParams kitchenQutanityLayoutParams = new FrameLayout.LayoutParams(50, 50, GravityFlags.End);
+                        FrameLayout.LayoutParams kitchenQuantityLayoutParams = new FrameLayout.LayoutParams(50, 50, GravityFlags.End);
 
-                        AppCompatTextView kitchenQutantity = new AppCompatTextView(this);
+                        AppCompatTextView kitchenQuantity = new AppCompatTextView(this);
 
-                        kitchenQutantity.SetBackgroundResource(Resource.Drawable.circle);
-                        kitchenQutantity.Gravity = GravityFlags.Center;
-                        kitchenQutantity.SetTextColor(Android.Graphics.Color.White);
-                        kitchenQutantity.TextSize = 12;
-                        kitchenQutantity.Text = $"{item.KitchenQuantity:0.##}";
+                        kitchenQuantity.SetBackgroundResource(Resource.Drawable.circle);
+                        kitchenQuantity.Gravity = GravityFlags.Center;
+                        kitchenQuantity.SetTextColor(Android.Graphics.Color.White);
+                        kitchenQuantity.TextSize = 12;
+                        kitchenQuantity.Text = $"{item.KitchenQuantity:0.##}";
 
-                        kitchenQutantityLayout.AddView(kitchenQutantity, kitchenQutanityLayoutParams);
-                        mainLayout.AddView(kitchenQutantityLayout, layoutParams);
+                        kitchenQuantityLayout.AddView(kitchenQuantity, kitchenQuantityLayoutParams);
+                        mainLayout.AddView(kitchenQuantityLayout, layoutParams);
                     }
 
                     if (item.Bill > 0)
@@ -524,29 +524,29 @@ namespace PelvaNo.Activities
 
         private void ImageView_Click(object sender, EventArgs e)
         {
-            var tableImage1 = sender as AppCompatImageView;
+            var tableImage = sender as AppCompatImageView;
 
-            if (tableImage1 == null || string.IsNullOrWhiteSpace(Convert.ToString(tableImage1.Tag)))
+            if (tableImage == null || string.IsNullOrWhiteSpace(Convert.ToString(tableImage.Tag)))
             {
                 return;
             }
 
             // Only the text before any '|' is used as the table name, for example "12|Window"
             // gives "12".
-            var tableName = Convert.ToString(tableImage1.Tag).Split('|').FirstOrDefault().Trim();
+            var tableName = Convert.ToString(tableImage.Tag).Split('|').FirstOrDefault().Trim();
 
             SaveTableName(tableName);
         }
         private async void ImageView_LongClick(object sender, View.LongClickEventArgs e)
         {
-            var tableImage1 = sender as AppCompatImageView;
+            var tableImage = sender as AppCompatImageView;
 
-            if (tableImage1 == null || string.IsNullOrWhiteSpace(Convert.ToString(tableImage1.Tag)))
+            if (tableImage == null || string.IsNullOrWhiteSpace(Convert.ToString(tableImage.Tag)))
             {
                 return;
             }
 
-            var tableName = Convert.ToString(tableImage1.Tag).Split('|').FirstOrDefault().Trim();
+            var tableName = Convert.ToString(tableImage.Tag).Split('|').FirstOrDefault().Trim();
 
             if (mItems == null || mItems.Count == 0)
             {
@@ -563,7 +563,7 @@ namespace PelvaNo.Activities
 
             VibrationHelper.Vibrate();
 
-            var popup = new AndroidX.AppCompat.Widget.PopupMenu(this, tableImage1);
+            var popup = new AndroidX.AppCompat.Widget.PopupMenu(this, tableImage);
             popup.MenuItemClick += (s, arg) => Popup_MenuItemClick(s, arg, tableName);
             popup.MenuInflater.Inflate(Resource.Menu.menu, popup.Menu);
             popup.SetForceShowIcon(true);

@@ -40,9 +40,9 @@ namespace PelvaNo.Activities
         /// Toast colour used when pending-items checking is on and the kitchen already holds a
         /// quantity of this item.
         /// </summary>
-        private const string _kichenQuantityColor = "#d90404";
+        private const string _kitchenQuantityColor = "#d90404";
 
-        private List<PdaExtrasModel> _mItems, _mItems2;
+        private List<PdaExtrasModel> _mItems, _mCollapsedItems;
         private adpExtras _adapter;
         private RecyclerView _recyclerViewExtras;
 
@@ -160,19 +160,19 @@ namespace PelvaNo.Activities
                 // carries the group's RequiredField from its first item.
                 if (Intent.GetStringExtra("mInventoryItemName").EndsWith(" "))
                 {
-                    string tempReq = "";
+                    string currentGroup = "";
                     var tempitems = DatabaseHelper.db().Query<PdaExtrasModel>(sql, CatalogID, Intent.GetIntExtra("mInventoryItemID", 0));
 
                     _mItems = new List<PdaExtrasModel>();
-                    // _mItems2 holds the items of collapsed groups. It starts empty, so every
+                    // _mCollapsedItems holds the items of collapsed groups. It starts empty, so every
                     // group opens expanded.
-                    _mItems2 = new List<PdaExtrasModel>();
+                    _mCollapsedItems = new List<PdaExtrasModel>();
                     foreach (PdaExtrasModel p in tempitems)
                     {
-                        if (p.MainGroupItemName != tempReq)
+                        if (p.MainGroupItemName != currentGroup)
                         {
-                            tempReq = p.MainGroupItemName;
-                            _mItems.Add(new PdaExtrasModel { IsGroupRow = 1, MainGroupItemName = tempReq, RequiredField = p.RequiredField });
+                            currentGroup = p.MainGroupItemName;
+                            _mItems.Add(new PdaExtrasModel { IsGroupRow = 1, MainGroupItemName = currentGroup, RequiredField = p.RequiredField });
                         }
                         _mItems.Add(p);
                     }
@@ -180,7 +180,7 @@ namespace PelvaNo.Activities
                 else
                 {
                     _mItems = DatabaseHelper.db().Query<PdaExtrasModel>(sql, CatalogID, Intent.GetIntExtra("mInventoryItemID", 0));
-                    _mItems2 = new List<PdaExtrasModel>();
+                    _mCollapsedItems = new List<PdaExtrasModel>();
                 }
                 //defaults για ποσότητα
 
@@ -240,7 +240,7 @@ namespace PelvaNo.Activities
                 // line until a login sets it); GridLayoutManager needs a value of at least 1.
                 var _layoutManager = new GridLayoutManager(this, _extrasCellsPerLine, LinearLayoutManager.Vertical, false);
 
-                _adapter = new adpExtras(_mItems, _mItems2, this, _extrasCellsPerLine, _extrasCellHeight, _extrasShowPrice);
+                _adapter = new adpExtras(_mItems, _mCollapsedItems, this, _extrasCellsPerLine, _extrasCellHeight, _extrasShowPrice);
 
                 if (Intent.GetStringExtra("mInventoryItemName").EndsWith(" "))
                 {
@@ -358,7 +358,7 @@ namespace PelvaNo.Activities
             // Required groups are collected from both the visible and the collapsed lists. A
             // collapsed group must still have a selection.
             var firstSelectionRequired = _mItems.Where(x => x.RequiredField && x.IsGroupRow == 0).GroupBy(c => new { c.MainGroupItemName }).Select(g => new PdaExtrasModel { MainGroupItemName = g.Key.MainGroupItemName }).ToList();
-            var firstSelectionRequired2 = _mItems2.Where(x => x.RequiredField && x.IsGroupRow == 0).GroupBy(c => new { c.MainGroupItemName }).Select(g => new PdaExtrasModel { MainGroupItemName = g.Key.MainGroupItemName }).ToList();
+            var collapsedSelectionRequired = _mCollapsedItems.Where(x => x.RequiredField && x.IsGroupRow == 0).GroupBy(c => new { c.MainGroupItemName }).Select(g => new PdaExtrasModel { MainGroupItemName = g.Key.MainGroupItemName }).ToList();
 
             foreach (PdaExtrasModel f in firstSelectionRequired)
             {
@@ -370,9 +370,9 @@ namespace PelvaNo.Activities
                     return;
                 }
             }
-            foreach (PdaExtrasModel f in firstSelectionRequired2)
+            foreach (PdaExtrasModel f in collapsedSelectionRequired)
             {
-                if (!_mItems2.Any(x => x.Checked == 1 && x.MainGroupItemName == f.MainGroupItemName))
+                if (!_mCollapsedItems.Any(x => x.Checked == 1 && x.MainGroupItemName == f.MainGroupItemName))
                 {
                     ToastHelper.Show(this, GetString(Resource.String.errorSelectExtra), "");
                     return;
@@ -381,7 +381,7 @@ namespace PelvaNo.Activities
 
             // Collapsed items are merged in so their selections are saved. They are removed again
             // after the price is summed.
-            foreach (PdaExtrasModel o in _mItems2)
+            foreach (PdaExtrasModel o in _mCollapsedItems)
             {
                 _mItems.Add(o);
             }
@@ -432,7 +432,7 @@ namespace PelvaNo.Activities
             // extrasprice 1.00 and a total of 4.00.
             decimal extrasprice = _mItems.Where(x => x.Checked > 0).Sum(x => x.Quantity * x.ExtrasPrice);
             decimal totalextrasprice = extrasprice + retailprice;
-            foreach (PdaExtrasModel m in _mItems2)
+            foreach (PdaExtrasModel m in _mCollapsedItems)
             {
                 _mItems.Remove(m);
             }
@@ -458,7 +458,7 @@ namespace PelvaNo.Activities
             else
             {
                 //Passing data to orders database
-                OrderContentModel list = new OrderContentModel
+                OrderContentModel orderContent = new OrderContentModel
                 {
                     MainGroupItemID = Intent.GetIntExtra("mMainGroupItemID", 0),
                     InventoryItemID = Intent.GetIntExtra("mInventoryItemID", 0),
@@ -485,7 +485,7 @@ namespace PelvaNo.Activities
                     Family = Intent.GetIntExtra("mFamily", 0),
                     ServingOrder = Intent.GetIntExtra("mServingOrder", 0),
                 };
-                DatabaseHelper.db().Insert(list);
+                DatabaseHelper.db().Insert(orderContent);
             }
 
             // The result is set before closing so the caller sees Result.Ok. The toast is shown
@@ -496,7 +496,7 @@ namespace PelvaNo.Activities
 
             if (_checkPendingItems && Convert.ToDecimal(Intent.GetDoubleExtra("mKitchenQuantity", 0)) > 0)
             {
-                ToastHelper.Show(this, GetString(Resource.String.succesAddOrder) + " " + Intent.GetStringExtra("mInventoryItemName"), _kichenQuantityColor);
+                ToastHelper.Show(this, GetString(Resource.String.succesAddOrder) + " " + Intent.GetStringExtra("mInventoryItemName"), _kitchenQuantityColor);
             }
             else
             {
@@ -519,22 +519,22 @@ namespace PelvaNo.Activities
             var _position = e.Position;
             string _mainGroupItemName = _mItems[_position].MainGroupItemName;
             int _itemCount = _mItems.Where(x => x.MainGroupItemName == _mainGroupItemName).Count() -1;
-            int _item2Count = _mItems2.Where(x => x.MainGroupItemName == _mainGroupItemName).Count() ;
+            int _collapsedCount = _mCollapsedItems.Where(x => x.MainGroupItemName == _mainGroupItemName).Count() ;
 
             if (_itemCount == 0)
             {
                 _arrowImageView.Animate().Rotation(0).Start();
-                // Expand. The last remaining group item in _mItems2 goes to the next slot below
+                // Expand. The last remaining group item in _mCollapsedItems goes to the next slot below
                 // the header. Collapse stored items in reverse order, so this restores the
                 // original order. For example, collapsing A,B,C stores C,B,A, and expanding
                 // re-inserts A, then B, then C.
-                while (_itemCount < _item2Count)
+                while (_itemCount < _collapsedCount)
                 {
                     _itemCount++;
                     int _nextPosition = _itemCount + _position;
-                    var item = _mItems2.Where(x => x.MainGroupItemName == _mainGroupItemName).LastOrDefault();
+                    var item = _mCollapsedItems.Where(x => x.MainGroupItemName == _mainGroupItemName).LastOrDefault();
                     _mItems.Insert(_nextPosition, item);
-                    _mItems2.Remove(item); //move from invisible list to visible list
+                    _mCollapsedItems.Remove(item); //move from invisible list to visible list
 
                     _adapter.NotifyItemInserted(_nextPosition);
                 }
@@ -548,7 +548,7 @@ namespace PelvaNo.Activities
                 {
                     int _lastPosition = _itemCount + _position;
                     var item = _mItems[_lastPosition];
-                    _mItems2.Add(item);
+                    _mCollapsedItems.Add(item);
                     _mItems.Remove(item);//move from visible list to invisible list
 
                     _adapter.NotifyItemRemoved(_lastPosition);
@@ -643,17 +643,17 @@ namespace PelvaNo.Activities
 
         /// <summary>
         /// The chosen dialog index picks either the modifier row or the matching fixed name. The
-        /// switch order must stay aligned with modeifiersNames.
+        /// switch order must stay aligned with modifierNames.
         /// </summary>
         private async void ExtrasMoreOptions(int position, PdaExtrasModel item)
         {
             var db = DatabaseHelper.dbAsync();
 
-            var modeifiers = await db.Table<PdaModifiersModel>().ToListAsync();
-            var modeifiersNames = new string[] { "ΜΕ", "ΧΩΡΙΣ", "ΠΟΛΥ", "ΛΙΓΟ", "ΔΙΠΛΟ", "ΤΡΙΠΛΟ", "ΜΟΝΟ" };
+            var modifiers = await db.Table<PdaModifiersModel>().ToListAsync();
+            var modifierNames = new string[] { "ΜΕ", "ΧΩΡΙΣ", "ΠΟΛΥ", "ΛΙΓΟ", "ΔΙΠΛΟ", "ΤΡΙΠΛΟ", "ΜΟΝΟ" };
             // After Clear the list is empty, so the dialog shows the fixed names and the switch
             // below handles the choice.
-            modeifiers.Clear();
+            modifiers.Clear();
 
             EventHandler<DialogClickEventArgs> handlerExtrasMoreOptions = delegate (object s, DialogClickEventArgs e)
             {
@@ -664,9 +664,9 @@ namespace PelvaNo.Activities
                     if (!InitSpecialParameters(position, item)) return;
 
                     int index = Convert.ToInt32(QuestionDialogHelper.MainValue);
-                    if (modeifiers.Count > 0)
+                    if (modifiers.Count > 0)
                     {
-                        var result = modeifiers[index];
+                        var result = modifiers[index];
                         item.ExtrasName = result.AffectsName ? result.Name + " " + item.ExtrasRealName : item.ExtrasRealName;
                         item.Quantity = result.Quantity;
                         // A price-affecting modifier uses real price × PriceFactor + ExtraPrice.
@@ -745,7 +745,7 @@ namespace PelvaNo.Activities
                        handlerExtrasMoreOptions,
                        null,
                        null,
-                       DialogFlag.SelectSituation, 0, modeifiers.Count > 0 ? modeifiers.Select(x => x.Name).ToArray() : modeifiersNames, true);
+                       DialogFlag.SelectSituation, 0, modifiers.Count > 0 ? modifiers.Select(x => x.Name).ToArray() : modifierNames, true);
         }
 
         /// <summary>

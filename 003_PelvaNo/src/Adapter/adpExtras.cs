@@ -26,7 +26,7 @@ namespace PelvaNo.Adapter
         /// </summary>
         private readonly List<PdaExtrasModel> _mItems;
 
-        private readonly List<PdaExtrasModel> _mItems2;
+        private readonly List<PdaExtrasModel> _mCollapsedItems;
 
         public event EventHandler<adpExtrasPreviewClickEventArgs> ItemClick;
         public event EventHandler<adpExtrasPreviewClickEventArgs> ItemLongClick;
@@ -37,10 +37,10 @@ namespace PelvaNo.Adapter
         private readonly int _cellHeight;
         private readonly bool _showPrice;
 
-        public adpExtras(List<PdaExtrasModel> mItems, List<PdaExtrasModel> mItems2, ExtrasActivity context, int cellsPerLine, int cellHeight, bool showPrice)
+        public adpExtras(List<PdaExtrasModel> mItems, List<PdaExtrasModel> mCollapsedItems, ExtrasActivity context, int cellsPerLine, int cellHeight, bool showPrice)
         {
             _mItems = mItems;
-            _mItems2 = mItems2;
+            _mCollapsedItems = mCollapsedItems;
             _context = context;
             _cellsPerLine = cellsPerLine;
             _cellHeight = cellHeight;
