@@ -450,9 +450,9 @@ public class CategoryActivity : Connection
         OrderEvents.OnItemLongClick(this, e.Position, _adpOrder, _slidingUpPanel);
     }
 
-    public void adpOrder_ItemLongClick(int posisiton)
+    public void adpOrder_ItemLongClick(int position)
     {
-        OrderEvents.OnItemLongClick(this, posisiton, _adpOrder, _slidingUpPanel);
+        OrderEvents.OnItemLongClick(this, position, _adpOrder, _slidingUpPanel);
     }
 
     public void adpOrder_OnItemDismiss(int position)

@@ -411,24 +411,24 @@ namespace PelvaNo.Activities_Optimized
                         TopMargin = item.Mobile_Vert_Y
                     };
 
-                    AppCompatImageView view2 = new AppCompatImageView(this)
+                    AppCompatImageView tableImage = new AppCompatImageView(this)
                     {
                         Tag = item.TableName
                     };
 
-                    view2.SetScaleType(ImageView.ScaleType.FitXy);
+                    tableImage.SetScaleType(ImageView.ScaleType.FitXy);
 
                     // ImageNumber indexes the cached image list directly, so it must be within
                     // 0..Count-1 of the PdaTableImagesModel rows or this throws. The SVG is
                     // rasterised at half the table's width and height, e.g. a 200x120 table
                     // decodes at 100x60 and FitXy stretches it back.
                     ImageService.Instance.LoadString(GetTableState(_pdaTableImagesModel[item.ImageNumber].TableImage, item.Situation), DataEncodingType.Raw)
-                    .WithCustomDataResolver(new SvgDataResolver(item.Mobile_Vert_Width / 2, item.Mobile_Vert_Height / 2)).IntoAsync(view2);
+                    .WithCustomDataResolver(new SvgDataResolver(item.Mobile_Vert_Width / 2, item.Mobile_Vert_Height / 2)).IntoAsync(tableImage);
 
-                    view2.SetBackgroundResource(Resource.Drawable.table_selector);
-                    view2.Click += ImageView_Click;
-                    view2.LongClick += ImageView_LongClick;
-                    _mainLayout.AddView(view2, layoutParams);
+                    tableImage.SetBackgroundResource(Resource.Drawable.table_selector);
+                    tableImage.Click += ImageView_Click;
+                    tableImage.LongClick += ImageView_LongClick;
+                    _mainLayout.AddView(tableImage, layoutParams);
 
                     AppCompatTextView tv = new AppCompatTextView(this)
                     {
@@ -481,20 +481,20 @@ namespace PelvaNo.Activities_Optimized
                         TopMargin = item.Mobile_Horz_Y
                     };
 
-                    AppCompatImageView view2 = new AppCompatImageView(this)
+                    AppCompatImageView tableImage = new AppCompatImageView(this)
                     {
                         Tag = item.TableName
                     };
 
-                    view2.SetScaleType(ImageView.ScaleType.FitXy);
+                    tableImage.SetScaleType(ImageView.ScaleType.FitXy);
 
                     ImageService.Instance.LoadString(GetTableState(_pdaTableImagesModel[item.ImageNumber].TableImage, item.Situation), DataEncodingType.Raw)
-                    .WithCustomDataResolver(new SvgDataResolver(item.Mobile_Horz_Width / 2, item.Mobile_Horz_Height / 2)).IntoAsync(view2);
+                    .WithCustomDataResolver(new SvgDataResolver(item.Mobile_Horz_Width / 2, item.Mobile_Horz_Height / 2)).IntoAsync(tableImage);
 
-                    view2.SetBackgroundResource(Resource.Drawable.table_selector);
-                    view2.Click += ImageView_Click;
-                    view2.LongClick += ImageView_LongClick;
-                    _mainLayout.AddView(view2, layoutParams);
+                    tableImage.SetBackgroundResource(Resource.Drawable.table_selector);
+                    tableImage.Click += ImageView_Click;
+                    tableImage.LongClick += ImageView_LongClick;
+                    _mainLayout.AddView(tableImage, layoutParams);
 
                     AppCompatTextView tv = new AppCompatTextView(this)
                     {
@@ -817,7 +817,7 @@ namespace PelvaNo.Activities_Optimized
                                             });
         }
 
-        private async Task EftPosSelection(decimal amount, string tableName, string ecrTablaName = "", decimal tableAmount = 0, string providerUid = "", decimal netValue = 0)
+        private async Task EftPosSelection(decimal amount, string tableName, string ecrTableName = "", decimal tableAmount = 0, string providerUid = "", decimal netValue = 0)
         {
             List<PdaEftPosModel> eftPos = await DatabaseHelper.dbAsync().Table<PdaEftPosModel>().ToListAsync();
 
@@ -839,7 +839,7 @@ namespace PelvaNo.Activities_Optimized
                                                 int index = System.Convert.ToInt32(QuestionDialogHelper.MainValue);
                                                 int eftPosID = eftPos[index].EftPosID;
 
-                                                await TotalPaymentAsync((int)PaymentMethodEnum.Card, amount, tableName, eftPosID, ecrTablaName, tableAmount, providerUid, netValue);
+                                                await TotalPaymentAsync((int)PaymentMethodEnum.Card, amount, tableName, eftPosID, ecrTableName, tableAmount, providerUid, netValue);
                                             },
                                             null,
                                             null,
@@ -848,19 +848,19 @@ namespace PelvaNo.Activities_Optimized
                                             eftPos.Select(x => x.Description).ToArray());
         }
 
-        private async Task TotalPaymentAsync(int paymentMethod, decimal amount, string tableName, int eftPosID = 0, string ecrTablaName = "", decimal tableAmount = 0, string providerUid = "", decimal netValue = 0)
+        private async Task TotalPaymentAsync(int paymentMethod, decimal amount, string tableName, int eftPosID = 0, string ecrTableName = "", decimal tableAmount = 0, string providerUid = "", decimal netValue = 0)
         {
             string paymentUid = Guid.NewGuid().ToString();
             // Zero means no terminal was chosen, so the default terminal ID is used.
             eftPosID = eftPosID == 0 ? EftPosID : eftPosID;
 
             bool isProvider = SettingsManager.Get<bool>("IsProvider", false);
-            string saleUid = isProvider ? "11.1" : "231";
+            string documentCode = isProvider ? "11.1" : "231";
             // Provider mode sends the plain table name; otherwise the ECR table name is sent.
-            string ecrTablName = isProvider ? tableName : ecrTablaName;
+            string saleTableName = isProvider ? tableName : ecrTableName;
 
-            string TrnSeries = SettingsManager.Get<string>("TrnSeries", "");
-            EftPosDataAccess.General.EftPosResponseModel response = await EftPosSaleHelper.Execute(this, paymentMethod, eftPosID, amount, saleUid, tableAmount, ecrTablName, providerUid, true, TrnSeries, netValue);
+            string trnSeries = SettingsManager.Get<string>("TrnSeries", "");
+            EftPosDataAccess.General.EftPosResponseModel response = await EftPosSaleHelper.Execute(this, paymentMethod, eftPosID, amount, documentCode, tableAmount, saleTableName, providerUid, true, trnSeries, netValue);
 
             // A failed or declined terminal sale stops here, so no payment is recorded with the
             // server.

@@ -67,17 +67,17 @@ namespace PelvaNo.Fragments
         /// <summary>
         /// Index into the activity's listData that selects this page's category.
         /// </summary>
-        private readonly int _p0;
+        private readonly int _position;
 
         #endregion Variables
 
         #region Contructors
 
-        public InventoryFragment(InventoryActivity inventoryPreviewMain, int p0)
+        public InventoryFragment(InventoryActivity inventoryPreviewMain, int position)
         {
             _searchText = string.Empty;
             _inventoryPreviewMain = inventoryPreviewMain;
-            _p0 = p0;
+            _position = position;
 
         }
 
@@ -170,7 +170,7 @@ namespace PelvaNo.Fragments
             string stockQuery = _inventoryPreviewMain.RequestHasEnded ? "COALESCE(t4.Stock,9999) as Stock" : "9999 as Stock";
             // A search ignores the category and matches every item's upper-cased name. Quotes are
             // doubled so the text cannot break the SQL string literal.
-            string mainQuery = string.IsNullOrWhiteSpace(searchText) ? $" t1.MainGroupItemID ={_inventoryPreviewMain.listData[_p0].MainGroupItemID} " : " t1.InventoryItemNameToUpper like '%"+ ReplaceToUpper(searchText).Replace("'", "''") + "%' ";
+            string mainQuery = string.IsNullOrWhiteSpace(searchText) ? $" t1.MainGroupItemID ={_inventoryPreviewMain.listData[_position].MainGroupItemID} " : " t1.InventoryItemNameToUpper like '%"+ ReplaceToUpper(searchText).Replace("'", "''") + "%' ";
 
             string query = string.Empty;
             if (_inventoryPreviewMain.ExtrasNewMode)
@@ -277,7 +277,7 @@ namespace PelvaNo.Fragments
             // Highlights this page's category in the category strip, and only this one.
             if (_inventoryPreviewMain.InventoryCategoryCells > 0 && _inventoryPreviewMain.inventoryCategoryPreview != null)
             {
-                int MainGroupItemID = _inventoryPreviewMain.listData[_p0].MainGroupItemID;
+                int MainGroupItemID = _inventoryPreviewMain.listData[_position].MainGroupItemID;
                 foreach (PdaCategoriesModel value in _inventoryPreviewMain.listData)
                 {
                     value.Selected = (value.MainGroupItemID == MainGroupItemID);

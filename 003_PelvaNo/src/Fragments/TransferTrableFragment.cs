@@ -48,14 +48,14 @@ public class TransferTrableFragment : Fragment
         var tablesList = _mAllTables.Where(x => x.RoomID == roomID).ToList();
 
         // The grid has 6 columns in portrait and 10 in landscape.
-        var mItemSize = Resources!.Configuration!.Orientation == Android.Content.Res.Orientation.Portrait ? 6 : 10;
+        var mSpanCount = Resources!.Configuration!.Orientation == Android.Content.Res.Orientation.Portrait ? 6 : 10;
 
         var mTransferRecyclerView = view.FindViewById<AndroidX.RecyclerView.Widget.RecyclerView>(Resource.Id.transferRecyclerView)!;
 
         mTransferRecyclerView.HasFixedSize = true;
 
         AndroidX.RecyclerView.Widget.GridLayoutManager mGridLayoutManager =
-            new(Activity!, mItemSize, AndroidX.RecyclerView.Widget.GridLayoutManager.Vertical, false);
+            new(Activity!, mSpanCount, AndroidX.RecyclerView.Widget.GridLayoutManager.Vertical, false);
 
         mTransferRecyclerView.SetLayoutManager(mGridLayoutManager);
 
