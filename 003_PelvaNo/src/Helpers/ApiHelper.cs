@@ -166,9 +166,9 @@ namespace PelvaNo.Helpers
             {
                 // A cancellation counts as the caller's own only if the 20-second timer has not
                 // fired; a timeout is reported and logged like any other error.
-                bool exemption = ex is OperationCanceledException && !timeoutCts.IsCancellationRequested;
+                bool cancelledByCaller = ex is OperationCanceledException && !timeoutCts.IsCancellationRequested;
 
-                if (exemption)
+                if (cancelledByCaller)
                 {
                     apiResponse.StatusCode = -1;
                 }
@@ -234,9 +234,9 @@ namespace PelvaNo.Helpers
             }
             catch (Exception ex)
             {
-                bool exemption = ex is OperationCanceledException && !timeoutCts.IsCancellationRequested;
+                bool cancelledByCaller = ex is OperationCanceledException && !timeoutCts.IsCancellationRequested;
 
-                if (exemption)
+                if (cancelledByCaller)
                 {
                     apiResponse.StatusCode = -1;
                 }
@@ -304,9 +304,9 @@ namespace PelvaNo.Helpers
             }
             catch (Exception ex)
             {
-                bool exemption = ex is OperationCanceledException && !timeoutCts.IsCancellationRequested;
+                bool cancelledByCaller = ex is OperationCanceledException && !timeoutCts.IsCancellationRequested;
 
-                if (exemption)
+                if (cancelledByCaller)
                 {
                     apiResponse.StatusCode = -1;
                 }
@@ -344,12 +344,12 @@ namespace PelvaNo.Helpers
         /// </summary>
         private static string GetParameters<U>(U parameters)
         {
-            StringBuilder headers = new StringBuilder();
+            StringBuilder query = new StringBuilder();
 
             if (parameters != null)
             {
                 // A non-null object with no non-null properties still yields a bare "?".
-                headers.Append('?');
+                query.Append('?');
 
                 PropertyInfo[] properties = parameters.GetType().GetProperties();
 
@@ -364,29 +364,29 @@ namespace PelvaNo.Helpers
                         {
                             // Decimals are written with the device culture, so a comma decimal
                             // separator is swapped for a dot; e.g. "2,50" is sent as "2.50".
-                            headers.Append($"{property.Name}={propertyValue.ToString().Replace(",", ".")}&");
+                            query.Append($"{property.Name}={propertyValue.ToString().Replace(",", ".")}&");
                         }
                         else if (property.PropertyType == typeof(DateTime))
                         {
-                            headers.Append($"{property.Name}={((DateTime?)propertyValue)?.ToString("yyyy-MM-ddTHH:mm")}&");
+                            query.Append($"{property.Name}={((DateTime?)propertyValue)?.ToString("yyyy-MM-ddTHH:mm")}&");
                         }
                         else
                         {
                             // Other values are URL-encoded, so a value containing '&', '=', '+'
                             // or spaces reaches the server as it was.
-                            headers.Append($"{property.Name}={Uri.EscapeDataString(propertyValue.ToString())}&");
+                            query.Append($"{property.Name}={Uri.EscapeDataString(propertyValue.ToString())}&");
                         }
                     }
                 }
 
                 // Drops the trailing '&' left by the last appended pair.
-                if (headers.ToString().EndsWith('&'))
+                if (query.ToString().EndsWith('&'))
                 {
-                    headers.Remove(headers.Length - 1, 1);
+                    query.Remove(query.Length - 1, 1);
                 }
             }
 
-            return headers.ToString();
+            return query.ToString();
         }
     }
 }

@@ -112,7 +112,7 @@ namespace PelvaNo.Helpers
             }
         }
 
-        private static async Task ProviderPaymentAsync(Context context, ProviderPaymentUidModel providerPaymynetInfo)
+        private static async Task ProviderPaymentAsync(Context context, ProviderPaymentUidModel providerPaymentInfo)
         {
             try
             {
@@ -120,7 +120,7 @@ namespace PelvaNo.Helpers
 
                 // Document code "11.1" with an empty table name is used for provider payments, and
                 // errors are not shown inside Execute because this method shows its own dialog.
-                EftPosResponseModel eftPosResponseModel = await Execute(context, (int)PaymentMethodEnum.Card, providerPaymynetInfo.EftPosID, providerPaymynetInfo.Amount, "11.1", 0, "", providerPaymynetInfo.ProviderUid,false,"",providerPaymynetInfo.NetValue);
+                EftPosResponseModel eftPosResponseModel = await Execute(context, (int)PaymentMethodEnum.Card, providerPaymentInfo.EftPosID, providerPaymentInfo.Amount, "11.1", 0, "", providerPaymentInfo.ProviderUid,false,"",providerPaymentInfo.NetValue);
                 
                 if (!eftPosResponseModel.Status)
                 {
@@ -130,7 +130,7 @@ namespace PelvaNo.Helpers
                             LoadingDialogHelper.Show(context);
                             // Status 1 reports a cancelled provider payment to the server, with no
                             // terminal result attached.
-                            ProviderPaymentModel model = new ProviderPaymentModel(paymentMethod: 1, providerPaymynetInfo.ProviderUid, "", "", 0, null);
+                            ProviderPaymentModel model = new ProviderPaymentModel(paymentMethod: 1, providerPaymentInfo.ProviderUid, "", "", 0, null);
                             await ApiHelper.Post<object, object>(context, "Ecr/PaymentMethod", model, null);
                             LoadingDialogHelper.Hide();
                             return;
@@ -139,7 +139,7 @@ namespace PelvaNo.Helpers
                         {
                             // Retrying calls this method again, which re-runs the whole terminal
                             // sale.
-                            await ProviderPaymentAsync(context, providerPaymynetInfo);
+                            await ProviderPaymentAsync(context, providerPaymentInfo);
                             return;
                         }
                         , null, DialogFlag.Empty, decimal.Zero, null);
@@ -151,7 +151,7 @@ namespace PelvaNo.Helpers
                 {
                     // Status 2 reports success together with the terminal's uid, result and
                     // signature.
-                    ProviderPaymentModel model = new ProviderPaymentModel(paymentMethod: 2, providerPaymynetInfo.ProviderUid, eftPosResponseModel.EftPosUid, eftPosResponseModel.EftPosResult, 0, eftPosResponseModel.ProviderSignature);
+                    ProviderPaymentModel model = new ProviderPaymentModel(paymentMethod: 2, providerPaymentInfo.ProviderUid, eftPosResponseModel.EftPosUid, eftPosResponseModel.EftPosResult, 0, eftPosResponseModel.ProviderSignature);
                     await ApiHelper.Post<object, object>(context, "Ecr/PaymentMethod", model, null);
                 }
             }

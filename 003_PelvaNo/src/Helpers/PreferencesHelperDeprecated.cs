@@ -11,8 +11,8 @@ namespace PelvaNo.Helpers
     {
         public static void SetString(string key, string value)
         {
-            using var context = Android.App.Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private);
-            using var editor = context.Edit();
+            using var preferences = Android.App.Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private);
+            using var editor = preferences.Edit();
             editor.PutString(key, value);
             // Commit writes synchronously, so the value is on disk before the method returns, at
             // the cost of blocking the calling thread.
@@ -21,38 +21,38 @@ namespace PelvaNo.Helpers
 
         public static void SetInt(string key, int value)
         {
-            using var context = Android.App.Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private);
-            using var editor = context.Edit();
+            using var preferences = Android.App.Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private);
+            using var editor = preferences.Edit();
             editor.PutInt(key, value);
             editor.Commit();
         }
 
         public static void SetBool(string key, bool value)
         {
-            using var context = Android.App.Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private);
-            using var editor = context.Edit();
+            using var preferences = Android.App.Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private);
+            using var editor = preferences.Edit();
             editor.PutBoolean(key, value);
             editor.Commit();
         }
 
         public static string GetString(string key, string defaultValue)
         {
-            using var context = Android.App.Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private);
+            using var preferences = Android.App.Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private);
             // Returns defaultValue when the key is missing; a key stored with another type makes
             // Android throw a ClassCastException.
-            return context.GetString(key, defaultValue);
+            return preferences.GetString(key, defaultValue);
         }
 
         public static bool GetBool(string key, bool defaultValue)
         {
-            using var context = Android.App.Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private);
-            return context.GetBoolean(key, defaultValue);
+            using var preferences = Android.App.Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private);
+            return preferences.GetBoolean(key, defaultValue);
         }
 
         public static int GetInt(string key, int defaultValue)
         {
-            using var context = Android.App.Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private);
-            return context.GetInt(key, defaultValue);
+            using var preferences = Android.App.Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private);
+            return preferences.GetInt(key, defaultValue);
         }
     }
 }

@@ -80,12 +80,12 @@ namespace PelvaNo.Helpers
                                 // Toggling the unit recalculates immediately, so the same typed
                                 // number is reinterpreted as a percentage or as an amount.
                                 btnDiscount.Text = btnDiscount.Text == "%" ? "€" : "%";
-                                DiscountCalulation(value, txtValue, txtTotal, btnDiscount);
+                                DiscountCalculation(value, txtValue, txtTotal, btnDiscount);
                             };
 
                             txtValue.AfterTextChanged += (object sender, AfterTextChangedEventArgs e) =>
                             {
-                                DiscountCalulation(value, txtValue, txtTotal, btnDiscount);
+                                DiscountCalculation(value, txtValue, txtTotal, btnDiscount);
                             };
 
                             break;
@@ -221,14 +221,14 @@ namespace PelvaNo.Helpers
                                 }
                                 else if (txtValue.Text.Length > 0)
                                 {
-                                    decimal valueToSubtract = Convert.ToDecimal(txtValue.Text, CultureInfo.InvariantCulture);
+                                    decimal amountTendered = Convert.ToDecimal(txtValue.Text, CultureInfo.InvariantCulture);
                                     // Change due is the amount tendered minus value. For example,
                                     // tendering 50 on a bill of 32.40 gives 17.60. This can be
                                     // negative when the amount given is too small.
-                                    txtTotal.Text = valueToSubtract == decimal.Zero ? $"{0:c2}" : $"{(valueToSubtract - value):c2}";
+                                    txtTotal.Text = amountTendered == decimal.Zero ? $"{0:c2}" : $"{(amountTendered - value):c2}";
                                     // Typing 0 shows 0.00, but MainValue still becomes minus
                                     // value, since it is set outside the zero check.
-                                    MainValue = (valueToSubtract - value);
+                                    MainValue = (amountTendered - value);
                                 }
                             };
 
@@ -282,7 +282,7 @@ namespace PelvaNo.Helpers
         /// whichever unit is chosen. For example, on a price of 20, "5 €" gives 15.00 and a
         /// MainValue of 25.
         /// </summary>
-        private static void DiscountCalulation(decimal value,
+        private static void DiscountCalculation(decimal value,
                                                AppCompatEditText txtValue,
                                                AppCompatTextView txtTotal,
                                                AppCompatButton btnDiscount)

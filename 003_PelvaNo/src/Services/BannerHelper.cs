@@ -62,8 +62,8 @@ public static class BannerHelper
 			EcrCommandModel ecrCommand = new();
 			ecrCommand.Guid = model.Guid;
 
-			var text1 = bannerView.FindViewById<TextView>(Resource.Id.errorTitle)!;
-			var text2 = bannerView.FindViewById<TextView>(Resource.Id.errorText)!;
+			var errorTitle = bannerView.FindViewById<TextView>(Resource.Id.errorTitle)!;
+			var errorText = bannerView.FindViewById<TextView>(Resource.Id.errorText)!;
 
 			var closeBanner = bannerView.FindViewById<TextView>(Resource.Id.closeBanner)!;
 			var cancelButton = bannerView.FindViewById<TextView>(Resource.Id.cancelButton)!;
@@ -89,8 +89,8 @@ public static class BannerHelper
 				customSelection.Visibility = okButton.Visibility = model.EftPosError ? ViewStates.Visible : ViewStates.Gone;
 			}
 
-			text1.Text = model.ErrorTitle;
-			text2.Text = model.ErrorText;
+			errorTitle.Text = model.ErrorTitle;
+			errorText.Text = model.ErrorText;
 
 			// Tapping the banner body only hides it and resumes polling; no command is sent.
 			bannerView.Click += (s, e) =>

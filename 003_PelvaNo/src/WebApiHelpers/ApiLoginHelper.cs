@@ -118,10 +118,10 @@ namespace PelvaNo.WebApiHelpers
             roomTables = roomTables.Replace(",", "|");
 
             // A user without rooms has an empty list, and no first room (0).
-            int.TryParse(roomTables.Split('|').FirstOrDefault(), out int minTimes);
+            int.TryParse(roomTables.Split('|').FirstOrDefault(), out int firstRoomID);
 
-            using (var prefes = Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private))
-            using (var prefsEditor = prefes.Edit())
+            using (var prefs = Application.Context.GetSharedPreferences("Preferences", FileCreationMode.Private))
+            using (var prefsEditor = prefs.Edit())
             {
                 prefsEditor.PutInt("UserID", userID);
                 prefsEditor.PutString("Username", username);
@@ -147,7 +147,7 @@ namespace PelvaNo.WebApiHelpers
                 prefsEditor.PutBoolean("EnableTransfer", userRights.EnableTransfer);
                 prefsEditor.PutBoolean("TablesAlwaysVisibile", userRights.TablesAlwaysVisibile);
                 prefsEditor.PutBoolean("LockTables", userRights.LockTables);
-                prefsEditor.PutInt("DefaultRoomID", userRights.DefaultRoomID == 0 ? minTimes : userRights.DefaultRoomID);
+                prefsEditor.PutInt("DefaultRoomID", userRights.DefaultRoomID == 0 ? firstRoomID : userRights.DefaultRoomID);
                 prefsEditor.PutBoolean("KeepRoomID", userRights.DefaultRoomID == 0);
                 prefsEditor.PutBoolean("PrintOnCancel", userRights.PrintOnCancel);
                 prefsEditor.PutBoolean("CatalogEnable", userRights.CatalogEnable);

@@ -14,12 +14,12 @@ namespace PelvaNo.WebApiHelpers
 {
     public class WebApiHelper
     {
-        public async static Task<(int responseCode, string message)> OrderAsync(string ipAddress, Context orderPreviewMain, List<OrderContentModel> mOrderItems, string phoneid, int userid, string username, string tablename, int fiscalSituation, bool checkItemsStatus, bool printOrder, int roomID)
+        public async static Task<(int responseCode, string message)> OrderAsync(string ipAddress, Context context, List<OrderContentModel> mOrderItems, string phoneid, int userid, string username, string tablename, int fiscalSituation, bool checkItemsStatus, bool printOrder, int roomID)
         {
-            LoadingDialogHelper.Show(orderPreviewMain);
+            LoadingDialogHelper.Show(context);
 
             string payload;
-            HttpResponseMessage httpResponseresponse;
+            HttpResponseMessage httpResponse;
 
             try
             {
@@ -46,17 +46,17 @@ namespace PelvaNo.WebApiHelpers
                 {
                     request.Content = new StringContent(payload, Encoding.UTF8, "application/json");
                     var client = ApiHelper.Request();
-                    using (httpResponseresponse = await client.SendAsync(request))
+                    using (httpResponse = await client.SendAsync(request))
                     {
-                        var httpStatusCode = (int)httpResponseresponse.StatusCode;
-                        var output = await httpResponseresponse.Content.ReadAsStringAsync();
+                        var httpStatusCode = (int)httpResponse.StatusCode;
+                        var output = await httpResponse.Content.ReadAsStringAsync();
                         return (httpStatusCode, output);
                     };
                 }
             }
             catch (Exception ex)
             {
-                CatchException.LogFile(orderPreviewMain.Class.SimpleName, ex);
+                CatchException.LogFile(context.Class.SimpleName, ex);
             }
             finally
             {
