@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using PelvaNo.Classes;
+using PelvaNo.Enums;
 using PelvaNo.Models;
 
 namespace PelvaNo.Helpers
@@ -39,8 +40,8 @@ namespace PelvaNo.Helpers
             int inventoryitemid, string newtablename, int eftposid, List<TableItemsMobileModel> mTableItems, string eftPosUid = "", string eftPosResult = "",
             string paymentUid = "", int roomID = 0, int roomIDTo = 0, string providerSignature = "") where R : new()
         {
-            // The phone id is sent only when situation is 0; every other situation sends it empty.
-            if (situation != 0)
+            // The phone id is sent only for a sale; every other situation sends it empty.
+            if (situation != (int)TableSituationEnum.Sale)
             {
                 phoneid = "";
             }
